@@ -1,0 +1,1099 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace automesh2dcs;
+
+public class automesh2dui : IDisposable
+{
+    private unsafe CAutomesh2DUI* amg2d;
+
+    public unsafe automesh2dui()
+    {
+        CAutomesh2DUI* ptr = (CAutomesh2DUI*)Module1.@new((ulong)8);
+        bool flag = false;
+        CAutomesh2DUI* new2dui;
+        try
+        {
+            if (ptr != null)
+            {
+                new2dui = Module1.bkv(ptr);
+                flag = true;
+            }
+            else
+            {
+                new2dui = null;
+                flag = true;
+            }
+        }
+        finally
+        {
+            if (!flag)
+            {
+                Module1.delete((void*)ptr, (ulong)8);
+            }
+        }
+        amg2d = new2dui;
+        GC.KeepAlive(this);
+    }
+
+    private unsafe void DestroyNative()
+    {
+        CAutomesh2DUI* ptr = amg2d;
+        if (ptr != null)
+        {
+            Module1.bfj(ptr);
+            Module1.delete((void*)ptr, (ulong)8);
+            amg2d = null;
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe CAutomesh2DUI* GetObj()
+    {
+        return amg2d;
+    }
+
+    public unsafe void SetTolerance(double eps)
+    {
+        Module1.bku(amg2d, eps);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int ImportDxfFile(string dxffile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(dxffile);
+        sbyte* dxffile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkt(amg2d, dxffile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int ExportDxfFile(string dxffile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(dxffile);
+        sbyte* dxffile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bks(amg2d, dxffile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int ImportShpFile(string shpfile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(shpfile);
+        sbyte* shpfile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkr(amg2d, shpfile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int ExportShpFile(string shpfile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(shpfile);
+        sbyte* shpfile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkq(amg2d, shpfile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int ImportGeoFile(string geofile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(geofile);
+        sbyte* geofile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkp(amg2d, geofile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int ExportGeoFile(string geofile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(geofile);
+        sbyte* geofile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bko(amg2d, geofile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int ImportMshFile(string mshfile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(mshfile);
+        sbyte* mshfile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkn(amg2d, mshfile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int SaveMshToFile(int dno, string mshfile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(mshfile);
+        sbyte* mshfile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkm(amg2d, dno, mshfile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int SaveMshToFile(string mshfile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(mshfile);
+        sbyte* mshfile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkm(amg2d, mshfile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int SaveMshToShpFile(int dno, string shpfile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(shpfile);
+        sbyte* shpfile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkl(amg2d, dno, shpfile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int SaveMshToShpFile(string shpfile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(shpfile);
+        sbyte* shpfile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkl(amg2d, shpfile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int Save9NodeMshToFile(int dno, string mshfile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(mshfile);
+        sbyte* mshfile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkk(amg2d, dno, mshfile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int Save9NodeMshToFile(string mshfile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(mshfile);
+        sbyte* mshfile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bkk(amg2d, mshfile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void RemoveAll()
+    {
+        Module1.bkj(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RemoveMesh(int dno)
+    {
+        Module1.bki(amg2d, dno);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RemoveMesh()
+    {
+        Module1.bki(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void MoveToCentroid()
+    {
+        Module1.bkg(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int AddAPoint(double x, double y, double size, int type)
+    {
+        int result = Module1.bkf(amg2d, x, y, size, type);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AddAPointNoCheck(double x, double y, double size, int type)
+    {
+        int result = Module1.bke(amg2d, x, y, size, type);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void GetPoint(int no, double* x, double* y)
+    {
+        Module1.bkd(amg2d, no, x, y);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int IsAPointUsed(int no)
+    {
+        int result = Module1.bkc(amg2d, no);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void RemoveAPoint(int no)
+    {
+        Module1.bkb(amg2d, no);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GetNumOfPoints()
+    {
+        int result = Module1.bka(amg2d);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void RemoveFreePoints()
+    {
+        Module1.bjz(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void MergePoints()
+    {
+        Module1.bjy(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void MergeLines()
+    {
+        Module1.bjx(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int AddAStLine(int n1, int n2, int type)
+    {
+        int result = Module1.bjw(amg2d, n1, n2, type);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AddAStLine(double x1, double y1, double x2, double y2)
+    {
+        int result = Module1.bjw(amg2d, x1, y1, x2, y2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AddAnArc(int n1, int n2, int n3, int type)
+    {
+        int result = Module1.bjv(amg2d, n1, n2, n3, type);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AddAnArc(double x1, double y1, double x2, double y2, double x3, double y3)
+    {
+        int result = Module1.bjv(amg2d, x1, y1, x2, y2, x3, y3);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AddACircle(int no, double radius, int type)
+    {
+        int result = Module1.bju(amg2d, no, radius, type);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AddACircle(double x, double y, double r)
+    {
+        int result = Module1.bju(amg2d, x, y, r);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AddAnEllipse(int no, double r1, double r2, double ang, double a1, double a2, int type)
+    {
+        int result = Module1.bjs(amg2d, no, r1, r2, ang, a1, a2, type);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AddAnEllipse(double x, double y, double r1, double r2, double ang, double a1, double a2)
+    {
+        int result = Module1.bjs(amg2d, x, y, r1, r2, ang, a1, a2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AddASptline(int n1, int n2, int lineno, double rs, double re)
+    {
+        int result = Module1.bjp(amg2d, n1, n2, lineno, rs, re);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int IsALineUsed(int no)
+    {
+        int result = Module1.bjo(amg2d, no);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void RemoveALine(int no)
+    {
+        Module1.bjn(amg2d, no);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GetNumOfLines()
+    {
+        int result = Module1.bjm(amg2d);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void RemoveFreeLines()
+    {
+        Module1.bjl(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GetLineLayer(int no)
+    {
+        int result = Module1.bjk(amg2d, no);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe string GetLayerName(int no)
+    {
+        string stringAnsi = Marshal.PtrToStringAnsi((IntPtr)Module1.bjj(amg2d, no));
+        GC.KeepAlive(this);
+        return stringAnsi;
+    }
+
+    public unsafe int GetLineType(int no)
+    {
+        int result = Module1.bji(amg2d, no);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void GetStLine(int no, double* x1, double* y1, double* x2, double* y2)
+    {
+        Module1.biw(amg2d, no, x1, y1, x2, y2);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetStLine(int no, int* n1, int* n2)
+    {
+        Module1.biw(amg2d, no, n1, n2);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GetStLineNo(int n1, int n2)
+    {
+        int result = Module1.bjh(amg2d, n1, n2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GetArcNo(int n1, int n2, int n3)
+    {
+        int result = Module1.bjg(amg2d, n1, n2, n3);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GetCircleNo(int n, double r)
+    {
+        int result = Module1.bjf(amg2d, n, r);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void GetCurvePos(int no, double r, double* x, double* y)
+    {
+        Module1.bje(amg2d, no, r, x, y);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetArc(int no, double* x1, double* y1, double* x2, double* y2, double* x3, double* y3)
+    {
+        Module1.biv(amg2d, no, x1, y1, x2, y2, x3, y3);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetArc(int no, int* n1, int* n2, int* n3)
+    {
+        Module1.biv(amg2d, no, n1, n2, n3);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetCircle(int no, double* x, double* y, double* r)
+    {
+        Module1.biu(amg2d, no, x, y, r);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetCircle(int no, int* n, double* r)
+    {
+        Module1.biu(amg2d, no, n, r);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetEllipse(int no, double* x, double* y, double* r1, double* r2, double* ang, double* a1, double* a2)
+    {
+        Module1.bjd(amg2d, no, x, y, r1, r2, ang, a1, a2);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetEllipse(int no, int* n, double* r1, double* r2, double* ang, double* a1, double* a2)
+    {
+        Module1.bjd(amg2d, no, n, r1, r2, ang, a1, a2);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GetNumptOnPolyline(int no)
+    {
+        int result = Module1.bjc(amg2d, no);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GetNumptOnSpline(int no)
+    {
+        int result = Module1.bja(amg2d, no);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GetNumlnOnVtpline(int no)
+    {
+        int result = Module1.biy(amg2d, no);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void GetSptline(int no, int* n1, int* n2, int* lineno, double* rs, double* re)
+    {
+        Module1.bix(amg2d, no, n1, n2, lineno, rs, re);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void LineProperty(int no, string str)
+    {
+        sbyte* ptr = null;
+        Module1.bir(amg2d, no, ptr);
+        string stringAnsi = Marshal.PtrToStringAnsi((IntPtr)ptr);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int IsLineInterSection(int l1, int l2)
+    {
+        int result = Module1.biq(amg2d, l1, l2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AutoDefineDomains()
+    {
+        int result = Module1.bin(amg2d, true);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void AutoDefineDomainsByLayer()
+    {
+        Module1.bim(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RemoveInnerDomains()
+    {
+        Module1.bil(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int CheckCoincidentDomains()
+    {
+        int result = Module1.bik(amg2d);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void SimplifyLines(double ang)
+    {
+        Module1.bij(amg2d, ang);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void CompositeCurves(double ang)
+    {
+        Module1.bii(amg2d, ang);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void DelCompCurves()
+    {
+        Module1.bih(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int AddADomain()
+    {
+        int result = Module1.big(amg2d);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AddADomain(string pntfile)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(pntfile);
+        sbyte* pntfile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.big(amg2d, pntfile2);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void AddDomainsFrom(automesh2dui amg)
+    {
+        bool flag = false;
+        try
+        {
+            CAutomesh2DUI* ptr2 = amg.amg2d;
+            Module1.bie(amg2d, ptr2);
+            flag = true;
+        }
+        finally
+        {
+            if (!flag && amg != null)
+            {
+                amg.Dispose();
+            }
+        }
+
+        if (amg != null)
+        {
+            amg.Dispose(disposing: true);
+            GC.SuppressFinalize(amg);
+            GC.KeepAlive(amg);
+        }
+
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void MoveLayerTo(string layer, automesh2dui amg)
+    {
+        bool flag = false;
+        try
+        {
+            nint hglobal = Marshal.StringToHGlobalAnsi(layer);
+            sbyte* layer2 = (sbyte*)hglobal.ToPointer();
+            CAutomesh2DUI* ptr2 = amg.amg2d;
+            Module1.bid(amg2d, layer2, ptr2);
+            flag = true;
+        }
+        finally
+        {
+            if (!flag && amg != null)
+            {
+                amg.Dispose();
+            }
+        }
+
+        if (amg != null)
+        {
+            amg.Dispose(disposing: true);
+            GC.SuppressFinalize(amg);
+            GC.KeepAlive(amg);
+        }
+
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void MoveLayerTo(int ilayer, automesh2dui amg)
+    {
+        bool flag = false;
+        try
+        {
+            CAutomesh2DUI* ptr2 = amg.amg2d;
+            Module1.bid(amg2d, ilayer, ptr2);
+            flag = true;
+        }
+        finally
+        {
+            if (!flag && amg != null)
+            {
+                amg.Dispose();
+            }
+        }
+
+        if (amg != null)
+        {
+            amg.Dispose(disposing: true);
+            GC.SuppressFinalize(amg);
+            GC.KeepAlive(amg);
+        }
+
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GetNumOfLoopInDomain(int dno)
+    {
+        int result = Module1.bib(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void RemoveADomain(int dno)
+    {
+        Module1.bia(amg2d, dno);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GetNumOfDomains()
+    {
+        int result = Module1.bhz(amg2d);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void RemoveAllDomains()
+    {
+        Module1.bhy(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SetDomainType(int dno, int type)
+    {
+        Module1.bhx(amg2d, dno, type);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GetDomainType(int dno)
+    {
+        int result = Module1.bhw(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void SetDomainName(int dno, string name)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(name);
+        sbyte* name2 = (sbyte*)hglobal.ToPointer();
+        Module1.bhv(amg2d, dno, name2);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe string GetDomainName(int dno)
+    {
+        string stringAnsi = Marshal.PtrToStringAnsi((IntPtr)Module1.bhu(amg2d, dno));
+        GC.KeepAlive(this);
+        return stringAnsi;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe bool isSimplyPolygon(int dno)
+    {
+        bool result = Module1.bht(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GetVertexNum(int dno)
+    {
+        int result = Module1.bhs(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void AutoCalVertexType(int dno)
+    {
+        Module1.bhr(amg2d, dno);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int CheckVertexType(int dno)
+    {
+        int result = Module1.bho(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AutoAdjustVertexType(int dno)
+    {
+        int result = Module1.bhn(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int DomainIsOutmost(int dno)
+    {
+        int result = Module1.bhm(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int DomainHasLine(int dno, int lno)
+    {
+        int result = Module1.bhl(amg2d, dno, lno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GenerateStructuredMesh(int dno, double size, int iopt)
+    {
+        int result = Module1.bhk(amg2d, dno, size, iopt);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GenerateAllStructuredMesh(double size, int iopt)
+    {
+        int result = Module1.bhj(amg2d, size, iopt);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GenerateMeshForThinWall(int dno, double size)
+    {
+        int result = Module1.bhi(amg2d, dno, size);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GenerateMeshForConcrete(int dno, double size)
+    {
+        int result = Module1.bhh(amg2d, dno, size);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GetDomainLnsArraySize(int dno)
+    {
+        int result = Module1.bhg(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe double GetDomainArea(int dno)
+    {
+        double result = Module1.bhe(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe double GetDomainPerimeter(int dno)
+    {
+        double result = Module1.bhd(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe double GetDomainOutPerimeter(int dno)
+    {
+        double result = Module1.bhc(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe double GetDomainApprThickness(int dno)
+    {
+        double result = Module1.bhb(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void GetDomainCentroid(int dno, double* cx, double* cy)
+    {
+        Module1.bha(amg2d, dno, cx, cy);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetCentroid(double* cx, double* cy)
+    {
+        Module1.bgz(amg2d, cx, cy);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int NumOfRightAngleInDomain(int dno, double tol)
+    {
+        int result = Module1.bgy(amg2d, dno, tol);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int NumOfFlatAngleInDomain(int dno, double tol)
+    {
+        int result = Module1.bgx(amg2d, dno, tol);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int NumOfLinesInDomain(int dno)
+    {
+        int result = Module1.bgw(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int IsPointInDomain(double x, double y, int dno)
+    {
+        int result = Module1.bgu(amg2d, x, y, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void SetFixedOption(int no, [MarshalAs(UnmanagedType.U1)] bool bfixed)
+    {
+        Module1.bgt(amg2d, no, bfixed);
+        GC.KeepAlive(this);
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe bool GetFixedOption(int no)
+    {
+        bool result = Module1.bgs(amg2d, no);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void MeshALine(int no, int ninterval, double ratio)
+    {
+        Module1.bgo(amg2d, no, ninterval, ratio);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void MeshALine(int no, double size, [MarshalAs(UnmanagedType.U1)] bool bEven)
+    {
+        Module1.bgo(amg2d, no, size, bEven);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RemoveNodesOnLine(int no)
+    {
+        Module1.bgr(amg2d, no);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void MeshAllLines(double size, [MarshalAs(UnmanagedType.U1)] bool bEven)
+    {
+        Module1.bgq(amg2d, size, bEven);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void RemoveAllNodesOnLines()
+    {
+        Module1.bgp(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int AutoEvenNodesAdjust(int dno)
+    {
+        int result = Module1.bgn(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AutoEvenNodesAdjust()
+    {
+        int result = Module1.bgn(amg2d);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void SetPolylineMeshPars(double ang, double dis, [MarshalAs(UnmanagedType.U1)] bool keepEnd)
+    {
+        Module1.bgm(amg2d, ang, dis, keepEnd);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GetNumNodesOnLine(int no)
+    {
+        int result = Module1.bgl(amg2d, no);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe double GetLineLen(int no)
+    {
+        double result = Module1.bgi(amg2d, no);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void GetMaxMinLineLen(double* max, double* min)
+    {
+        Module1.bgh(amg2d, max, min);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SetInternalMeshsize(double size)
+    {
+        Module1.bgf(amg2d, size);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SetMeshSize(double size)
+    {
+        Module1.bge(amg2d, size);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GenMeshInDomain(int dno, int alg)
+    {
+        int result = Module1.bgd(amg2d, dno, alg);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GenMeshAllDomains(int alg)
+    {
+        int result = Module1.bgc(amg2d, alg);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GetNumOfNodes()
+    {
+        int result = Module1.bft(amg2d);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GetNumOfNodes(int dno)
+    {
+        int result = Module1.bft(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GetNumOfElements()
+    {
+        int result = Module1.bfs(amg2d);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int GetNumOfElements(int dno)
+    {
+        int result = Module1.bfs(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void MeshTopologyCleanUp()
+    {
+        Module1.bfu(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void MeshTopologyCleanUp(int dno)
+    {
+        Module1.bfu(amg2d, dno);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void LocalImprove(int dno, int alg)
+    {
+        Module1.bgb(amg2d, dno, alg);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SmoothMesh(int dno, int alg)
+    {
+        Module1.bga(amg2d, dno, alg);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void MergeMeshes()
+    {
+        Module1.bfz(amg2d);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GetNumOfNodes8()
+    {
+        int result = Module1.bfx(amg2d);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe bool CheckMeshValid(int dno)
+    {
+        bool result = Module1.bfp(amg2d, dno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    [return: MarshalAs(UnmanagedType.U1)]
+    public unsafe bool CheckMeshValid()
+    {
+        bool result = Module1.bfp(amg2d);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe double GetElementQuality(int iQtype, int elno)
+    {
+        double result = Module1.bfo(amg2d, iQtype, elno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe double GetElementQuality(int dno, int iQtype, int elno)
+    {
+        double result = Module1.bfo(amg2d, dno, iQtype, elno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void GetElementCentroid(int dno, int eno, double* cx, double* cy)
+    {
+        Module1.bfn(amg2d, dno, eno, cx, cy);
+    }
+
+    public unsafe void GetElementCentroid(int eno, double* cx, double* cy)
+    {
+        Module1.bfn(amg2d, eno, cx, cy);
+        GC.KeepAlive(this);
+    }
+
+    public unsafe double GetElementArea(int dno, int eno)
+    {
+        double result = Module1.bfm(amg2d, dno, eno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe double GetElementArea(int eno)
+    {
+        double result = Module1.bfm(amg2d, eno);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AutoMeshForBeam1(string dxffile, double meshsize)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(dxffile);
+        sbyte* dxffile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bfl(amg2d, dxffile2, meshsize);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe int AutoMeshForBeam2(string dxffile, double meshsize)
+    {
+        nint hglobal = Marshal.StringToHGlobalAnsi(dxffile);
+        sbyte* dxffile2 = (sbyte*)hglobal.ToPointer();
+        int result = Module1.bfk(amg2d, dxffile2, meshsize);
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (disposing)
+        {
+            DestroyNative();
+        }
+    }
+
+    public void Dispose()
+    {
+        Dispose(disposing: true);
+        GC.SuppressFinalize(this);
+        GC.KeepAlive(this);
+    }
+}

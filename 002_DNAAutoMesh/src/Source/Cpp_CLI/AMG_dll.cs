@@ -1,0 +1,411 @@
+using System;
+
+namespace automesh2dcs
+{
+    public class PtDef
+    {
+        public double x;
+
+        public double y;
+
+        public double size;
+
+        public int type;
+    }
+
+    public class NodeDef
+    {
+        public double x;
+
+        public double y;
+    }
+
+    public class ElementDef
+    {
+        public int n1;
+
+        public int n2;
+
+        public int n3;
+
+        public int n4;
+    }
+
+    public class BeamDef
+    {
+        public int n1;
+
+        public int n2;
+    }
+
+    public class Element8Def
+    {
+        public int n1;
+
+        public int n2;
+
+        public int n3;
+
+        public int n4;
+
+        public int n5;
+
+        public int n6;
+
+        public int n7;
+
+        public int n8;
+    }
+
+    public class Beam3Def
+    {
+        public int n1;
+
+        public int n2;
+
+        public int n3;
+    }
+
+    public class automesh2d : IDisposable
+    {
+        private unsafe CAutoMesh2D* amg2d;
+
+        public unsafe automesh2d()
+        {
+            CAutoMesh2D* ptr = (CAutoMesh2D*)NativeMethods.OperatorNew(80uL);
+            bool constructed = false;
+            CAutoMesh2D* pNew;
+            try
+            {
+                if (ptr != null)
+                {
+                    pNew = NativeMethods.ConstructAutoMesh2D(ptr);
+                }
+                else
+                {
+                    pNew = null;
+                }
+                constructed = true;
+            }
+            finally
+            {
+                if (!constructed)
+                {
+                    NativeMethods.OperatorDelete((void*)ptr, 80uL);
+                }
+            }
+            amg2d = pNew;
+            GC.KeepAlive((object)this);
+        }
+
+        private unsafe void DestroyNative()
+        {
+            CAutoMesh2D* ptr = amg2d;
+            if (ptr != null)
+            {
+                NativeMethods.DestructAutoMesh2D(ptr);
+                NativeMethods.OperatorDelete((void*)ptr, 80uL);
+                amg2d = null;
+            }
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetCallback(nint callback)
+        {
+            NativeMethods.SetCallback(amg2d, callback.ToPointer());
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetPrgCallback(nint callback)
+        {
+            NativeMethods.SetPrgCallback(amg2d, callback.ToPointer());
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetFitTol(double dtol, double atol)
+        {
+            NativeMethods.SetFitTol(amg2d, dtol, atol * 3.1415926535 / 180.0);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetTolerance(double eps)
+        {
+            NativeMethods.SetTolerance(amg2d, eps);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe int GetGeometryPntNum()
+        {
+            int geometryPntNum = NativeMethods.GetGeometryPntNum(amg2d);
+            GC.KeepAlive((object)this);
+            return geometryPntNum;
+        }
+
+        public unsafe int GetGeometryLnNum()
+        {
+            int geometryLnNum = NativeMethods.GetGeometryLnNum(amg2d);
+            GC.KeepAlive((object)this);
+            return geometryLnNum;
+        }
+
+        public unsafe int GetGeometryLnSize(int lno)
+        {
+            int geometryLnSize = NativeMethods.GetGeometryLnSize(amg2d, lno);
+            GC.KeepAlive((object)this);
+            return geometryLnSize;
+        }
+
+        public unsafe int GetGeometryDnNum()
+        {
+            int geometryDnNum = NativeMethods.GetGeometryDnNum(amg2d);
+            GC.KeepAlive((object)this);
+            return geometryDnNum;
+        }
+
+        public unsafe int GetGeometryDnSize(int dno)
+        {
+            int geometryDnSize = NativeMethods.GetGeometryDnSize(amg2d, dno);
+            GC.KeepAlive((object)this);
+            return geometryDnSize;
+        }
+
+        public unsafe int GetGeometryErrorNum()
+        {
+            int geometryErrorNum = NativeMethods.GetGeometryErrorNum(amg2d);
+            GC.KeepAlive((object)this);
+            return geometryErrorNum;
+        }
+
+        public unsafe int GetBoundaryNodeNum()
+        {
+            int boundaryNodeNum = NativeMethods.GetBoundaryNodeNum(amg2d);
+            GC.KeepAlive((object)this);
+            return boundaryNodeNum;
+        }
+
+        public unsafe double GetElementQuality(int Qtype, int nnode, double[] xy)
+        {
+            ulong count = (ulong)(nnode * 2);
+            ulong byteSize;
+            if (count <= 2305843009213693951uL)
+            {
+                byteSize = count * 8uL;
+            }
+            else
+            {
+                byteSize = ulong.MaxValue;
+            }
+            double* ptr = (double*)NativeMethods.OperatorNewArray(byteSize);
+            if (xy != null)
+            {
+                for (int i = 0; i < xy.Length && (ulong)i < count; i++)
+                {
+                    ptr[i] = xy[i];
+                }
+            }
+            double elementQuality = NativeMethods.GetElementQuality(amg2d, Qtype, nnode, ptr);
+            NativeMethods.CallOperatorDelete(ptr);
+            GC.KeepAlive((object)this);
+            return elementQuality;
+        }
+
+        public unsafe void SetMeshSize(double meshSize)
+        {
+            NativeMethods.SetMeshSize(amg2d, meshSize);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetInodgen(int imode, double meshsize)
+        {
+            NativeMethods.SetInodgen(amg2d, imode, meshsize);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetInternalMeshsize(double meshsize)
+        {
+            NativeMethods.SetInternalMeshsize(amg2d, meshsize);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetParameters(int[] par)
+        {
+            int num = 0;
+            if (0 < par.Length)
+            {
+                do
+                {
+                    NativeMethods.SetParameter(amg2d, num, par[num]);
+                    GC.KeepAlive((object)this);
+                    num++;
+                }
+                while (num < par.Length);
+            }
+        }
+
+        public unsafe void SetParameter(int no, int val)
+        {
+            NativeMethods.SetParameter(amg2d, no, val);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void dst_SetGridNumber(int nGridX, int nGridY)
+        {
+            NativeMethods.dst_SetGridNumber(amg2d, nGridX, nGridY);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void dst_SetParameters(int numel, double ratio, double bnd_mshSize)
+        {
+            NativeMethods.dst_SetParameters(amg2d, numel, ratio, bnd_mshSize);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void dst_GenDenByPts()
+        {
+            NativeMethods.dst_GenDenByPts(amg2d);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void dst_GenDenByWnd(double outwinsize)
+        {
+            NativeMethods.dst_GenDenByWnd(amg2d, outwinsize);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void dst_GenDenByNum(int numel)
+        {
+            NativeMethods.dst_GenDenByNum(amg2d, numel);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void dst_GenUniformDen(double mshSize)
+        {
+            NativeMethods.dst_GenUniformDen(amg2d, mshSize);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe int dst_GenDenByDEM(string demFile, double maxsize, double minsize, double meansize, int nGrad)
+        {
+            sbyte* ptr = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(demFile).ToPointer();
+            int result = NativeMethods.dst_GenDenByDEM(amg2d, ptr, maxsize, minsize, meansize, nGrad);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal((nint)ptr);
+            GC.KeepAlive((object)this);
+            return result;
+        }
+
+        public unsafe int dst_ReadDenFile(string dstFile)
+        {
+            sbyte* ptr = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(dstFile).ToPointer();
+            int result = NativeMethods.dst_ReadDenFile(amg2d, ptr);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal((nint)ptr);
+            GC.KeepAlive((object)this);
+            return result;
+        }
+
+        public unsafe int Run()
+        {
+            int result = NativeMethods.Run(amg2d);
+            GC.KeepAlive((object)this);
+            return result;
+        }
+
+        public unsafe int Paving()
+        {
+            int result = NativeMethods.Paving(amg2d);
+            GC.KeepAlive((object)this);
+            return result;
+        }
+
+        public unsafe int Delaunay()
+        {
+            int result = NativeMethods.Delaunay(amg2d);
+            GC.KeepAlive((object)this);
+            return result;
+        }
+
+        public unsafe int AFM2D()
+        {
+            int result = NativeMethods.AFM2D(amg2d);
+            GC.KeepAlive((object)this);
+            return result;
+        }
+
+        public unsafe int Grid(int nx, int ny)
+        {
+            int result = NativeMethods.Grid(amg2d, nx, ny);
+            GC.KeepAlive((object)this);
+            return result;
+        }
+
+        public unsafe int DeDomain()
+        {
+            int result = NativeMethods.DeDomain(amg2d);
+            GC.KeepAlive((object)this);
+            return result;
+        }
+
+        public unsafe int GetNumOfNodes()
+        {
+            int numOfNodes = NativeMethods.GetNumOfNodes(amg2d);
+            GC.KeepAlive((object)this);
+            return numOfNodes;
+        }
+
+        public unsafe int GetNumOfElements()
+        {
+            int numOfElements = NativeMethods.GetNumOfElements(amg2d);
+            GC.KeepAlive((object)this);
+            return numOfElements;
+        }
+
+        public unsafe int GetNumOfBeams()
+        {
+            int numOfBeams = NativeMethods.GetNumOfBeams(amg2d);
+            GC.KeepAlive((object)this);
+            return numOfBeams;
+        }
+
+        public unsafe int OutputMeshToTxt(string mshFileName)
+        {
+            sbyte* ptr = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(mshFileName).ToPointer();
+            int result = NativeMethods.OutputMeshToTxt(amg2d, ptr);
+            System.Runtime.InteropServices.Marshal.FreeHGlobal((nint)ptr);
+            GC.KeepAlive((object)this);
+            return result;
+        }
+
+        public unsafe int IsMeshingRunning()
+        {
+            int result = NativeMethods.IsMeshingRunning(amg2d);
+            GC.KeepAlive((object)this);
+            return result;
+        }
+
+        public unsafe void TerminateMeshing()
+        {
+            NativeMethods.TerminateMeshing(amg2d);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void GetMeshingProgress(int* total_domains, int* cur_domain, int* istage, int* nlp, int* numel, int* percent)
+        {
+            NativeMethods.GetMeshingProgress(amg2d, total_domains, cur_domain, istage, nlp, numel, percent);
+            GC.KeepAlive((object)this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                DestroyNative();
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize((object)this);
+            GC.KeepAlive((object)this);
+        }
+    }
+}
