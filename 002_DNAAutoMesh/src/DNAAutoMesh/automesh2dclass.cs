@@ -1082,6 +1082,116 @@ public class automesh2dui : IDisposable
         return result;
     }
 
+    public unsafe int AddADomain(int n, int[] lines)
+    {
+        int result;
+        fixed (int* lines2 = lines)
+        {
+            result = Module1.big(amg2d, n, lines2);
+        }
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void GetMeshNodes(int dno, double[] nodes)
+    {
+        fixed (double* nodes2 = nodes)
+        {
+            Module1.GetMeshNodes(amg2d, dno, nodes2);
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetMeshNodes(double[] nodes)
+    {
+        fixed (double* nodes2 = nodes)
+        {
+            Module1.GetMeshNodes(amg2d, nodes2);
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetMeshElements(int dno, int[] elements)
+    {
+        fixed (int* elements2 = elements)
+        {
+            Module1.GetMeshElements(amg2d, dno, elements2);
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void GetMeshElements(int[] elements, int[] elementDomains)
+    {
+        fixed (int* elements2 = elements, elementDomains2 = elementDomains)
+        {
+            Module1.GetMeshElements(amg2d, elements2, elementDomains2);
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe int GenMeshByBoundaryNodes(int nloops, int[] counts, double[] xy, int alg)
+    {
+        int result;
+        fixed (int* counts2 = counts)
+        fixed (double* xy2 = xy)
+        {
+            result = Module1.GenMeshByBoundaryNodes(amg2d, nloops, counts2, xy2, alg);
+        }
+        GC.KeepAlive(this);
+        return result;
+    }
+
+    public unsafe void SetMesh(int numnp, double[] xy, int numel, int[] elements)
+    {
+        fixed (double* xy2 = xy)
+        fixed (int* elements2 = elements)
+        {
+            Module1.SetMesh(amg2d, numnp, xy2, numel, elements2);
+        }
+        GC.KeepAlive(this);
+    }
+
+    public unsafe void SetMesh(int numnp, NodeDef[] nodes, int numel, ElementDef[] elements)
+    {
+        double[] xy = new double[numnp * 2];
+        int[] elements2 = new int[numel * 4];
+        for (int i = 0; i < numnp; i++)
+        {
+            xy[i * 2] = nodes[i].x;
+            xy[i * 2 + 1] = nodes[i].y;
+        }
+        for (int i = 0; i < numel; i++)
+        {
+            elements2[i * 4] = elements[i].n1;
+            elements2[i * 4 + 1] = elements[i].n2;
+            elements2[i * 4 + 2] = elements[i].n3;
+            elements2[i * 4 + 3] = elements[i].n4;
+        }
+        SetMesh(numnp, xy, numel, elements2);
+    }
+
+    public unsafe void Get8NodeMesh(NodeDef[] nodes, Element8Def[] elements)
+    {
+        double[] xy = new double[nodes.Length * 2];
+        int[] el = new int[elements.Length * 8];
+        fixed (double* xy2 = xy)
+        fixed (int* el2 = el)
+        {
+            Module1.Get8NodeMesh(amg2d, xy2, el2);
+        }
+        for (int i = 0; i < nodes.Length; i++)
+        {
+            nodes[i].x = xy[i * 2];
+            nodes[i].y = xy[i * 2 + 1];
+        }
+        for (int i = 0; i < elements.Length; i++)
+        {
+            Element8Def e = elements[i];
+            (e.n1, e.n2, e.n3, e.n4, e.n5, e.n6, e.n7, e.n8) = (el[i * 8], el[i * 8 + 1], el[i * 8 + 2], el[i * 8 + 3], el[i * 8 + 4], el[i * 8 + 5], el[i * 8 + 6], el[i * 8 + 7]);
+        }
+        GC.KeepAlive(this);
+    }
+
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
     {
         if (disposing)

@@ -393,6 +393,147 @@ namespace automesh2dcs
             GC.KeepAlive((object)this);
         }
 
+        public unsafe void SetOuterBoundary1(int n, PtDef[] pts)
+        {
+            fixed (double* ptr = Pack(n, pts))
+            {
+                NativeMethods.SetOuterBoundary1(amg2d, n, ptr);
+            }
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetInnerBoundary1(int n, PtDef[] pts)
+        {
+            fixed (double* ptr = Pack(n, pts))
+            {
+                NativeMethods.SetInnerBoundary1(amg2d, n, ptr);
+            }
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetConstraintLine1(int n, PtDef[] pts)
+        {
+            fixed (double* ptr = Pack(n, pts))
+            {
+                NativeMethods.SetConstraintLine1(amg2d, n, ptr);
+            }
+            GC.KeepAlive((object)this);
+        }
+
+        // x, y, size and type of each point, as the engine takes them.
+        private static double[] Pack(int n, PtDef[] pts)
+        {
+            double[] v = new double[n * 4];
+            for (int i = 0; i < n; i++)
+            {
+                v[i * 4] = pts[i].x;
+                v[i * 4 + 1] = pts[i].y;
+                v[i * 4 + 2] = pts[i].size;
+                v[i * 4 + 3] = pts[i].type;
+            }
+            return v;
+        }
+
+        public unsafe void SetConstraintPoint(PtDef pt)
+        {
+            NativeMethods.SetConstraintPoint(amg2d, pt.x, pt.y, pt.size, pt.type);
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetOuterBoundary2(int n, double[] xy)
+        {
+            fixed (double* ptr = xy)
+            {
+                NativeMethods.SetOuterBoundary2(amg2d, n, ptr);
+            }
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void SetConstraintLine2(int n, double[] xy)
+        {
+            fixed (double* ptr = xy)
+            {
+                NativeMethods.SetConstraintLine2(amg2d, n, ptr);
+            }
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void GetMeshNodes(double[] xy)
+        {
+            fixed (double* ptr = xy)
+            {
+                NativeMethods.GetMeshNodes(amg2d, ptr);
+            }
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void GetMeshNodes(NodeDef[] nodes)
+        {
+            double[] xy = new double[nodes.Length * 2];
+            GetMeshNodes(xy);
+            for (int i = 0; i < nodes.Length; i++)
+            {
+                nodes[i].x = xy[i * 2];
+                nodes[i].y = xy[i * 2 + 1];
+            }
+        }
+
+        public unsafe void GetMeshElements(int[] elements)
+        {
+            fixed (int* ptr = elements)
+            {
+                NativeMethods.GetMeshElements(amg2d, ptr);
+            }
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void GetMeshElements(ElementDef[] elements)
+        {
+            int[] el = new int[elements.Length * 4];
+            GetMeshElements(el);
+            for (int i = 0; i < elements.Length; i++)
+            {
+                (elements[i].n1, elements[i].n2, elements[i].n3, elements[i].n4) = (el[i * 4], el[i * 4 + 1], el[i * 4 + 2], el[i * 4 + 3]);
+            }
+        }
+
+        public unsafe void GetMeshBeams(int[] beams)
+        {
+            fixed (int* ptr = beams)
+            {
+                NativeMethods.GetMeshBeams(amg2d, ptr);
+            }
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void GetMeshBeams(BeamDef[] beams)
+        {
+            int[] bm = new int[beams.Length * 2];
+            GetMeshBeams(bm);
+            for (int i = 0; i < beams.Length; i++)
+            {
+                (beams[i].n1, beams[i].n2) = (bm[i * 2], bm[i * 2 + 1]);
+            }
+        }
+
+        public unsafe void dst_AddADensityWindow(double size, int n, double[] xy)
+        {
+            fixed (double* ptr = xy)
+            {
+                NativeMethods.dst_AddADensityWindow(amg2d, size, n, ptr);
+            }
+            GC.KeepAlive((object)this);
+        }
+
+        public unsafe void dst_SetDensityPoints(int n, double[] v)
+        {
+            fixed (double* ptr = v)
+            {
+                NativeMethods.dst_SetDensityPoints(amg2d, n, ptr);
+            }
+            GC.KeepAlive((object)this);
+        }
+
         protected virtual void Dispose(bool disposing)
         {
             if (disposing)
