@@ -23,4 +23,7 @@ public partial class MeshModel
     public int AutoMeshForBeam2(string dxffile, double meshsize) => throw new NotImplementedException();
     public void SetPolylineMeshPars(double ang, double dis, bool keepEnd) => throw new NotImplementedException();
 
+    // The mesh node parameters of a polyline (type 5) meshed at about size, as SetPolylineMeshPars says; MeshALine uses it.
+    public List<double> PolylineNodes(Line l, double size) => throw new NotImplementedException();
+
 }

@@ -189,22 +189,36 @@ public partial class MeshModel
         }
     }
 
-    // The curve replaced by chords that leave it by at most Dtol and turn by at most Atol; the ends included.
-    public List<V2> Chords(Line l)
+    // The curve replaced by chords that leave it by at most Dtol and turn by at most Atol: the parameters of their ends.
+    public List<double> ChordParams(Line l)
     {
-        if (l.Type == 1) return new List<V2> { l.P[0].V, l.P[1].V };
-        if (l.Type == 5) return new List<V2>(l.V);
-        var res = new List<V2> { Pos(l, 0) };
-        if (l.Type == 8)
+        if (l.Type == 1) return new List<double> { 0, 1 };
+        var res = new List<double> { 0 };
+        if (l.Type == 5)
         {
-            foreach (var (p, rev) in l.Parts) { var c = Chords(p); if (rev) c.Reverse(); res.AddRange(c.Skip(1)); }
-            return res;
+            double tot = Len(l), s = 0;
+            for (int i = 1; i < l.V.Count; i++) res.Add(tot == 0 ? 1 : (s += V2.Dist(l.V[i - 1], l.V[i])) / tot);
         }
-        for (int i = 0; i < 8; i++) Split(l, i / 8.0, (i + 1) / 8.0, res, 0);
+        else if (l.Type == 8)
+        {
+            double tot = Len(l), off = 0;
+            foreach (var (p, rev) in l.Parts)
+            {
+                double pl = Len(p);
+                var c = ChordParams(p);
+                if (rev) { c.Reverse(); c = c.Select(r => 1 - r).ToList(); }
+                res.AddRange(c.Skip(1).Select(r => (off + r * pl) / tot));
+                off += pl;
+            }
+        }
+        else for (int i = 0; i < 8; i++) Split(l, i / 8.0, (i + 1) / 8.0, res, 0);
+        res[^1] = 1;
         return res;
     }
 
-    void Split(Line l, double r0, double r1, List<V2> res, int depth)
+    public List<V2> Chords(Line l) => ChordParams(l).Select(r => Pos(l, r)).ToList();
+
+    void Split(Line l, double r0, double r1, List<double> res, int depth)
     {
         V2 a = Pos(l, r0), m = Pos(l, (r0 + r1) / 2), b = Pos(l, r1);
         double turn = Math.Abs(Math.Atan2(V2.Cross(m - a, b - m), V2.Dot(m - a, b - m)));
@@ -213,7 +227,23 @@ public partial class MeshModel
             Split(l, r0, (r0 + r1) / 2, res, depth + 1);
             Split(l, (r0 + r1) / 2, r1, res, depth + 1);
         }
-        else res.Add(b);
+        else res.Add(r1);
+    }
+
+    // Where two lines cross, through their chords: the parameters on each, each crossing once.
+    public List<(double ra, double rb)> Crossings(Line a, Line b)
+    {
+        List<double> pa = ChordParams(a), pb = ChordParams(b);
+        List<V2> ca = pa.Select(r => Pos(a, r)).ToList(), cb = pb.Select(r => Pos(b, r)).ToList();
+        var res = new List<(double ra, double rb)>();
+        for (int i = 1; i < ca.Count; i++)
+            for (int j = 1; j < cb.Count; j++)
+                if (Geo.Cross(ca[i - 1], ca[i], cb[j - 1], cb[j]) is var (t, u))
+                {
+                    V2 x = ca[i - 1] + (ca[i] - ca[i - 1]) * t;
+                    if (!res.Any(c => V2.Dist(Pos(a, c.ra), x) < Eps)) res.Add((pa[i - 1] + t * (pa[i] - pa[i - 1]), pb[j - 1] + u * (pb[j] - pb[j - 1])));
+                }
+        return res;
     }
 
     // A loop as a closed polygon of chords (the last point not repeated).
