@@ -13,7 +13,372 @@ public static class Mesher
     // progress(stage, numel): stage 2 inner nodes, 3 elements, 4 smoothing.
     // The result's nodes are the loops' nodes in order, then pts, the chains' nodes, then the inner nodes.
     public static Mesh Run(List<List<V2>> loops, List<V2> pts, List<List<V2>> chains, Func<V2, double> h, int place, bool quads, bool smooth = true,
-        int nx = 0, int ny = 0, Action<int, int> progress = null) => throw new NotImplementedException();
+        int nx = 0, int ny = 0, Action<int, int> progress = null)
+    {
+        quads &= loops.All(l => l.Count >= 5); // a loop of under 5 nodes gives no quad split: triangles then
+        var c = new Cdt();
+        var mid = new Dictionary<(int, int), int>();
+        var lps = loops.Select(l => l.Select(c.Node).ToList()).ToList();
+        int P0 = c.P.Count;
+        pts.ForEach(p => c.Node(p));
+        int P1 = c.P.Count;
+        var chs = chains.Select(l => l.Select(c.Node).ToList()).ToList();
+        int S = c.P.Count;
+        var cl = lps.Select(l => quads ? Every2(l, true, mid, Sharpest(c.P, l)) : l).ToList();
+        var cc = chs.Select(l => quads ? Every2(l, false, mid, 0) : l).ToList();
+        var ins = new bool[S];
+        for (int i = P0; i < P1; i++) ins[i] = true;
+        foreach (int i in cl.Concat(cc).SelectMany(l => l)) ins[i] = true;
+        double x0 = c.P.Min(p => p.X), x1 = c.P.Max(p => p.X), y0 = c.P.Min(p => p.Y), y1 = c.P.Max(p => p.Y), D = Math.Max(x1 - x0, y1 - y0) * 30 + 1;
+        V2 o = new((x0 + x1) / 2, (y0 + y1) / 2);
+        c.P.AddRange(new[] { o + new V2(-D, -D), o + new V2(D, -D), o + new V2(0, D) });
+        c.Add(S, S + 1, S + 2, false);
+        for (int i = 0; i < S; i++) if (ins[i] && !c.Insert(i, c.Locate(c.P[i]))) return null;
+        var bnd = cl.SelectMany(l => l.Select((a, i) => K(a, l[(i + 1) % l.Count]))).ToHashSet();
+        var segs = bnd.Concat(cc.SelectMany(l => l.Skip(1).Select((b, i) => K(l[i], b)))).ToList();
+        foreach (var (a, b) in segs) if (!c.Recover(a, b)) return null;
+        c.Lawson();
+        c.Classify(bnd, S);
+        Func<V2, double> hh = quads ? p => 2 * h(p) : h;
+        if (place == 1) c.Front(cl, hh);
+        if (place == 2)
+        {
+            if (nx < 1 || ny < 1) { nx = (int)Math.Ceiling((x1 - x0) / hh(o)); ny = (int)Math.Ceiling((y1 - y0) / hh(o)); }
+            if (quads) { nx = (nx + 1) / 2; ny = (ny + 1) / 2; }
+            double dx = (x1 - x0) / nx, dy = (y1 - y0) / ny;
+            var bs = bnd.Select(k => (c.P[k.Item1], c.P[k.Item2])).ToList();
+            for (int i = 0; i <= nx; i++)
+                for (int j = 0; j <= ny; j++)
+                {
+                    V2 q = new(x0 + i * dx, y0 + j * dy);
+                    if (bs.All(s => Geo.SegDist(q, s.Item1, s.Item2) > Math.Max(dx, dy) / 2)) c.TryAdd(q);
+                }
+        }
+        c.Refine(hh);
+        var tris = c.T.Where(t => !t.Dead && t.In).ToList();
+        progress?.Invoke(2, tris.Count);
+        var m = new Mesh();
+        var mids = new Dictionary<(int, int), int>();
+        int Mid(int a, int b)
+        {
+            if (mid.TryGetValue(K(a, b), out int r)) return r;
+            if (!mids.TryGetValue(K(a, b), out r)) { mids[K(a, b)] = r = c.P.Count; c.P.Add((c.P[a] + c.P[b]) * 0.5); }
+            return r;
+        }
+        foreach (var t in tris)
+        {
+            var v = t.V;
+            if (!quads) { m.E.Add(new[] { v[0], v[1], v[2], v[2] }); continue; }
+            var e = new[] { Mid(v[0], v[1]), Mid(v[1], v[2]), Mid(v[2], v[0]) };
+            int g = c.P.Count, r = Array.IndexOf(e, -1);
+            c.P.Add((c.P[v[0]] + c.P[v[1]] + c.P[v[2]]) * (1.0 / 3));
+            if (r < 0) for (int k = 0; k < 3; k++) m.E.Add(new[] { v[k], e[k], g, e[(k + 2) % 3] });
+            else
+            {
+                int a = v[r], b = v[(r + 1) % 3], d = v[(r + 2) % 3], mb = e[(r + 1) % 3], md = e[(r + 2) % 3];
+                m.E.AddRange(new[] { new[] { a, b, g, md }, new[] { b, mb, g, g }, new[] { d, md, g, mb } });
+            }
+        }
+        foreach (var el in m.E) for (int k = 0; k < 4; k++) if (el[k] >= S) el[k] -= 3;
+        m.N = c.P.Where((p, i) => i < S || i > S + 2).ToList();
+        progress?.Invoke(3, m.E.Count);
+        if (smooth) Smooth(m, 1, 5, Enumerable.Range(0, m.N.Count).Select(i => i < S).ToArray());
+        progress?.Invoke(4, m.E.Count);
+        return m;
+    }
+
+    static (int, int) K(int a, int b) => a < b ? (a, b) : (b, a);
+
+    static int Sharpest(List<V2> P, List<int> l) => Enumerable.Range(0, l.Count).MaxBy(i =>
+    {
+        V2 a = P[l[i]] - P[l[(i + l.Count - 1) % l.Count]], b = P[l[(i + 1) % l.Count]] - P[l[i]];
+        return Math.Abs(Math.Atan2(V2.Cross(a, b), V2.Dot(a, b)));
+    });
+
+    // Every second node of a loop (from s) or chain; mid holds the skipped node of each coarse edge, -1 where an odd count leaves none.
+    static List<int> Every2(List<int> l, bool closed, Dictionary<(int, int), int> mid, int s)
+    {
+        int n = l.Count, m = closed ? n : n - 1;
+        var c = new List<int>();
+        for (int i = 0; i < m; i += 2)
+        {
+            c.Add(l[(s + i) % n]);
+            mid[K(l[(s + i) % n], l[(s + Math.Min(i + 2, m)) % n])] = i + 1 < m ? l[(s + i + 1) % n] : -1;
+        }
+        if (!closed) c.Add(l[n - 1]);
+        return c;
+    }
+
+    class Tri
+    {
+        public int[] V;
+        public Tri[] N = new Tri[3];
+        public bool Dead, In;
+    }
+
+    // A constrained Delaunay triangulation grown by Bowyer-Watson insertion; Con are the constrained edges.
+    class Cdt
+    {
+        public List<V2> P = new();
+        public List<Tri> T = new();
+        List<Tri> VT = new();
+        Dictionary<(double, double), int> ids = new();
+        HashSet<(int, int)> Con = new();
+        Tri last;
+        Random rnd = new(1);
+
+        public int Node(V2 p)
+        {
+            if (!ids.TryGetValue((p.X, p.Y), out int i)) { ids[(p.X, p.Y)] = i = P.Count; P.Add(p); }
+            return i;
+        }
+
+        double Orient(int a, int b, V2 p) => V2.Cross(P[b] - P[a], p - P[a]);
+
+        double InCircle(Tri t, V2 p)
+        {
+            V2 a = P[t.V[0]] - p, b = P[t.V[1]] - p, c = P[t.V[2]] - p;
+            return V2.Dot(a, a) * V2.Cross(b, c) + V2.Dot(b, b) * V2.Cross(c, a) + V2.Dot(c, c) * V2.Cross(a, b);
+        }
+
+        public Tri Add(int a, int b, int c, bool inside)
+        {
+            var t = new Tri { V = new[] { a, b, c }, In = inside };
+            T.Add(t);
+            while (VT.Count < P.Count) VT.Add(null);
+            foreach (int v in t.V) VT[v] = t;
+            return last = t;
+        }
+
+        static void Link(Tri t, int k, Tri u)
+        {
+            t.N[k] = u;
+            if (u != null) for (int j = 0; j < 3; j++) if (u.V[j] == t.V[(k + 1) % 3] && u.V[(j + 1) % 3] == t.V[k]) u.N[j] = t;
+        }
+
+        // The triangle holding p, by a randomized walk (the outside is kept, so the hull is convex).
+        public Tri Locate(V2 p)
+        {
+            var t = last;
+            for (int g = 0; g < 10000000; g++)
+            {
+                int r = rnd.Next(3), k = 0;
+                for (; k < 3; k++)
+                {
+                    int e = (r + k) % 3;
+                    if (t.N[e] != null && Orient(t.V[e], t.V[(e + 1) % 3], p) < 0) { t = t.N[e]; break; }
+                }
+                if (k == 3) return t;
+            }
+            return t;
+        }
+
+        // Inserts node i into t's cavity, not crossing constrained edges; false (nothing changed) where the cavity is not star-shaped.
+        public bool Insert(int i, Tri t)
+        {
+            V2 p = P[i];
+            var cav = new List<Tri> { t };
+            var inC = new HashSet<Tri> { t };
+            var bd = new List<(int a, int b, Tri o)>();
+            for (int q = 0; q < cav.Count; q++)
+                for (int k = 0; k < 3; k++)
+                {
+                    Tri c = cav[q], u = c.N[k];
+                    if (inC.Contains(u)) continue;
+                    int a = c.V[k], b = c.V[(k + 1) % 3];
+                    if (u != null && !Con.Contains(K(a, b)) && InCircle(u, p) > 0) { cav.Add(u); inC.Add(u); }
+                    else bd.Add((a, b, u));
+                }
+            if (bd.Any(e => inC.Contains(e.o) || Orient(e.a, e.b, p) <= 0)) return false;
+            foreach (var c in cav) c.Dead = true;
+            var by = new Dictionary<int, Tri>();
+            foreach (var (a, b, o) in bd) Link(by[a] = Add(a, b, i, t.In), 0, o);
+            foreach (var n in by.Values) Link(n, 1, by[n.V[1]]);
+            return true;
+        }
+
+        public void TryAdd(V2 q)
+        {
+            var t = Locate(q);
+            if (!t.In) return;
+            P.Add(q);
+            if (!Insert(P.Count - 1, t)) P.RemoveAt(P.Count - 1);
+        }
+
+        (Tri, int) Edge(int a, int b)
+        {
+            var t = VT[a];
+            for (int g = 0; g < 10000 && t != null; g++)
+            {
+                int k = Array.IndexOf(t.V, a);
+                if (t.V[(k + 1) % 3] == b) return (t, k);
+                t = t.N[(k + 2) % 3];
+                if (t == VT[a]) break;
+            }
+            return (null, 0);
+        }
+
+        void Flip(Tri t, int k)
+        {
+            var u = t.N[k];
+            int a = t.V[k], b = t.V[(k + 1) % 3], c = t.V[(k + 2) % 3], j = Array.IndexOf(u.V, b), d = u.V[(j + 2) % 3];
+            Tri ta = t.N[(k + 2) % 3], tb = t.N[(k + 1) % 3], ua = u.N[(j + 1) % 3], ub = u.N[(j + 2) % 3];
+            t.V = new[] { c, a, d };
+            u.V = new[] { d, b, c };
+            Link(t, 0, ta); Link(t, 1, ua); Link(t, 2, u); Link(u, 0, ub); Link(u, 1, tb);
+            VT[a] = VT[c] = t;
+            VT[b] = VT[d] = u;
+        }
+
+        // Makes a-b an edge by flipping the edges that cross it (Sloan); false where a node lies on it.
+        public bool Recover(int a, int b)
+        {
+            Con.Add(K(a, b));
+            if (Edge(a, b).Item1 != null || Edge(b, a).Item1 != null) return true;
+            double Side(int v) => Orient(a, b, P[v]);
+            Tri t = VT[a], cur = null;
+            int e = 0;
+            for (int g = 0; g < 10000 && cur == null; g++)
+            {
+                int k = Array.IndexOf(t.V, a);
+                if (Orient(a, t.V[(k + 1) % 3], P[b]) > 0 && Orient(a, t.V[(k + 2) % 3], P[b]) < 0) { cur = t; e = (k + 1) % 3; }
+                else if ((t = t.N[(k + 2) % 3]) == VT[a]) return false;
+            }
+            var q = new Queue<(int, int)>();
+            while (true)
+            {
+                int x = cur.V[e], y = cur.V[(e + 1) % 3];
+                q.Enqueue((x, y));
+                var u = cur.N[e];
+                int j = Array.IndexOf(u.V, y), r = u.V[(j + 2) % 3];
+                if (r == b) break;
+                if (Side(r) == 0) return false;
+                cur = u;
+                e = Math.Sign(Side(r)) == Math.Sign(Side(x)) ? (j + 2) % 3 : (j + 1) % 3;
+            }
+            for (int g = 0; q.Count > 0; g++)
+            {
+                if (g > 1000000) return false;
+                var (x, y) = q.Dequeue();
+                var (s, k) = Edge(x, y);
+                var u = s.N[k];
+                int c = s.V[(k + 2) % 3], d = u.V[(Array.IndexOf(u.V, y) + 2) % 3];
+                if (Orient(c, d, P[x]) * Orient(c, d, P[y]) >= 0) { q.Enqueue((x, y)); continue; }
+                Flip(s, k);
+                if (c != a && d != a && c != b && d != b && Side(c) * Side(d) < 0) q.Enqueue((c, d));
+            }
+            return true;
+        }
+
+        // Flips every unconstrained edge that is not locally Delaunay.
+        public void Lawson()
+        {
+            for (int pass = 0, any = 1; any > 0 && pass < 100; pass++)
+            {
+                any = 0;
+                foreach (var t in T.Where(t => !t.Dead).ToList())
+                    for (int k = 0; k < 3; k++)
+                    {
+                        var u = t.N[k];
+                        if (u == null || Con.Contains(K(t.V[k], t.V[(k + 1) % 3]))) continue;
+                        V2 d = P[u.V[(Array.IndexOf(u.V, t.V[(k + 1) % 3]) + 2) % 3]];
+                        double s = V2.Dot(P[t.V[k]] - d, P[t.V[k]] - d);
+                        if (InCircle(t, d) > 1e-10 * s * s) { Flip(t, k); any++; break; }
+                    }
+            }
+        }
+
+        // Inside: an odd number of boundary edges crossed from the super triangle.
+        public void Classify(HashSet<(int, int)> bnd, int super)
+        {
+            var seen = new HashSet<Tri>();
+            var cur = new List<Tri> { VT[super] };
+            for (bool inside = false; cur.Count > 0; inside = !inside)
+            {
+                var next = new List<Tri>();
+                var st = new List<Tri>(cur);
+                while (st.Count > 0)
+                {
+                    var t = st[^1];
+                    st.RemoveAt(st.Count - 1);
+                    if (!seen.Add(t)) continue;
+                    t.In = inside;
+                    for (int k = 0; k < 3; k++)
+                        if (t.N[k] != null && !seen.Contains(t.N[k])) (bnd.Contains(K(t.V[k], t.V[(k + 1) % 3])) ? next : st).Add(t.N[k]);
+                }
+                cur = next;
+            }
+        }
+
+        // Rows offset inward from the loops about h apart, a node kept where none is nearer than 0.7 h.
+        public void Front(List<List<int>> loops, Func<V2, double> h)
+        {
+            double cs = loops.SelectMany(l => l).Average(i => h(P[i]));
+            var grid = new Dictionary<(int, int), List<int>>();
+            (int, int) Cell(V2 p) => ((int)Math.Floor(p.X / cs), (int)Math.Floor(p.Y / cs));
+            void Put(int i) { if (!grid.TryGetValue(Cell(P[i]), out var l)) grid[Cell(P[i])] = l = new(); l.Add(i); }
+            bool Near(V2 p, double r)
+            {
+                var (ci, cj) = Cell(p);
+                int s = (int)Math.Ceiling(r / cs);
+                for (int i = ci - s; i <= ci + s; i++)
+                    for (int j = cj - s; j <= cj + s; j++)
+                        if (grid.TryGetValue((i, j), out var l) && l.Any(n => V2.Dist(P[n], p) < r)) return true;
+                return false;
+            }
+            for (int i = 0; i < P.Count; i++) if (VT[i] != null && !VT[i].Dead) Put(i);
+            static V2 Left(V2 v) => new V2(-v.Y, v.X) * (1 / Math.Max(v.Len, 1e-300));
+            for (int k = 1, added = 1; added > 0 && k < 100000; k++)
+            {
+                added = 0;
+                foreach (var l in loops)
+                {
+                    int n = l.Count;
+                    var row = Enumerable.Range(0, n).Select(i =>
+                    {
+                        V2 a = P[l[(i + n - 1) % n]], p = P[l[i]], b = P[l[(i + 1) % n]], d = Left(p - a) + Left(b - p);
+                        return p + d * (k * h(p) / Math.Max(d.Len, 1e-300));
+                    }).ToList();
+                    for (int i = 0; i < n; i++)
+                    {
+                        V2 a = row[i], b = row[(i + 1) % n];
+                        int m = Math.Max(1, (int)Math.Round(V2.Dist(a, b) / h(a)));
+                        for (int s = 0; s < m; s++)
+                        {
+                            V2 q = a + (b - a) * (s / (double)m);
+                            if (Near(q, 0.7 * h(q))) continue;
+                            int cnt = P.Count;
+                            TryAdd(q);
+                            if (P.Count > cnt) { Put(cnt); added++; }
+                        }
+                    }
+                }
+            }
+        }
+
+        // Delaunay refinement: a node at the centroid of each triangle larger than h, until none is.
+        public void Refine(Func<V2, double> h)
+        {
+            for (int pass = 0; pass < 100; pass++)
+            {
+                T.RemoveAll(t => t.Dead);
+                bool Big(Tri t, V2 c)
+                {
+                    double l = Enumerable.Range(0, 3).Max(k => V2.Dist(P[t.V[k]], P[t.V[(k + 1) % 3]])), hc = h(c);
+                    return l > 1.5 * hc && Orient(t.V[0], t.V[1], P[t.V[2]]) / (3 * l) > 0.2 * hc;
+                }
+                V2 Cen(Tri t) => (P[t.V[0]] + P[t.V[1]] + P[t.V[2]]) * (1.0 / 3);
+                var big = T.Where(t => t.In && Big(t, Cen(t))).ToList();
+                if (big.Count == 0) break;
+                foreach (var t in big)
+                    if (!t.Dead && Big(t, Cen(t)))
+                    {
+                        P.Add(Cen(t));
+                        if (!Insert(P.Count - 1, t)) P.RemoveAt(P.Count - 1);
+                    }
+            }
+        }
+    }
 
     // The nodes on an edge of one element (the mesh's boundary).
     public static bool[] BoundaryNodes(Mesh m)
