@@ -36,8 +36,9 @@ public partial class MeshModel
 
     public int AddAPoint(double x, double y, double size, int type)
     {
+        int n = Pts.Count;
         var p = PointAt(x, y);
-        if (p == Pts[^1] && p.Size == 0 && p.Type == 0) { p.Size = size; p.Type = type; }
+        if (Pts.Count > n) { p.Size = size; p.Type = type; }
         return Pts.IndexOf(p) + 1;
     }
 
