@@ -470,11 +470,11 @@ public class automesh2dui : IDisposable
         GC.KeepAlive(this);
     }
 
-    public unsafe void LineProperty(int no, string str)
+    public unsafe void LineProperty(int no, out string str)
     {
-        sbyte* ptr = null;
+        sbyte* ptr = stackalloc sbyte[256];
         Module1.bir(amg2d, no, ptr);
-        string stringAnsi = Marshal.PtrToStringAnsi((IntPtr)ptr);
+        str = Marshal.PtrToStringAnsi((IntPtr)ptr);
         GC.KeepAlive(this);
     }
 

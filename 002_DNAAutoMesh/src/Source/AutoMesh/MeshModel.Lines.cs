@@ -7,41 +7,212 @@ namespace automesh2dcs;
 // Points and lines: reading, removing, merging, simplifying, composite curves.
 public partial class MeshModel
 {
-    public void SetTolerance(double eps) => throw new NotImplementedException();
-    public void GetPoint(int no, out double x, out double y) => throw new NotImplementedException();
-    public int IsAPointUsed(int no) => throw new NotImplementedException();
-    public void RemoveAPoint(int no) => throw new NotImplementedException();
-    public int GetNumOfPoints() => throw new NotImplementedException();
-    public void RemoveFreePoints() => throw new NotImplementedException();
-    public void MergePoints() => throw new NotImplementedException();
-    public void MergeLines() => throw new NotImplementedException();
-    public int IsALineUsed(int no) => throw new NotImplementedException();
-    public void RemoveALine(int no) => throw new NotImplementedException();
-    public int GetNumOfLines() => throw new NotImplementedException();
-    public void RemoveFreeLines() => throw new NotImplementedException();
-    public int GetLineLayer(int no) => throw new NotImplementedException();
-    public string GetLayerName(int no) => throw new NotImplementedException();
-    public int GetLineType(int no) => throw new NotImplementedException();
-    public void GetStLine(int no, out double x1, out double y1, out double x2, out double y2) => throw new NotImplementedException();
-    public void GetStLine(int no, out int n1, out int n2) => throw new NotImplementedException();
-    public int GetStLineNo(int n1, int n2) => throw new NotImplementedException();
-    public int GetArcNo(int n1, int n2, int n3) => throw new NotImplementedException();
-    public int GetCircleNo(int n, double r) => throw new NotImplementedException();
-    public void GetCurvePos(int no, double r, out double x, out double y) => throw new NotImplementedException();
-    public void GetArc(int no, out double x1, out double y1, out double x2, out double y2, out double x3, out double y3) => throw new NotImplementedException();
-    public void GetArc(int no, out int n1, out int n2, out int n3) => throw new NotImplementedException();
-    public void GetCircle(int no, out double x, out double y, out double r) => throw new NotImplementedException();
-    public void GetCircle(int no, out int n, out double r) => throw new NotImplementedException();
-    public void GetEllipse(int no, out double x, out double y, out double r1, out double r2, out double ang, out double a1, out double a2) => throw new NotImplementedException();
-    public void GetEllipse(int no, out int n, out double r1, out double r2, out double ang, out double a1, out double a2) => throw new NotImplementedException();
-    public int GetNumlnOnVtpline(int no) => throw new NotImplementedException();
-    public void GetSptline(int no, out int n1, out int n2, out int lineno, out double rs, out double re) => throw new NotImplementedException();
-    public string LineProperty(int no) => throw new NotImplementedException();
-    public int IsLineInterSection(int l1, int l2) => throw new NotImplementedException();
-    public void SimplifyLines(double ang) => throw new NotImplementedException();
-    public void CompositeCurves(double ang) => throw new NotImplementedException();
-    public void DelCompCurves() => throw new NotImplementedException();
-    public double GetLineLen(int no) => throw new NotImplementedException();
-    public void GetMaxMinLineLen(out double max, out double min) => throw new NotImplementedException();
+    public void SetTolerance(double eps) => Eps = eps;
+    public void GetPoint(int no, out double x, out double y) => (x, y) = (Pts[no - 1].X, Pts[no - 1].Y);
+    int No(Pnt p) => Pts.IndexOf(p) + 1;
 
+    // A line uses a point when it defines it, or when one of its parts (composite curve) does.
+    static bool Uses(Line l, Pnt p) => l.P.Contains(p) || l.Parts != null && l.Parts.Any(q => Uses(q.L, p));
+    public int IsAPointUsed(int no) => Lns.Any(l => Uses(l, Pts[no - 1])) ? 1 : 0;
+
+    public void RemoveAPoint(int no)
+    {
+        var p = Pts[no - 1];
+        foreach (var l in Lns.Where(l => Uses(l, p)).ToList()) RemoveALine(Lns.IndexOf(l) + 1);
+        Pts.Remove(p);
+    }
+
+    public int GetNumOfPoints() => Pts.Count;
+    public void RemoveFreePoints() => Pts.RemoveAll(p => !Lns.Any(l => Uses(l, p)));
+
+    static IEnumerable<Line> All(Line l) => new[] { l }.Concat(l.Parts?.SelectMany(q => All(q.L)) ?? []).Concat(l.Base != null ? All(l.Base) : []);
+
+    public void MergePoints()
+    {
+        var map = new Dictionary<Pnt, Pnt>();
+        var kept = new List<Pnt>();
+        foreach (var p in Pts)
+        {
+            var q = kept.FirstOrDefault(k => V2.Dist(k.V, p.V) < Eps);
+            if (q == null) kept.Add(p); else map[p] = q;
+        }
+        foreach (var l in Lns.SelectMany(All))
+            for (int i = 0; i < l.P.Length; i++) l.P[i] = map.GetValueOrDefault(l.P[i], l.P[i]);
+        Pts.RemoveAll(map.ContainsKey);
+    }
+
+    // Same type and points, and the same shape in either direction (sampled along the length).
+    bool Same(Line a, Line b, bool rev) => a.Type == b.Type && a.P.ToHashSet().SetEquals(b.P) &&
+        Enumerable.Range(0, 9).All(i => V2.Dist(Pos(a, i / 8.0), Pos(b, rev ? 1 - i / 8.0 : i / 8.0)) < Eps);
+
+    public void MergeLines()
+    {
+        for (int j = Lns.Count - 1; j > 0; j--)
+        {
+            Line b = Lns[j], a = Lns.Take(j).FirstOrDefault(x => Same(x, b, false) || Same(x, b, true));
+            if (a == null) continue;
+            bool rev = !Same(a, b, false);
+            foreach (var lp in Loops()) for (int i = 0; i < lp.Count; i++) if (lp[i].L == b) lp[i] = (a, lp[i].Rev ^ rev);
+            Lns.RemoveAt(j);
+        }
+    }
+
+    IEnumerable<List<(Line L, bool Rev)>> Loops() => Dms.SelectMany(d => d.Loops);
+    bool Used(Line l) => Loops().Any(lp => lp.Any(e => e.L == l));
+    public int IsALineUsed(int no) => Used(Lns[no - 1]) ? 1 : 0;
+
+    public void RemoveALine(int no)
+    {
+        var l = Lns[no - 1];
+        Dms.RemoveAll(d => d.Loops.Any(lp => lp.Any(e => e.L == l)));
+        Lns.Remove(l);
+    }
+
+    public int GetNumOfLines() => Lns.Count;
+    public void RemoveFreeLines() => Lns.RemoveAll(l => !Used(l));
+    public int GetLineLayer(int no) => Lns[no - 1].Layer;
+    public string GetLayerName(int no) => LayerNames.TryGetValue(no, out var s) ? s : no.ToString();
+    public int GetLineType(int no) => Lns[no - 1].Type;
+
+    public void GetStLine(int no, out double x1, out double y1, out double x2, out double y2)
+    {
+        var l = Lns[no - 1];
+        (x1, y1, x2, y2) = (l.Beg.X, l.Beg.Y, l.End.X, l.End.Y);
+    }
+
+    public void GetStLine(int no, out int n1, out int n2) => (n1, n2) = (No(Lns[no - 1].Beg), No(Lns[no - 1].End));
+
+    public int GetStLineNo(int n1, int n2)
+    {
+        Pnt a = Pts[n1 - 1], b = Pts[n2 - 1];
+        return Lns.FindIndex(l => l.Type == 1 && (l.P[0] == a && l.P[1] == b || l.P[0] == b && l.P[1] == a)) + 1;
+    }
+
+    public int GetArcNo(int n1, int n2, int n3)
+    {
+        var p = new[] { Pts[n1 - 1], Pts[n2 - 1], Pts[n3 - 1] };
+        return Lns.FindIndex(l => l.Type == 2 && (l.P.SequenceEqual(p) || l.P.SequenceEqual(p.Reverse()))) + 1;
+    }
+
+    public int GetCircleNo(int n, double r) => Lns.FindIndex(l => l.Type == 3 && l.P[0] == Pts[n - 1] && Math.Abs(l.D[0] - r) < Eps) + 1;
+
+    public void GetCurvePos(int no, double r, out double x, out double y)
+    {
+        var v = Pos(Lns[no - 1], r);
+        (x, y) = (v.X, v.Y);
+    }
+
+    public void GetArc(int no, out double x1, out double y1, out double x2, out double y2, out double x3, out double y3)
+    {
+        var p = Lns[no - 1].P;
+        (x1, y1, x2, y2, x3, y3) = (p[0].X, p[0].Y, p[1].X, p[1].Y, p[2].X, p[2].Y);
+    }
+
+    public void GetArc(int no, out int n1, out int n2, out int n3)
+    {
+        var p = Lns[no - 1].P;
+        (n1, n2, n3) = (No(p[0]), No(p[1]), No(p[2]));
+    }
+
+    public void GetCircle(int no, out double x, out double y, out double r)
+    {
+        var l = Lns[no - 1];
+        (x, y, r) = (l.P[0].X, l.P[0].Y, l.D[0]);
+    }
+
+    public void GetCircle(int no, out int n, out double r) => (n, r) = (No(Lns[no - 1].P[0]), Lns[no - 1].D[0]);
+
+    public void GetEllipse(int no, out double x, out double y, out double r1, out double r2, out double ang, out double a1, out double a2)
+    {
+        GetEllipse(no, out int n, out r1, out r2, out ang, out a1, out a2);
+        (x, y) = (Lns[no - 1].P[0].X, Lns[no - 1].P[0].Y);
+    }
+
+    public void GetEllipse(int no, out int n, out double r1, out double r2, out double ang, out double a1, out double a2)
+    {
+        var l = Lns[no - 1];
+        (n, r1, r2, ang, a1, a2) = (No(l.P[0]), l.D[0], l.D[1], l.D[2], l.D[3], l.D[4]);
+    }
+
+    public int GetNumlnOnVtpline(int no) => Lns[no - 1].Parts?.Count ?? 0;
+
+    public void GetSptline(int no, out int n1, out int n2, out int lineno, out double rs, out double re)
+    {
+        var l = Lns[no - 1];
+        (n1, n2, lineno, rs, re) = (No(l.P[0]), No(l.P[1]), Lns.IndexOf(l.Base) + 1, l.D[0], l.D[1]);
+    }
+
+    public string LineProperty(int no)
+    {
+        var l = Lns[no - 1];
+        return $"type {l.Type}, layer {l.Layer}, {(l.Beg == null ? "closed" : $"points {No(l.Beg)} to {No(l.End)}")}, length {Len(l):G6}";
+    }
+
+    // Crossings of the two lines, touching at an end point they share not counted.
+    public int IsLineInterSection(int l1, int l2)
+    {
+        Line a = Lns[l1 - 1], b = Lns[l2 - 1];
+        var ends = new[] { a.Beg, a.End }.Intersect(new[] { b.Beg, b.End }).Where(p => p != null).ToList();
+        return Crossings(a, b).Count(c => !ends.Any(p => V2.Dist(Pos(a, c.ra), p.V) < Eps));
+    }
+
+    // Direction from the end point p into the line.
+    V2 Out(Line l, Pnt p) => l.End == p ? Pos(l, 1 - 1e-4) - Pos(l, 1) : Pos(l, 1e-4) - Pos(l, 0);
+
+    // Joins, point by point (a join leaves the other joints as they were), two lines (ok) meeting end to end at a point only they use with a turn below ang degrees.
+    // make(a, ra, b, rb) gives the joined line: a (reversed when ra) up to the joint, then b (reversed when rb).
+    void Join(double ang, Func<Line, bool> ok, Func<Line, bool, Line, bool, Line> make)
+    {
+        foreach (var p in Pts)
+        {
+            var u = Lns.Where(l => Uses(l, p)).ToList();
+            if (u.Count != 2 || !u.All(l => ok(l) && !l.Closed && (l.Beg == p || l.End == p))) continue;
+            V2 d1 = Out(u[0], p), d2 = Out(u[1], p);
+            if (180 - Math.Abs(Math.Atan2(V2.Cross(d1, d2), V2.Dot(d1, d2))) * 180 / Math.PI >= ang) continue;
+            Line a = u[0], b = u[1];
+            bool ra = a.Beg == p, rb = b.End == p;
+            var c = make(a, ra, b, rb);
+            c.Layer = a.Layer;
+            foreach (var lp in Loops())
+            {
+                int i = lp.FindIndex(e => e.L == a || e.L == b);
+                if (i < 0) continue;
+                lp[i] = (c, lp[i].Rev ^ (lp[i].L == a ? ra : rb));
+                lp.RemoveAll(e => e.L == a || e.L == b);
+            }
+            Lns[Lns.IndexOf(a)] = c;
+            Lns.Remove(b);
+        }
+    }
+
+    static Pnt Far(Line l, bool rev, bool first) => rev == first ? l.End : l.Beg;
+
+    public void SimplifyLines(double ang) =>
+        Join(ang, l => l.Type == 1, (a, ra, b, rb) => new Line { Type = 1, P = new[] { Far(a, ra, true), Far(b, rb, false) } });
+
+    // The parts of a line (a composite curve's own parts) in the order of travel.
+    static IEnumerable<(Line L, bool Rev)> Flat(Line l, bool rev) => l.Type != 8 ? new[] { (l, rev) } : (rev ? Reverse(l.Parts) : l.Parts).SelectMany(q => Flat(q.L, q.Rev));
+
+    public void CompositeCurves(double ang) =>
+        Join(ang, l => true, (a, ra, b, rb) => new Line { Type = 8, P = new[] { Far(a, ra, true), Far(b, rb, false) }, Parts = Flat(a, ra).Concat(Flat(b, rb)).ToList() });
+
+    public void DelCompCurves()
+    {
+        foreach (var c in Lns.Where(l => l.Type == 8).ToList())
+        {
+            Lns.InsertRange(Lns.IndexOf(c), c.Parts.Select(q => q.L));
+            Lns.Remove(c);
+            foreach (var lp in Loops())
+                for (int i = lp.Count - 1; i >= 0; i--)
+                    if (lp[i].L == c) { lp.InsertRange(i + 1, lp[i].Rev ? Reverse(c.Parts) : c.Parts); lp.RemoveAt(i); }
+        }
+    }
+
+    public double GetLineLen(int no) => Len(Lns[no - 1]);
+
+    public void GetMaxMinLineLen(out double max, out double min)
+    {
+        var ls = Lns.Select(Len).DefaultIfEmpty().ToList();
+        (max, min) = (ls.Max(), ls.Min());
+    }
 }
