@@ -40,7 +40,7 @@ public static class Mesher
         c.Lawson();
         c.Classify(bnd, S);
         Func<V2, double> hh = quads ? p => 2 * h(p) : h;
-        if (place == 1) c.Front(cl, hh);
+        if (place == 1) c.Front(cl.Select((l, i) => (Geo.Area(l.Select(j => c.P[j]).ToList()) > 0) == (i == 0) ? l : Enumerable.Reverse(l).ToList()).ToList(), hh);
         if (place == 2)
         {
             if (nx < 1 || ny < 1) { nx = (int)Math.Ceiling((x1 - x0) / hh(o)); ny = (int)Math.Ceiling((y1 - y0) / hh(o)); }
