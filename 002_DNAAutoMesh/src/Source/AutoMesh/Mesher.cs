@@ -24,7 +24,7 @@ public static class Mesher
         int P1 = c.P.Count;
         var chs = chains.Select(l => l.Select(c.Node).ToList()).ToList();
         int S = c.P.Count;
-        var cl = lps.Select(l => quads ? Every2(l, true, mid, Sharpest(c.P, l)) : l).ToList();
+        var cl = lps.Select(l => quads ? Every2(l, true, mid, Start(c.P, l)) : l).ToList();
         var cc = chs.Select(l => quads ? Every2(l, false, mid, 0) : l).ToList();
         var ins = new bool[S];
         for (int i = P0; i < P1; i++) ins[i] = true;
@@ -82,18 +82,33 @@ public static class Mesher
         foreach (var el in m.E) for (int k = 0; k < 4; k++) if (el[k] >= S) el[k] -= 3;
         m.N = c.P.Where((p, i) => i < S || i > S + 2).ToList();
         progress?.Invoke(3, m.E.Count);
-        if (smooth) Smooth(m, 1, 5, Enumerable.Range(0, m.N.Count).Select(i => i < S).ToArray());
+        var old = m.N.ToList();
+        bool Ok(int[] e) => Geo.Area(e.Distinct().Select(i => m.N[i]).ToList()) > 0;
+        var ok = m.E.Where(Ok).ToList();
+        if (smooth) Smooth(m, 0, 5, Enumerable.Range(0, m.N.Count).Select(i => i < S).ToArray());
+        for (bool any = true; any;) // nodes of an element that smoothing turned over go back
+        {
+            any = false;
+            foreach (var e in ok.Where(e => !Ok(e)))
+                foreach (int i in e.Where(i => !m.N[i].Equals(old[i]))) { m.N[i] = old[i]; any = true; }
+        }
         progress?.Invoke(4, m.E.Count);
         return m;
     }
 
     static (int, int) K(int a, int b) => a < b ? (a, b) : (b, a);
 
-    static int Sharpest(List<V2> P, List<int> l) => Enumerable.Range(0, l.Count).MaxBy(i =>
+    // The start of every second node of a loop: the skipped nodes turn least, so corners are kept.
+    static int Start(List<V2> P, List<int> l)
     {
-        V2 a = P[l[i]] - P[l[(i + l.Count - 1) % l.Count]], b = P[l[(i + 1) % l.Count]] - P[l[i]];
-        return Math.Abs(Math.Atan2(V2.Cross(a, b), V2.Dot(a, b)));
-    });
+        int n = l.Count;
+        var turn = Enumerable.Range(0, n).Select(i =>
+        {
+            V2 a = P[l[i]] - P[l[(i + n - 1) % n]], b = P[l[(i + 1) % n]] - P[l[i]];
+            return Math.Abs(Math.Atan2(V2.Cross(a, b), V2.Dot(a, b)));
+        }).ToList();
+        return Enumerable.Range(0, n).MinBy(s => Enumerable.Range(0, n / 2).Sum(i => turn[(s + 2 * i + 1) % n]) - 1e-9 * turn[s]);
+    }
 
     // Every second node of a loop (from s) or chain; mid holds the skipped node of each coarse edge, -1 where an odd count leaves none.
     static List<int> Every2(List<int> l, bool closed, Dictionary<(int, int), int> mid, int s)
