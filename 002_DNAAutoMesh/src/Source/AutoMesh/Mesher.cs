@@ -18,67 +18,61 @@ public static class Mesher
         quads &= loops.All(l => l.Count >= 5); // a loop of under 5 nodes gives no quad split: triangles then
         var c = new Cdt();
         var mid = new Dictionary<(int, int), int>();
-        var lps = loops.Select(l => l.Select(c.Node).ToList()).ToList();
+        var cl = loops.Select(l => l.Select(c.Node).ToList()).ToList();
         int P0 = c.P.Count;
         pts.ForEach(p => c.Node(p));
         int P1 = c.P.Count;
-        var chs = chains.Select(l => l.Select(c.Node).ToList()).ToList();
+        var cc = chains.Select(l => l.Select(c.Node).ToList()).ToList();
         int S = c.P.Count;
-        var cl = lps.Select(l => quads ? Every2(l, true, mid, Start(c.P, l)) : l).ToList();
-        var cc = chs.Select(l => quads ? Every2(l, false, mid, 0) : l).ToList();
-        var ins = new bool[S];
-        for (int i = P0; i < P1; i++) ins[i] = true;
-        foreach (int i in cl.Concat(cc).SelectMany(l => l)) ins[i] = true;
+        if (quads)
+        {
+            cl = cl.Select(l => Every2(l, true, mid, Start(c.P, l))).ToList();
+            cc = cc.Select(l => Every2(l, false, mid, 0)).ToList();
+        }
         double x0 = c.P.Min(p => p.X), x1 = c.P.Max(p => p.X), y0 = c.P.Min(p => p.Y), y1 = c.P.Max(p => p.Y), D = Math.Max(x1 - x0, y1 - y0) * 30 + 1;
         V2 o = new((x0 + x1) / 2, (y0 + y1) / 2);
         c.P.AddRange(new[] { o + new V2(-D, -D), o + new V2(D, -D), o + new V2(0, D) });
         c.Add(S, S + 1, S + 2, false);
-        for (int i = 0; i < S; i++) if (ins[i] && !c.Insert(i, c.Locate(c.P[i]))) return null;
+        foreach (int i in cl.Concat(cc).SelectMany(l => l).Concat(Enumerable.Range(P0, P1 - P0)).Distinct())
+            if (!c.Insert(i, c.Locate(c.P[i]))) return null;
         var bnd = cl.SelectMany(l => l.Select((a, i) => K(a, l[(i + 1) % l.Count]))).ToHashSet();
-        var segs = bnd.Concat(cc.SelectMany(l => l.Skip(1).Select((b, i) => K(l[i], b)))).ToList();
-        foreach (var (a, b) in segs) if (!c.Recover(a, b)) return null;
-        c.Lawson();
+        if (!bnd.Concat(cc.SelectMany(l => l.Skip(1).Select((b, i) => K(l[i], b)))).ToList().All(s => c.Recover(s.Item1, s.Item2))) return null;
         c.Classify(bnd, S);
         Func<V2, double> hh = quads ? p => 2 * h(p) : h;
         if (place == 1) c.Front(cl.Select((l, i) => (Geo.Area(l.Select(j => c.P[j]).ToList()) > 0) == (i == 0) ? l : Enumerable.Reverse(l).ToList()).ToList(), hh);
         if (place == 2)
         {
-            if (nx < 1 || ny < 1) { nx = (int)Math.Ceiling((x1 - x0) / hh(o)); ny = (int)Math.Ceiling((y1 - y0) / hh(o)); }
-            if (quads) { nx = (nx + 1) / 2; ny = (ny + 1) / 2; }
+            if (nx < 1 || ny < 1) (nx, ny) = ((int)Math.Ceiling((x1 - x0) / hh(o)), (int)Math.Ceiling((y1 - y0) / hh(o)));
+            if (quads) (nx, ny) = ((nx + 1) / 2, (ny + 1) / 2);
             double dx = (x1 - x0) / nx, dy = (y1 - y0) / ny;
-            var bs = bnd.Select(k => (c.P[k.Item1], c.P[k.Item2])).ToList();
             for (int i = 0; i <= nx; i++)
                 for (int j = 0; j <= ny; j++)
                 {
                     V2 q = new(x0 + i * dx, y0 + j * dy);
-                    if (bs.All(s => Geo.SegDist(q, s.Item1, s.Item2) > Math.Max(dx, dy) / 2)) c.TryAdd(q);
+                    if (bnd.All(s => Geo.SegDist(q, c.P[s.Item1], c.P[s.Item2]) > Math.Max(dx, dy) / 2)) c.Put(q);
                 }
         }
         c.Refine(hh);
-        var tris = c.T.Where(t => !t.Dead && t.In).ToList();
-        progress?.Invoke(2, tris.Count);
         var m = new Mesh();
-        var mids = new Dictionary<(int, int), int>();
         int Mid(int a, int b)
         {
-            if (mid.TryGetValue(K(a, b), out int r)) return r;
-            if (!mids.TryGetValue(K(a, b), out r)) { mids[K(a, b)] = r = c.P.Count; c.P.Add((c.P[a] + c.P[b]) * 0.5); }
+            if (!mid.TryGetValue(K(a, b), out int r)) { mid[K(a, b)] = r = c.P.Count; c.P.Add((c.P[a] + c.P[b]) * 0.5); }
             return r;
         }
-        foreach (var t in tris)
+        foreach (var v in c.T.Where(t => !t.Dead && t.In).Select(t => t.V))
         {
-            var v = t.V;
             if (!quads) { m.E.Add(new[] { v[0], v[1], v[2], v[2] }); continue; }
             var e = new[] { Mid(v[0], v[1]), Mid(v[1], v[2]), Mid(v[2], v[0]) };
             int g = c.P.Count, r = Array.IndexOf(e, -1);
             c.P.Add((c.P[v[0]] + c.P[v[1]] + c.P[v[2]]) * (1.0 / 3));
             if (r < 0) for (int k = 0; k < 3; k++) m.E.Add(new[] { v[k], e[k], g, e[(k + 2) % 3] });
-            else
+            else // the side an odd loop leaves unsplit: two quads and a triangle
             {
                 int a = v[r], b = v[(r + 1) % 3], d = v[(r + 2) % 3], mb = e[(r + 1) % 3], md = e[(r + 2) % 3];
                 m.E.AddRange(new[] { new[] { a, b, g, md }, new[] { b, mb, g, g }, new[] { d, md, g, mb } });
             }
         }
+        progress?.Invoke(2, m.E.Count);
         foreach (var el in m.E) for (int k = 0; k < 4; k++) if (el[k] >= S) el[k] -= 3;
         m.N = c.P.Where((p, i) => i < S || i > S + 2).ToList();
         progress?.Invoke(3, m.E.Count);
@@ -110,7 +104,7 @@ public static class Mesher
         return Enumerable.Range(0, n).MinBy(s => Enumerable.Range(0, n / 2).Sum(i => turn[(s + 2 * i + 1) % n]) - 1e-9 * turn[s]);
     }
 
-    // Every second node of a loop (from s) or chain; mid holds the skipped node of each coarse edge, -1 where an odd count leaves none.
+    // Every second node of a loop (from s) or chain; mid holds the skipped node of each coarse side, -1 where an odd count leaves none.
     static List<int> Every2(List<int> l, bool closed, Dictionary<(int, int), int> mid, int s)
     {
         int n = l.Count, m = closed ? n : n - 1;
@@ -131,12 +125,12 @@ public static class Mesher
         public bool Dead, In;
     }
 
-    // A constrained Delaunay triangulation grown by Bowyer-Watson insertion; Con are the constrained edges.
+    // A constrained Delaunay triangulation grown by Bowyer-Watson insertion; the outside is kept (a convex hull for walking), In marks the domain.
     class Cdt
     {
         public List<V2> P = new();
         public List<Tri> T = new();
-        List<Tri> VT = new();
+        List<Tri> VT = new(); // a triangle at each node
         Dictionary<(double, double), int> ids = new();
         HashSet<(int, int)> Con = new();
         Tri last;
@@ -149,6 +143,7 @@ public static class Mesher
         }
 
         double Orient(int a, int b, V2 p) => V2.Cross(P[b] - P[a], p - P[a]);
+        int Opp(Tri u, int b) => u.V[(Array.IndexOf(u.V, b) + 2) % 3];
 
         double InCircle(Tri t, V2 p)
         {
@@ -171,25 +166,25 @@ public static class Mesher
             if (u != null) for (int j = 0; j < 3; j++) if (u.V[j] == t.V[(k + 1) % 3] && u.V[(j + 1) % 3] == t.V[k]) u.N[j] = t;
         }
 
-        // The triangle holding p, by a randomized walk (the outside is kept, so the hull is convex).
+        // The triangle holding p, by a randomized walk.
         public Tri Locate(V2 p)
         {
             var t = last;
-            for (int g = 0; g < 10000000; g++)
+            for (int g = 0, k = 0; g < 10000000 && k < 3; g++)
             {
-                int r = rnd.Next(3), k = 0;
-                for (; k < 3; k++)
+                int r = rnd.Next(3);
+                for (k = 0; k < 3; k++)
                 {
                     int e = (r + k) % 3;
                     if (t.N[e] != null && Orient(t.V[e], t.V[(e + 1) % 3], p) < 0) { t = t.N[e]; break; }
                 }
-                if (k == 3) return t;
             }
             return t;
         }
 
-        // Inserts node i into t's cavity, not crossing constrained edges; false (nothing changed) where the cavity is not star-shaped.
-        public bool Insert(int i, Tri t)
+        // Inserts node i into t's cavity, not crossing constrained edges; false (nothing changed) where the cavity is not star-shaped
+        // or has a node nearer than r.
+        public bool Insert(int i, Tri t, double r = 0)
         {
             V2 p = P[i];
             var cav = new List<Tri> { t };
@@ -199,12 +194,12 @@ public static class Mesher
                 for (int k = 0; k < 3; k++)
                 {
                     Tri c = cav[q], u = c.N[k];
-                    if (inC.Contains(u)) continue;
                     int a = c.V[k], b = c.V[(k + 1) % 3];
+                    if (inC.Contains(u)) continue;
                     if (u != null && !Con.Contains(K(a, b)) && InCircle(u, p) > 0) { cav.Add(u); inC.Add(u); }
                     else bd.Add((a, b, u));
                 }
-            if (bd.Any(e => inC.Contains(e.o) || Orient(e.a, e.b, p) <= 0)) return false;
+            if (bd.Any(e => inC.Contains(e.o) || Orient(e.a, e.b, p) <= 0 || V2.Dist(P[e.a], p) < r)) return false;
             foreach (var c in cav) c.Dead = true;
             var by = new Dictionary<int, Tri>();
             foreach (var (a, b, o) in bd) Link(by[a] = Add(a, b, i, t.In), 0, o);
@@ -212,12 +207,15 @@ public static class Mesher
             return true;
         }
 
-        public void TryAdd(V2 q)
+        // A new inner node at q (in t) unless outside or nearer than r to a node.
+        public bool Put(V2 q, Tri t = null, double r = 0)
         {
-            var t = Locate(q);
-            if (!t.In) return;
+            t ??= Locate(q);
+            if (!t.In) return false;
             P.Add(q);
-            if (!Insert(P.Count - 1, t)) P.RemoveAt(P.Count - 1);
+            if (Insert(P.Count - 1, t, r)) return true;
+            P.RemoveAt(P.Count - 1);
+            return false;
         }
 
         (Tri, int) Edge(int a, int b)
@@ -227,8 +225,7 @@ public static class Mesher
             {
                 int k = Array.IndexOf(t.V, a);
                 if (t.V[(k + 1) % 3] == b) return (t, k);
-                t = t.N[(k + 2) % 3];
-                if (t == VT[a]) break;
+                if ((t = t.N[(k + 2) % 3]) == VT[a]) break;
             }
             return (null, 0);
         }
@@ -251,56 +248,35 @@ public static class Mesher
             Con.Add(K(a, b));
             if (Edge(a, b).Item1 != null || Edge(b, a).Item1 != null) return true;
             double Side(int v) => Orient(a, b, P[v]);
-            Tri t = VT[a], cur = null;
-            int e = 0;
-            for (int g = 0; g < 10000 && cur == null; g++)
+            var cur = VT[a];
+            int e = Array.IndexOf(cur.V, a);
+            while (!(Orient(a, cur.V[(e + 1) % 3], P[b]) > 0 && Orient(a, cur.V[(e + 2) % 3], P[b]) < 0))
             {
-                int k = Array.IndexOf(t.V, a);
-                if (Orient(a, t.V[(k + 1) % 3], P[b]) > 0 && Orient(a, t.V[(k + 2) % 3], P[b]) < 0) { cur = t; e = (k + 1) % 3; }
-                else if ((t = t.N[(k + 2) % 3]) == VT[a]) return false;
+                if ((cur = cur.N[(e + 2) % 3]) == VT[a]) return false;
+                e = Array.IndexOf(cur.V, a);
             }
             var q = new Queue<(int, int)>();
-            while (true)
+            for (e = (e + 1) % 3; ; )
             {
                 int x = cur.V[e], y = cur.V[(e + 1) % 3];
                 q.Enqueue((x, y));
-                var u = cur.N[e];
-                int j = Array.IndexOf(u.V, y), r = u.V[(j + 2) % 3];
+                cur = cur.N[e];
+                int j = Array.IndexOf(cur.V, y), r = cur.V[(j + 2) % 3];
                 if (r == b) break;
                 if (Side(r) == 0) return false;
-                cur = u;
                 e = Math.Sign(Side(r)) == Math.Sign(Side(x)) ? (j + 2) % 3 : (j + 1) % 3;
             }
             for (int g = 0; q.Count > 0; g++)
             {
-                if (g > 1000000) return false;
                 var (x, y) = q.Dequeue();
                 var (s, k) = Edge(x, y);
-                var u = s.N[k];
-                int c = s.V[(k + 2) % 3], d = u.V[(Array.IndexOf(u.V, y) + 2) % 3];
+                int c = s.V[(k + 2) % 3], d = Opp(s.N[k], y);
+                if (g > 1000000) return false;
                 if (Orient(c, d, P[x]) * Orient(c, d, P[y]) >= 0) { q.Enqueue((x, y)); continue; }
                 Flip(s, k);
                 if (c != a && d != a && c != b && d != b && Side(c) * Side(d) < 0) q.Enqueue((c, d));
             }
             return true;
-        }
-
-        // Flips every unconstrained edge that is not locally Delaunay.
-        public void Lawson()
-        {
-            for (int pass = 0, any = 1; any > 0 && pass < 100; pass++)
-            {
-                any = 0;
-                foreach (var t in T.Where(t => !t.Dead).ToList())
-                    for (int k = 0; k < 3; k++)
-                    {
-                        var u = t.N[k];
-                        if (u == null || Con.Contains(K(t.V[k], t.V[(k + 1) % 3]))) continue;
-                        V2 d = P[u.V[(Array.IndexOf(u.V, t.V[(k + 1) % 3]) + 2) % 3]];
-                        double s = V2.Dot(P[t.V[k]] - d, P[t.V[k]] - d);
-                        if (InCircle(t, d) > 1e-10 * s * s) { Flip(t, k); any++; break; }
-                    }
-            }
         }
 
         // Inside: an odd number of boundary edges crossed from the super triangle.
@@ -310,8 +286,7 @@ public static class Mesher
             var cur = new List<Tri> { VT[super] };
             for (bool inside = false; cur.Count > 0; inside = !inside)
             {
-                var next = new List<Tri>();
-                var st = new List<Tri>(cur);
+                var (next, st) = (new List<Tri>(), cur);
                 while (st.Count > 0)
                 {
                     var t = st[^1];
@@ -325,24 +300,10 @@ public static class Mesher
             }
         }
 
-        // Rows offset inward from the loops about h apart, a node kept where none is nearer than 0.7 h.
+        // Rows offset inward from the loops (the domain on their left) k h away, resampled at h, a node kept where none is nearer than 0.7 h.
         public void Front(List<List<int>> loops, Func<V2, double> h)
         {
-            double cs = loops.SelectMany(l => l).Average(i => h(P[i]));
-            var grid = new Dictionary<(int, int), List<int>>();
-            (int, int) Cell(V2 p) => ((int)Math.Floor(p.X / cs), (int)Math.Floor(p.Y / cs));
-            void Put(int i) { if (!grid.TryGetValue(Cell(P[i]), out var l)) grid[Cell(P[i])] = l = new(); l.Add(i); }
-            bool Near(V2 p, double r)
-            {
-                var (ci, cj) = Cell(p);
-                int s = (int)Math.Ceiling(r / cs);
-                for (int i = ci - s; i <= ci + s; i++)
-                    for (int j = cj - s; j <= cj + s; j++)
-                        if (grid.TryGetValue((i, j), out var l) && l.Any(n => V2.Dist(P[n], p) < r)) return true;
-                return false;
-            }
-            for (int i = 0; i < P.Count; i++) if (VT[i] != null && !VT[i].Dead) Put(i);
-            static V2 Left(V2 v) => new V2(-v.Y, v.X) * (1 / Math.Max(v.Len, 1e-300));
+            static V2 U(V2 v) => v * (1 / Math.Max(v.Len, 1e-300));
             for (int k = 1, added = 1; added > 0 && k < 100000; k++)
             {
                 added = 0;
@@ -351,8 +312,8 @@ public static class Mesher
                     int n = l.Count;
                     var row = Enumerable.Range(0, n).Select(i =>
                     {
-                        V2 a = P[l[(i + n - 1) % n]], p = P[l[i]], b = P[l[(i + 1) % n]], d = Left(p - a) + Left(b - p);
-                        return p + d * (k * h(p) / Math.Max(d.Len, 1e-300));
+                        V2 p = P[l[i]], d = U(p - P[l[(i + n - 1) % n]]) + U(P[l[(i + 1) % n]] - p);
+                        return p + U(new V2(-d.Y, d.X)) * (k * h(p));
                     }).ToList();
                     for (int i = 0; i < n; i++)
                     {
@@ -361,36 +322,26 @@ public static class Mesher
                         for (int s = 0; s < m; s++)
                         {
                             V2 q = a + (b - a) * (s / (double)m);
-                            if (Near(q, 0.7 * h(q))) continue;
-                            int cnt = P.Count;
-                            TryAdd(q);
-                            if (P.Count > cnt) { Put(cnt); added++; }
+                            if (Put(q, null, 0.7 * h(q))) added++;
                         }
                     }
                 }
             }
         }
 
-        // Delaunay refinement: a node at the centroid of each triangle larger than h, until none is.
+        // Delaunay refinement: a node at the centroid of each triangle larger than h (longest side over 1.5 h, centroid 0.2 h from its sides).
         public void Refine(Func<V2, double> h)
         {
-            for (int pass = 0; pass < 100; pass++)
+            V2 Cen(Tri t) => (P[t.V[0]] + P[t.V[1]] + P[t.V[2]]) * (1.0 / 3);
+            bool Big(Tri t)
+            {
+                double l = Enumerable.Range(0, 3).Max(k => V2.Dist(P[t.V[k]], P[t.V[(k + 1) % 3]])), hc = h(Cen(t));
+                return !t.Dead && t.In && l > 1.5 * hc && Orient(t.V[0], t.V[1], P[t.V[2]]) / (3 * l) > 0.2 * hc;
+            }
+            for (int pass = 0, added = 1; added > 0 && pass < 100; pass++)
             {
                 T.RemoveAll(t => t.Dead);
-                bool Big(Tri t, V2 c)
-                {
-                    double l = Enumerable.Range(0, 3).Max(k => V2.Dist(P[t.V[k]], P[t.V[(k + 1) % 3]])), hc = h(c);
-                    return l > 1.5 * hc && Orient(t.V[0], t.V[1], P[t.V[2]]) / (3 * l) > 0.2 * hc;
-                }
-                V2 Cen(Tri t) => (P[t.V[0]] + P[t.V[1]] + P[t.V[2]]) * (1.0 / 3);
-                var big = T.Where(t => t.In && Big(t, Cen(t))).ToList();
-                if (big.Count == 0) break;
-                foreach (var t in big)
-                    if (!t.Dead && Big(t, Cen(t)))
-                    {
-                        P.Add(Cen(t));
-                        if (!Insert(P.Count - 1, t)) P.RemoveAt(P.Count - 1);
-                    }
+                added = T.Where(Big).ToList().Count(t => Big(t) && Put(Cen(t), t));
             }
         }
     }
