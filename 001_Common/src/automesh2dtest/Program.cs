@@ -208,6 +208,9 @@ namespace automesh2dtest
         static void Test0()
         {
             automesh2d amg = new automesh2d();;
+            MyCallBack onError = PrintError; MyPrgCallBack onProgress = PrintPrgoress;
+            amg.SetCallback(System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(onError));
+            amg.SetPrgCallback(System.Runtime.InteropServices.Marshal.GetFunctionPointerForDelegate(onProgress));
             
             // set the parameters;
             int[] param = new int[15];
@@ -379,6 +382,7 @@ namespace automesh2dtest
                 
                 Console.WriteLine("Calling amg.Run()...");
                 int rtValue = amg.Run();
+                GC.KeepAlive(onError); GC.KeepAlive(onProgress);
                 Console.WriteLine("After Calling amg.Run() = {0}", rtValue);
 
                 if (rtValue != 0)
