@@ -77,7 +77,7 @@ public unsafe class RegionMesher
         loops = new[] { outer }.Concat(holes).Select((a, i) =>
         {
             var lp = Chain(a, true).Select(l => (l, false)).ToList();
-            return Geo.Area(M.LoopPoly(lp)) > 0 == (i == 0) ? lp : MeshModel.Reverse(lp);
+            return Geo.Area(M.LoopPoly(lp)) * (i == 0 ? 1 : -1) < 0 ? MeshModel.Reverse(lp) : lp;
         }).ToList();
         cl = clines.SelectMany(a => Chain(a, false)).ToList();
         foreach (var c in cpts)
