@@ -43,8 +43,8 @@ public unsafe class RegionMesher
     public void dst_SetParameters(int numel, double ratio, double bnd_mshSize) => (Den.Numel, Den.Ratio, Den.Bnd) = (numel, ratio, bnd_mshSize);
     public void dst_GenDenByPts() { Box(); Den.Fill(Den.Pnt); }
     public void dst_GenDenByWnd(double outwinsize) { Box(); Den.Fill(p => Den.Wnd(p, outwinsize)); }
-    // Elements per h * h of area, measured on this mesher: quads (paving), triangles.
-    public void dst_GenDenByNum(int numel) { Box(); Den.ByNum(numel > 0 ? numel : Den.Numel, InRegion, P[0] == 1 || P[5] == 4 ? 1.0 : 2.3); }
+    // Elements per h * h of area, measured on this mesher: 1.6 for advancing-front quads, more for triangles and Delaunay.
+    public void dst_GenDenByNum(int numel) { Box(); Den.ByNum(numel > 0 ? numel : Den.Numel, InRegion, 1.6 * (P[0] != 1 && P[5] == 3 ? 1.25 : 1) * (P[0] == 2 ? 1.4 : 1)); }
     public void dst_GenUniformDen(double mshSize) { Box(); Den.Fill(_ => mshSize); }
     public int dst_GenDenByDEM(string demFile, double maxsize, double minsize, double meansize, int nGrad) => Den.Dem(demFile, maxsize, minsize, meansize, nGrad);
     public int dst_ReadDenFile(string dstFile) => Den.Read(dstFile);
@@ -194,9 +194,8 @@ public unsafe class RegionMesher
             }
             M.MergeMeshes();
             Beams();
-            if (P[7] == 1)
+            if (P[7] == 1) // once more over the whole mesh, the constraint nodes kept (MeshDomain always smooths each domain)
             {
-                Prg(nd, nd, 4, M.Dms[^1].Loops.Count, numel);
                 var fix = new bool[M.Whole.N.Count];
                 foreach (int i in M.Whole.B.SelectMany(b => b).Concat(cpts.Select(c => Near(new V2(c[0], c[1]))))) fix[i] = true;
                 Mesher.Smooth(M.Whole, 1, 5, fix);
