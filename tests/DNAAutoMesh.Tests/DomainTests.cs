@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using automesh2dcs;
 
@@ -16,34 +15,30 @@ public class DomainTests
     static automesh2dui One(params double[] xy) { var a = new automesh2dui(); a.AddADomain(xy.Length / 2, Poly(a, 1, xy)); return a; }
 
     [Fact]
-    public void AutoDefineFindsFacesCuttingCrossingsAndByLayer()
+    public void AutoDefine()
     {
         var a = new automesh2dui();
         foreach (var (x, y) in new[] { (0, 0), (100, 0), (100, 100), (0, 100) }) Sq(a, x, y, 100);
         Assert.Equal(4, a.AutoDefineDomains());
-        var b = new automesh2dui();
-        Sq(b, 0, 0, 2); Sq(b, 1, 1, 2, 2);
-        b.AutoDefineDomainsByLayer();
-        Assert.Equal(2, b.GetNumOfDomains());
-        Assert.Equal(3, b.AutoDefineDomains());
-        Assert.Equal(7, Enumerable.Range(1, 3).Sum(b.GetDomainArea), 9);
+        Sq(a, 1, 1, 2); Sq(a, 2, 2, 2, 2);
+        a.AutoDefineDomainsByLayer();
+        Assert.Equal(6, a.GetNumOfDomains());
+        Assert.Equal(7, a.AutoDefineDomains());
+        Assert.Equal((40000, 9993), (Enumerable.Range(1, 7).Sum(a.GetDomainArea), a.GetDomainArea(1)));
     }
 
     [Fact]
-    public void AddQueryAndCheckCoincident()
+    public void AddAndQuery()
     {
         var a = new automesh2dui();
         var l = Sq(a, 0, 0, 1);
-        a.AddADomain(4, l);
-        a.AddADomain(4, l.Reverse().ToArray());
+        a.AddADomain(4, l); a.AddADomain(4, l.Reverse().ToArray());
         Assert.Equal(1, a.CheckCoincidentDomains());
-        string f = Path.GetTempFileName();
-        File.WriteAllText(f, "3\n1 5 0\n2 6 0\n3 5 1\n");
-        Assert.Equal(2, a.AddADomain(f));
+        string f = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(f, "3\n1 5 0\n2 6 0\n3 5 1");
         Sq(a, 9, 0, 1);
-        Assert.Equal(3, a.AddADomain());
-        Assert.Equal(0, a.AddADomain("none.txt"));
-        Assert.True(a.isSimplyPolygon(1) && a.DomainIsOutmost(3) == 1 && a.DomainHasLine(3, 8) == 1 && a.DomainHasLine(1, 8) == 0);
+        Assert.Equal((2, 3, 0), (a.AddADomain(f), a.AddADomain(), a.AddADomain("none")));
+        Assert.True(a.isSimplyPolygon(1) && a.DomainIsOutmost(3) == 1 && a.DomainHasLine(3, 8) == 1 && a.DomainHasLine(2, 8) == 0);
         Assert.Equal((1, 3, 3), (a.GetNumOfLoopInDomain(2), a.NumOfLinesInDomain(2), a.GetDomainLnsArraySize(2)));
     }
 
@@ -56,8 +51,7 @@ public class DomainTests
         a.MoveLayerTo("2", new automesh2dui());
         var b = new automesh2dui();
         b.AddDomainsFrom(a);
-        double x, y;
-        b.GetCentroid(&x, &y);
+        double x, y; b.GetCentroid(&x, &y);
         Assert.Equal((1, 0.5, 0.5), (b.GetNumOfDomains(), x, y));
     }
 
@@ -68,18 +62,15 @@ public class DomainTests
         Assert.Equal((8, 12, 12, 4.0 / 3), (a.GetDomainArea(1), a.GetDomainPerimeter(1), a.GetDomainOutPerimeter(1), a.GetDomainApprThickness(1)));
         Assert.Equal((4, 1, 5), (a.NumOfRightAngleInDomain(1, 1), a.NumOfFlatAngleInDomain(1, 1), a.GetVertexNum(1)));
         a.MoveToCentroid();
-        double x, y;
-        a.GetDomainCentroid(1, &x, &y);
+        double x, y; a.GetDomainCentroid(1, &x, &y);
         Assert.Equal((0.0, 0.0, 1, 0), (x, y, a.IsPointInDomain(2, 1, 1), a.IsPointInDomain(2.1, 0, 1)));
     }
 
     [Fact]
     public void VertexTypes()
     {
-        var r = One(0, 0, 3, 0, 3, 1, 0, 1);
-        var l = One(0, 0, 20, 0, 20, 10, 10, 10, 10, 20, 0, 20);
         var t = One(0, 0, 10, 0, 10 - 5 / Math.Tan(44 * Math.PI / 180), 5, 0, 5);
-        Assert.Equal((0, 0), (r.CheckVertexType(1), l.CheckVertexType(1)));
+        Assert.Equal((0, 0), (One(0, 0, 3, 0, 3, 1, 0, 1).CheckVertexType(1), One(0, 0, 2, 0, 2, 1, 1, 1, 1, 2, 0, 2).CheckVertexType(1)));
         Assert.NotEqual(0, t.CheckVertexType(1));
         Assert.Equal(0, t.AutoAdjustVertexType(1));
     }
@@ -88,17 +79,15 @@ public class DomainTests
     public void TypeAndName()
     {
         var a = One(0, 0, 1, 0, 0, 1);
-        a.SetDomainType(1, 3);
-        a.SetDomainName(1, "wall");
+        a.SetDomainType(1, 3); a.SetDomainName(1, "wall");
         Assert.Equal((3, "wall"), (a.GetDomainType(1), a.GetDomainName(1)));
     }
 
     [Fact]
-    public void SquareWithCircleIsADomainWithAHoleAndADisc()
+    public void SquareWithCircle()
     {
         var a = new automesh2dui();
-        Sq(a, 0, 0, 10);
-        a.AddACircle(5.0, 5, 2);
+        Sq(a, 0, 0, 10); a.AddACircle(5.0, 5, 2);
         Assert.Equal(2, a.AutoDefineDomains());
         Assert.Equal((2, 0, 1, 1, 0), (a.GetNumOfLoopInDomain(1), a.IsPointInDomain(5, 5, 1), a.IsPointInDomain(5, 5, 2), a.DomainIsOutmost(1), a.DomainIsOutmost(2)));
         Assert.Equal(100 - 4 * Math.PI, a.GetDomainArea(1), 0.2);

@@ -24,31 +24,18 @@ public partial class MeshModel
     public void MoveToCentroid()
     {
         GetCentroid(out double cx, out double cy);
-        var c = new V2(cx, cy);
-        var all = All();
-        foreach (var p in Pts.Concat(all.SelectMany(l => l.P)).Distinct()) { p.X -= cx; p.Y -= cy; }
-        foreach (var l in all.Where(l => l.V != null)) for (int i = 0; i < l.V.Count; i++) l.V[i] -= c;
-        foreach (var m in Dms.Select(d => d.Msh).Append(Whole)) for (int i = 0; i < m.N.Count; i++) m.N[i] -= c;
+        foreach (var p in Pts) { p.X -= cx; p.Y -= cy; }
+        foreach (var l in All().Where(l => l.V != null)) for (int i = 0; i < l.V.Count; i++) l.V[i] -= new V2(cx, cy);
     }
 
-    public int AutoDefineDomains(bool split)
-    {
-        var f = Faces(split ? Cut(Lns.ToList()) : Lns.ToList());
-        Dms.Clear();
-        Dms.AddRange(f);
-        return Dms.Count;
-    }
+    int SetDms(IEnumerable<Domain> f) { var l = f.ToList(); Dms.Clear(); Dms.AddRange(l); return l.Count; }
 
-    public void AutoDefineDomainsByLayer()
-    {
-        var f = Lns.Select(l => l.Layer).Distinct().ToList().SelectMany(k => Faces(Cut(Lns.Where(l => l.Layer == k).ToList()))).ToList();
-        Dms.Clear();
-        Dms.AddRange(f);
-    }
+    public int AutoDefineDomains(bool split) => SetDms(Faces(split ? Cut(Lns.ToList()) : Lns.ToList()));
+    public void AutoDefineDomainsByLayer() => SetDms(Lns.Select(l => l.Layer).Distinct().ToList().SelectMany(k => Faces(Cut(Lns.Where(l => l.Layer == k).ToList()))));
 
     Pnt EndAt(Line l, double r) => l.Closed ? null : r * Len(l) < Eps ? l.Beg : (1 - r) * Len(l) < Eps ? l.End : null;
 
-    // Cuts the lines at their crossings into sptlines (in Lns in place of the line); returns the lines after cutting.
+    // Cuts the lines at their crossings into sptlines (in Lns in place of the line); returns the lines so made.
     List<Line> Cut(List<Line> ls)
     {
         var cuts = ls.ToDictionary(l => l, l => new List<(double r, Pnt p)>());
@@ -83,12 +70,7 @@ public partial class MeshModel
         return res;
     }
 
-    List<V2> Ch((Line L, bool Rev) e)
-    {
-        var c = Chords(e.L);
-        if (e.Rev) c.Reverse();
-        return c;
-    }
+    List<V2> Ch((Line L, bool Rev) e) { var c = Chords(e.L); if (e.Rev) c.Reverse(); return c; }
 
     // Bounded faces of the line graph (lines with a free end left out) with the outer sides of the components inside them as holes.
     List<Domain> Faces(List<Line> ls)
@@ -129,12 +111,7 @@ public partial class MeshModel
     }
 
     // A point just inside the domain, beside the first chord of its outer loop.
-    V2 InPt(Domain d)
-    {
-        var p = LoopPoly(d.Loops[0]);
-        V2 e = p[1] - p[0];
-        return p[0] + e * 0.5 + new V2(-e.Y, e.X) * 1e-6;
-    }
+    V2 InPt(Domain d) { var p = LoopPoly(d.Loops[0]); V2 e = p[1] - p[0]; return p[0] + e * 0.5 + new V2(-e.Y, e.X) * 1e-6; }
 
     public void RemoveInnerDomains()
     {
@@ -161,9 +138,9 @@ public partial class MeshModel
     {
         try
         {
+            double N(string s) => double.Parse(s, CultureInfo.InvariantCulture);
             var r = File.ReadAllLines(pntfile).Where(s => s.Trim() != "").ToList();
-            var p = r.Skip(1).Take(int.Parse(r[0].Trim())).Select(s => s.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
-                .Select(t => AddAPoint(double.Parse(t[1], CultureInfo.InvariantCulture), double.Parse(t[2], CultureInfo.InvariantCulture), 0, 0)).ToList();
+            var p = r.Skip(1).Take(int.Parse(r[0])).Select(s => s.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Select(t => AddAPoint(N(t[1]), N(t[2]), 0, 0)).ToList();
             if (p[0] == p[^1]) p.RemoveAt(p.Count - 1);
             var ls = p.Select((q, i) => AddAStLine(q, p[(i + 1) % p.Count], 1)).ToArray();
             return AddADomain(ls.Length, ls);
@@ -193,16 +170,10 @@ public partial class MeshModel
         Name = d.Name, Type = d.Type, VType = d.VType?.Select(v => v.ToList()).ToList()
     };
 
-    public void AddDomainsFrom(MeshModel amg)
-    {
-        var m = new Dictionary<object, object>();
-        Dms.AddRange(amg.Dms.Select(d => CD(d, m, amg)).ToList());
-    }
+    public void AddDomainsFrom(MeshModel amg) { var m = new Dictionary<object, object>(); Dms.AddRange(amg.Dms.Select(d => CD(d, m, amg)).ToList()); }
 
-    public void MoveLayerTo(string layer, MeshModel amg)
-    {
-        foreach (int k in Lns.Select(l => l.Layer).Distinct().Where(k => LayerNames.GetValueOrDefault(k, k.ToString()) == layer).ToList()) MoveLayerTo(k, amg);
-    }
+    public void MoveLayerTo(string layer, MeshModel amg) =>
+        Lns.Select(l => l.Layer).Distinct().Where(k => LayerNames.GetValueOrDefault(k, k.ToString()) == layer).ToList().ForEach(k => MoveLayerTo(k, amg));
 
     // Domains using a moved line leave this object; those made only of moved lines go to amg.
     public void MoveLayerTo(int ilayer, MeshModel amg)
@@ -273,38 +244,28 @@ public partial class MeshModel
     public int DomainHasLine(int dno, int lno) => LinesOf(D(dno)).Contains(Lns[lno - 1]) ? 1 : 0;
     public int GetDomainLnsArraySize(int dno) => D(dno).Loops.Sum(lp => lp.Count);
 
-    // Signed area and first moments of a polygon.
-    static (double a, double x, double y) Mom(List<V2> p)
+    // Signed area and centroid of loops (holes, clockwise, count negative).
+    double Cen(IEnumerable<List<(Line L, bool Rev)>> loops, out double cx, out double cy)
     {
         double a = 0, x = 0, y = 0;
-        for (int i = 0; i < p.Count; i++)
-        {
-            V2 u = p[i], v = p[(i + 1) % p.Count];
-            double c = V2.Cross(u, v);
-            a += c / 2; x += (u.X + v.X) * c / 6; y += (u.Y + v.Y) * c / 6;
-        }
-        return (a, x, y);
+        foreach (var p in loops.Select(LoopPoly))
+            for (int i = 0; i < p.Count; i++)
+            {
+                V2 u = p[i], v = p[(i + 1) % p.Count];
+                double c = V2.Cross(u, v);
+                a += c / 2; x += (u.X + v.X) * c / 6; y += (u.Y + v.Y) * c / 6;
+            }
+        cx = a == 0 ? 0 : x / a; cy = a == 0 ? 0 : y / a;
+        return a;
     }
 
-    static (double a, double x, double y) Sum(IEnumerable<(double a, double x, double y)> s) => s.Aggregate((0.0, 0.0, 0.0), (p, q) => (p.Item1 + q.a, p.Item2 + q.x, p.Item3 + q.y));
-    (double a, double x, double y) DMom(Domain d) => Sum(d.Loops.Select(lp => Mom(LoopPoly(lp))));
-
-    public double GetDomainArea(int dno) => DMom(D(dno)).a;
+    public double GetDomainArea(int dno) => Cen(D(dno).Loops, out _, out _);
     public double GetDomainPerimeter(int dno) => D(dno).Loops.Sum(lp => lp.Sum(e => Len(e.L)));
     public double GetDomainOutPerimeter(int dno) => D(dno).Loops[0].Sum(e => Len(e.L));
     public double GetDomainApprThickness(int dno) => 2 * GetDomainArea(dno) / GetDomainPerimeter(dno);
 
-    public void GetDomainCentroid(int dno, out double cx, out double cy)
-    {
-        var m = DMom(D(dno));
-        cx = m.x / m.a; cy = m.y / m.a;
-    }
-
-    public void GetCentroid(out double cx, out double cy)
-    {
-        var m = Sum(Dms.Select(DMom));
-        cx = m.a == 0 ? 0 : m.x / m.a; cy = m.a == 0 ? 0 : m.y / m.a;
-    }
+    public void GetDomainCentroid(int dno, out double cx, out double cy) => Cen(D(dno).Loops, out cx, out cy);
+    public void GetCentroid(out double cx, out double cy) => Cen(Dms.SelectMany(d => d.Loops), out cx, out cy);
 
     public int NumOfRightAngleInDomain(int dno, double tol) => D(dno).Loops.Sum(lp => Angles(lp).Count(a => Math.Abs(a - 90) <= tol));
     public int NumOfFlatAngleInDomain(int dno, double tol) => D(dno).Loops.Sum(lp => Angles(lp).Count(a => Math.Abs(a - 180) <= tol));
