@@ -7,17 +7,112 @@ namespace automesh2dcs;
 // Element quality, mesh validity, cleanup, smoothing and structured meshes.
 public partial class MeshModel
 {
-    public int GenerateStructuredMesh(int dno, double size, int iopt) => throw new NotImplementedException();
-    public int GenerateAllStructuredMesh(double size, int iopt) => throw new NotImplementedException();
-    public int GenerateMeshForThinWall(int dno, double size) => throw new NotImplementedException();
-    public int GenerateMeshForConcrete(int dno, double size) => throw new NotImplementedException();
-    public void MeshTopologyCleanUp() => throw new NotImplementedException();
-    public void MeshTopologyCleanUp(int dno) => throw new NotImplementedException();
-    public void LocalImprove(int dno, int alg) => throw new NotImplementedException();
-    public void SmoothMesh(int dno, int alg) => throw new NotImplementedException();
-    public bool CheckMeshValid(int dno) => throw new NotImplementedException();
-    public bool CheckMeshValid() => throw new NotImplementedException();
-    public double GetElementQuality(int iQtype, int elno) => throw new NotImplementedException();
-    public double GetElementQuality(int dno, int iQtype, int elno) => throw new NotImplementedException();
+    public int GenerateStructuredMesh(int dno, double size, int iopt) => Structured(dno, size, iopt, false);
+    public int GenerateAllStructuredMesh(double size, int iopt) => Enumerable.Range(1, Dms.Count).Count(d => GenerateStructuredMesh(d, size, iopt) != 0);
 
+    public int GenerateMeshForThinWall(int dno, double size)
+    {
+        if (Structured(dno, size, 0, true) == 0) return 0;
+        var ps = Dms[dno - 1].Loops.Select(LoopPoly).ToList();
+        double per = ps.Sum(p => p.Select((q, i) => V2.Dist(q, p[(i + 1) % p.Count])).Sum());
+        return Paved(dno, Math.Min(size, 2 * ps.Sum(Geo.Area) / per));
+    }
+
+    public int GenerateMeshForConcrete(int dno, double size) => Structured(dno, size, 0, false) == 0 ? 0 : Paved(dno, size);
+    public void MeshTopologyCleanUp() => MeshOps.CleanUp(Whole);
+    public void MeshTopologyCleanUp(int dno) => MeshOps.CleanUp(Dms[dno - 1].Msh);
+    public void SmoothMesh(int dno, int alg) => Mesher.Smooth(Dms[dno - 1].Msh, alg);
+    public bool CheckMeshValid(int dno) => MeshOps.Valid(Dms[dno - 1].Msh);
+    public bool CheckMeshValid() => MeshOps.Valid(Whole);
+    public double GetElementQuality(int iQtype, int elno) => Quality(Whole, iQtype, elno);
+    public double GetElementQuality(int dno, int iQtype, int elno) => Quality(Dms[dno - 1].Msh, iQtype, elno);
+    static double Quality(Mesh m, int type, int e) => MeshOps.Quality(m.E[e].Distinct().Select(n => m.N[n]).ToList(), type);
+
+    // Swaps the shared edge of two triangles p q r and q p s where that raises the worse of their two qualities of type alg.
+    public void LocalImprove(int dno, int alg)
+    {
+        var m = Dms[dno - 1].Msh;
+        V2[] P(int[] t) => t.Select(n => m.N[n]).ToArray();
+        double S(params int[] t) => (alg == 1 ? 1 : -1) * MeshOps.Quality(P(t), alg);
+        for (bool again = true; again;)
+        {
+            again = false;
+            var tri = new Dictionary<(int, int), int>();
+            var done = new HashSet<int>();
+            for (int i = 0; i < m.E.Count; i++)
+                for (int k = 0; k < 3 && m.E[i][2] == m.E[i][3] && !done.Contains(i); k++)
+                {
+                    int p = m.E[i][k], q = m.E[i][(k + 1) % 3], r = m.E[i][(k + 2) % 3];
+                    if (!tri.TryGetValue((q, p), out int j)) { tri[(p, q)] = i; continue; }
+                    int s = m.E[j].First(n => n != p && n != q);
+                    if (done.Contains(j) || Geo.Area(P(new[] { r, p, s })) <= 0 || Geo.Area(P(new[] { s, q, r })) <= 0 ||
+                        Math.Min(S(r, p, s), S(s, q, r)) <= Math.Min(S(p, q, r), S(q, p, s)) + 1e-9) continue;
+                    m.E[i] = new[] { r, p, s, s };
+                    m.E[j] = new[] { s, q, r, r };
+                    done.Add(i);
+                    done.Add(j);
+                    again = true;
+                }
+        }
+    }
+
+    // Lines without nodes get them by size h, then the domain is paved (alg 0).
+    int Paved(int dno, double h)
+    {
+        foreach (var (l, _) in Dms[dno - 1].Loops.SelectMany(x => x)) if (l.Nodes.Count == 0) MeshLineBy(Lns.IndexOf(l) + 1, p => h);
+        return MeshDomain(dno, 1, true, p => h);
+    }
+
+    // Transfinite mesh of a one-loop domain whose corners give four ends; sides that have nodes keep them, the others get counts from size
+    // (thin: one element across the shorter pair). 0 done, 1 not four ends, 2 opposite sides' nodes differ.
+    int Structured(int dno, double size, int iopt, bool thin)
+    {
+        var d = Dms[dno - 1];
+        if (d.VType == null) AutoCalVertexType(dno);
+        var lp = d.Loops[0];
+        var ends = Enumerable.Range(0, lp.Count).Where(i => d.VType[0][i] == 1).ToList();
+        if (d.Loops.Count != 1 || ends.Count != 4) return 1;
+        var sd = Enumerable.Range(0, 4).Select(k => Enumerable.Range(ends[k], (ends[(k + 1) % 4] - ends[k] + lp.Count) % lp.Count).Select(i => lp[i % lp.Count]).ToList()).ToList();
+        int Has(int k) => sd[k].All(e => e.L.Nodes.Count > 1) ? sd[k].Sum(e => e.L.Nodes.Count - 1) : 0;
+        double SL(int k) => sd[k].Sum(e => Len(e.L));
+        var n = new int[2];
+        for (int k = 0; k < 2; k++)
+        {
+            int a = Has(k), b = Has(k + 2), m = Math.Max(sd[k].Count, sd[k + 2].Count), h = Math.Max(a, b);
+            if (a > 0 && b > 0 && a != b || h > 0 && h < m) return 2;
+            n[k] = h > 0 ? h : thin && SL(k) + SL(k + 2) < SL(1 - k) + SL(3 - k) ? m : Math.Max(m, (int)Math.Round((SL(k) + SL(k + 2)) / 2 / size));
+        }
+        for (int k = 0; k < 4; k++)
+        {
+            if (Has(k) > 0) continue;
+            double cum = 0;
+            for (int i = 0, prev = 0, c = sd[k].Count, nk = n[k % 2]; i < c; i++)
+            {
+                cum += Len(sd[k][i].L);
+                int to = i == c - 1 ? nk : Math.Clamp((int)Math.Round(nk * cum / SL(k)), prev + 1, nk - c + 1 + i);
+                sd[k][i].L.Nodes = Enumerable.Range(0, to - prev + 1).Select(j => j / (double)(to - prev)).ToList();
+                prev = to;
+            }
+        }
+        var sp = sd.Select(s => s.SelectMany((e, i) => (e.Rev ? Enumerable.Reverse(e.L.Nodes) : e.L.Nodes).Skip(i > 0 ? 1 : 0).Select(r => Pos(e.L, r))).ToList()).ToList();
+        List<V2> B = sp[0], R = sp[1], T = sp[2], L = sp[3];
+        int nu = n[0], nv = n[1];
+        var msh = new Mesh();
+        for (int j = 0; j <= nv; j++)
+            for (int i = 0; i <= nu; i++)
+            {
+                double u = i / (double)nu, v = j / (double)nv;
+                msh.N.Add(B[i] * (1 - v) + T[nu - i] * v + L[nv - j] * (1 - u) + R[j] * u
+                    - (B[0] * ((1 - u) * (1 - v)) + B[nu] * (u * (1 - v)) + T[0] * (u * v) + T[nu] * ((1 - u) * v)));
+            }
+        for (int j = 0; j < nv; j++)
+            for (int i = 0; i < nu; i++)
+            {
+                int a = j * (nu + 1) + i, b = a + 1, c = b + nu + 1, e = a + nu + 1;
+                if (iopt == 0) msh.E.Add(new[] { a, b, c, e });
+                else { msh.E.Add(new[] { a, b, c, c }); msh.E.Add(new[] { a, c, e, e }); }
+            }
+        d.Msh = msh;
+        return 0;
+    }
 }
