@@ -64,14 +64,14 @@ public class ImproveTests
     [Fact]
     public void LocalImproveAndSmoothing()
     {
-        var a = Poly(0, 0, 40, 0, 60, 20, 20, 20);
+        var a = Poly(0, 0, 60, 0, 45, 20, 15, 20);
         a.GenerateStructuredMesh(1, 10, 1);
         double q = MinAngle(a);
         a.LocalImprove(1, 1);
-        Assert.True(MinAngle(a) > q + 20 && a.CheckMeshValid(1));
+        Assert.True(MinAngle(a) > q + 15 && a.CheckMeshValid(1));
         q = MinAngle(a);
         a.SmoothMesh(1, 1);
-        Assert.True(MinAngle(a) >= q);
+        Assert.True(MinAngle(a) > q + 3);
     }
 
     [Fact]
