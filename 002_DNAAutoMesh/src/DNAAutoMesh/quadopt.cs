@@ -2,7 +2,7 @@ using System;
 
 namespace automesh2dcs;
 
-// Cleans up a quad mesh given as arrays; a node has ndim numbers (x, y and, where ndim is 3, z, which is read past and written back as 0).
+// Cleans up a quad mesh given as arrays; a node has ndim numbers (x, y and, where ndim is 3, z, which is read past and not kept: the mesh is planar).
 public class quadopt
 {
     private readonly Mesh msh = new Mesh();
