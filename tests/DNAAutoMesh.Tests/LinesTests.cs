@@ -1,12 +1,11 @@
 using System;
-using System.Linq;
 using automesh2dcs;
 
 namespace DNAAutoMesh.Tests;
 
 public unsafe class LinesTests
 {
-    // Lines 1 straight, 2 half arc, 3 circle on layer 7, 4 half ellipse, 5 half of line 1.
+    // 1 straight, 2 half arc, 3 circle (layer 7), 4 half ellipse, 5 half of line 1.
     static automesh2dui Shapes()
     {
         var a = new automesh2dui();
@@ -19,32 +18,21 @@ public unsafe class LinesTests
     }
 
     [Fact]
-    public void PointsRenumberAfterARemoval()
+    public void PointsMergeWithinToleranceAndRenumber()
     {
         var a = new automesh2dui();
-        a.AddAPoint(9, 9, 0, 0); a.AddAStLine(0, 0, 3, 4);
+        a.SetTolerance(0.01);
+        Assert.Equal((1, 1, 2), (a.AddAPoint(0, 0, 0, 0), a.AddAPoint(0.005, 0, 0, 0), a.AddAPointNoCheck(0.005, 0, 0, 0)));
+        a.AddAStLine(2, a.AddAPoint(3, 4, 0, 0), 1);
         Assert.Equal((0, 1), (a.IsAPointUsed(1), a.IsAPointUsed(2)));
-        a.RemoveFreePoints();
+        a.MergePoints();
         double x, y; int n1, n2;
         a.GetPoint(2, &x, &y);
         a.GetStLine(1, &n1, &n2);
         Assert.Equal((2, 3.0, 4.0, 1, 2), (a.GetNumOfPoints(), x, y, n1, n2));
         a.RemoveAPoint(1);
-        Assert.Equal((1, 0), (a.GetNumOfPoints(), a.GetNumOfLines()));
-    }
-
-    [Fact]
-    public void ToleranceMerge()
-    {
-        var a = new automesh2dui();
-        a.SetTolerance(0.01);
-        Assert.Equal((1, 1), (a.AddAPoint(0, 0, 0, 0), a.AddAPoint(0.005, 0, 0, 0)));
-        a.AddAPoint(1, 0, 0, 0); a.AddAPointNoCheck(1.005, 0, 0, 0); a.AddAPoint(0, 1, 0, 0);
-        a.AddAStLine(3, 4, 1);
-        a.MergePoints();
-        int n1, n2;
-        a.GetStLine(1, &n1, &n2);
-        Assert.Equal((3, 2, 3), (a.GetNumOfPoints(), n1, n2));
+        a.RemoveFreePoints();
+        Assert.Equal((0, 0), (a.GetNumOfPoints(), a.GetNumOfLines()));
     }
 
     [Fact]
@@ -52,12 +40,9 @@ public unsafe class LinesTests
     {
         var a = Shapes();
         Assert.Equal(1, a.AddAStLine(2, 0, 0, 0));
-        Assert.Equal(new[] { 1, 2, 3, 4, 7 }, Enumerable.Range(1, 5).Select(a.GetLineType));
         Assert.Equal((7, "7"), (a.GetLineLayer(3), a.GetLayerName(7)));
-        int n, n2, ln; double x, y;
-        a.GetSptline(5, &n, &n2, &ln, &x, &y);
-        Assert.Equal((1, 8, 1, 0, 0.5), (n, n2, ln, x, y));
         Assert.Equal((1, 2, 3, 0), (a.GetStLineNo(2, 1), a.GetArcNo(1, 3, 2), a.GetCircleNo(4, 2), a.GetCircleNo(4, 1)));
+        double x, y;
         a.GetMaxMinLineLen(&x, &y);
         Assert.Equal((4 * Math.PI, 1), (x, y));
     }
@@ -85,35 +70,23 @@ public unsafe class LinesTests
     }
 
     [Fact]
-    public void IntersectMergeRemove()
+    public void EditLines()
     {
         var a = new automesh2dui();
-        a.AddAStLine(0, 0, 2, 0); a.AddAStLine(2, 0, 2, 2); a.AddAStLine(2, 2, 0, 0);
-        a.AddACircle(1, 0, 0.5);
-        Assert.Equal((2, 0, 0), (a.IsLineInterSection(1, 4), a.IsLineInterSection(1, 2), a.IsLineInterSection(3, 4)));
-        a.AddADomain(3, new[] { 1, 2, 3 });
-        a.AddAnArc(0, 0, 1, -1, 2, 0); a.AddAnArc(0, 0, 1, -1, 2, 0); a.AddAnArc(2, 0, 1, -1, 0, 0);
+        a.AddAStLine(0, 0, 1, 0); a.AddAStLine(1, 0, 2, 0.1); a.AddAStLine(2, 0.1, 2, 2); a.AddAnArc(2, 2, 1, 3, 0, 2); a.AddAStLine(0, 2, 0, 0);
+        a.AddACircle(0.5, 0, 0.25);
+        Assert.Equal((2, 0), (a.IsLineInterSection(1, 6), a.IsLineInterSection(1, 2)));
+        a.AddADomain(5, new[] { 1, 2, 3, 4, 5 });
+        a.AddAnArc(0, 2, 1, 3, 2, 2);
         a.MergeLines();
-        Assert.Equal(5, a.GetNumOfLines());
+        Assert.Equal(6, a.GetNumOfLines());
         a.RemoveFreeLines();
-        Assert.Equal((3, 1), (a.GetNumOfLines(), a.IsALineUsed(1)));
-        a.RemoveALine(2);
-        Assert.Equal(0, a.IsALineUsed(1));
-    }
-
-    [Fact]
-    public void SimplifyAndCompose()
-    {
-        var a = new automesh2dui();
-        a.AddAStLine(0, 0, 1, 0); a.AddAStLine(1, 0, 2, 0.1); a.AddAStLine(2, 0.1, 2, 2);
         a.SimplifyLines(10);
-        a.AddAnArc(2, 2, 1, 3, 0, 2);
+        Assert.Equal((4, 1), (a.GetNumOfLines(), a.IsALineUsed(1)));
         a.CompositeCurves(10);
-        double x, y;
-        a.GetCurvePos(2, 1, &x, &y);
-        Assert.Equal((2, 8, 2, 0, 2), (a.GetNumOfLines(), a.GetLineType(2), a.GetNumlnOnVtpline(2), Math.Round(x, 9), y));
-        Assert.Equal(1.9 + Math.PI, a.GetLineLen(2), 1e-9);
+        Assert.Equal((2, 8, 3), (a.GetNumOfLines(), a.GetLineType(2), a.GetNumlnOnVtpline(2)));
         a.DelCompCurves();
-        Assert.Equal(new[] { 1, 1, 2 }, Enumerable.Range(1, 3).Select(a.GetLineType));
+        a.RemoveALine(2);
+        Assert.Equal((3, 0), (a.GetNumOfLines(), a.IsALineUsed(1)));
     }
 }

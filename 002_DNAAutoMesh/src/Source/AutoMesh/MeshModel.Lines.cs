@@ -8,7 +8,8 @@ namespace automesh2dcs;
 public partial class MeshModel
 {
     public void SetTolerance(double eps) => Eps = eps;
-    public void GetPoint(int no, out double x, out double y) => (x, y) = (Pts[no - 1].X, Pts[no - 1].Y);
+    static (double, double) XY(V2 v) => (v.X, v.Y);
+    public void GetPoint(int no, out double x, out double y) => (x, y) = XY(Pts[no - 1].V);
     int No(Pnt p) => Pts.IndexOf(p) + 1;
 
     // A line uses a point when it defines it, or when one of its parts (composite curve) does.
@@ -18,27 +19,20 @@ public partial class MeshModel
     public void RemoveAPoint(int no)
     {
         var p = Pts[no - 1];
-        foreach (var l in Lns.Where(l => Uses(l, p)).ToList()) RemoveALine(Lns.IndexOf(l) + 1);
+        Lns.Where(l => Uses(l, p)).ToList().ForEach(Remove);
         Pts.Remove(p);
     }
 
     public int GetNumOfPoints() => Pts.Count;
     public void RemoveFreePoints() => Pts.RemoveAll(p => !Lns.Any(l => Uses(l, p)));
 
-    static IEnumerable<Line> All(Line l) => new[] { l }.Concat(l.Parts?.SelectMany(q => All(q.L)) ?? []).Concat(l.Base != null ? All(l.Base) : []);
-
     public void MergePoints()
     {
         var map = new Dictionary<Pnt, Pnt>();
-        var kept = new List<Pnt>();
-        foreach (var p in Pts)
-        {
-            var q = kept.FirstOrDefault(k => V2.Dist(k.V, p.V) < Eps);
-            if (q == null) kept.Add(p); else map[p] = q;
-        }
-        foreach (var l in Lns.SelectMany(All))
+        foreach (var p in Pts) map[p] = map.Values.FirstOrDefault(k => V2.Dist(k.V, p.V) < Eps) ?? p;
+        foreach (var l in All())
             for (int i = 0; i < l.P.Length; i++) l.P[i] = map.GetValueOrDefault(l.P[i], l.P[i]);
-        Pts.RemoveAll(map.ContainsKey);
+        Pts.RemoveAll(p => map[p] != p);
     }
 
     // Same type and points, and the same shape in either direction (sampled along the length).
@@ -60,52 +54,41 @@ public partial class MeshModel
     IEnumerable<List<(Line L, bool Rev)>> Loops() => Dms.SelectMany(d => d.Loops);
     bool Used(Line l) => Loops().Any(lp => lp.Any(e => e.L == l));
     public int IsALineUsed(int no) => Used(Lns[no - 1]) ? 1 : 0;
+    public void RemoveALine(int no) => Remove(Lns[no - 1]);
 
-    public void RemoveALine(int no)
+    void Remove(Line l)
     {
-        var l = Lns[no - 1];
-        Dms.RemoveAll(d => d.Loops.Any(lp => lp.Any(e => e.L == l)));
+        Dms.RemoveAll(d => LinesOf(d).Contains(l));
         Lns.Remove(l);
     }
 
     public int GetNumOfLines() => Lns.Count;
     public void RemoveFreeLines() => Lns.RemoveAll(l => !Used(l));
     public int GetLineLayer(int no) => Lns[no - 1].Layer;
-    public string GetLayerName(int no) => LayerNames.TryGetValue(no, out var s) ? s : no.ToString();
+    public string GetLayerName(int no) => LayerNames.GetValueOrDefault(no, no.ToString());
     public int GetLineType(int no) => Lns[no - 1].Type;
 
-    public void GetStLine(int no, out double x1, out double y1, out double x2, out double y2)
-    {
-        var l = Lns[no - 1];
-        (x1, y1, x2, y2) = (l.Beg.X, l.Beg.Y, l.End.X, l.End.Y);
-    }
+    public void GetStLine(int no, out double x1, out double y1, out double x2, out double y2) =>
+        ((x1, y1), (x2, y2)) = (XY(Lns[no - 1].Beg.V), XY(Lns[no - 1].End.V));
 
     public void GetStLine(int no, out int n1, out int n2) => (n1, n2) = (No(Lns[no - 1].Beg), No(Lns[no - 1].End));
 
-    public int GetStLineNo(int n1, int n2)
+    // The first line of the type on those points, in either direction.
+    int Find(int type, params int[] ns)
     {
-        Pnt a = Pts[n1 - 1], b = Pts[n2 - 1];
-        return Lns.FindIndex(l => l.Type == 1 && (l.P[0] == a && l.P[1] == b || l.P[0] == b && l.P[1] == a)) + 1;
+        var p = ns.Select(n => Pts[n - 1]).ToList();
+        return Lns.FindIndex(l => l.Type == type && (l.P.SequenceEqual(p) || l.P.Reverse().SequenceEqual(p))) + 1;
     }
 
-    public int GetArcNo(int n1, int n2, int n3)
-    {
-        var p = new[] { Pts[n1 - 1], Pts[n2 - 1], Pts[n3 - 1] };
-        return Lns.FindIndex(l => l.Type == 2 && (l.P.SequenceEqual(p) || l.P.SequenceEqual(p.Reverse()))) + 1;
-    }
-
+    public int GetStLineNo(int n1, int n2) => Find(1, n1, n2);
+    public int GetArcNo(int n1, int n2, int n3) => Find(2, n1, n2, n3);
     public int GetCircleNo(int n, double r) => Lns.FindIndex(l => l.Type == 3 && l.P[0] == Pts[n - 1] && Math.Abs(l.D[0] - r) < Eps) + 1;
-
-    public void GetCurvePos(int no, double r, out double x, out double y)
-    {
-        var v = Pos(Lns[no - 1], r);
-        (x, y) = (v.X, v.Y);
-    }
+    public void GetCurvePos(int no, double r, out double x, out double y) => (x, y) = XY(Pos(Lns[no - 1], r));
 
     public void GetArc(int no, out double x1, out double y1, out double x2, out double y2, out double x3, out double y3)
     {
         var p = Lns[no - 1].P;
-        (x1, y1, x2, y2, x3, y3) = (p[0].X, p[0].Y, p[1].X, p[1].Y, p[2].X, p[2].Y);
+        ((x1, y1), (x2, y2), (x3, y3)) = (XY(p[0].V), XY(p[1].V), XY(p[2].V));
     }
 
     public void GetArc(int no, out int n1, out int n2, out int n3)
@@ -114,18 +97,13 @@ public partial class MeshModel
         (n1, n2, n3) = (No(p[0]), No(p[1]), No(p[2]));
     }
 
-    public void GetCircle(int no, out double x, out double y, out double r)
-    {
-        var l = Lns[no - 1];
-        (x, y, r) = (l.P[0].X, l.P[0].Y, l.D[0]);
-    }
-
+    public void GetCircle(int no, out double x, out double y, out double r) => ((x, y), r) = (XY(Lns[no - 1].P[0].V), Lns[no - 1].D[0]);
     public void GetCircle(int no, out int n, out double r) => (n, r) = (No(Lns[no - 1].P[0]), Lns[no - 1].D[0]);
 
     public void GetEllipse(int no, out double x, out double y, out double r1, out double r2, out double ang, out double a1, out double a2)
     {
         GetEllipse(no, out int n, out r1, out r2, out ang, out a1, out a2);
-        (x, y) = (Lns[no - 1].P[0].X, Lns[no - 1].P[0].Y);
+        GetPoint(n, out x, out y);
     }
 
     public void GetEllipse(int no, out int n, out double r1, out double r2, out double ang, out double a1, out double a2)
@@ -152,27 +130,26 @@ public partial class MeshModel
     public int IsLineInterSection(int l1, int l2)
     {
         Line a = Lns[l1 - 1], b = Lns[l2 - 1];
-        var ends = new[] { a.Beg, a.End }.Intersect(new[] { b.Beg, b.End }).Where(p => p != null).ToList();
+        var ends = new[] { a.Beg, a.End }.Intersect(new[] { b.Beg, b.End }).Where(p => p != null);
         return Crossings(a, b).Count(c => !ends.Any(p => V2.Dist(Pos(a, c.ra), p.V) < Eps));
     }
 
     // Direction from the end point p into the line.
     V2 Out(Line l, Pnt p) => l.End == p ? Pos(l, 1 - 1e-4) - Pos(l, 1) : Pos(l, 1e-4) - Pos(l, 0);
 
-    // Joins, point by point (a join leaves the other joints as they were), two lines (ok) meeting end to end at a point only they use with a turn below ang degrees.
-    // make(a, ra, b, rb) gives the joined line: a (reversed when ra) up to the joint, then b (reversed when rb).
-    void Join(double ang, Func<Line, bool> ok, Func<Line, bool, Line, bool, Line> make)
+    // Joins two lines (straight ones for type 1) meeting at a point only they use, turning by less than ang degrees, into a line of the type.
+    void Join(double ang, int type)
     {
         foreach (var p in Pts)
         {
             var u = Lns.Where(l => Uses(l, p)).ToList();
-            if (u.Count != 2 || !u.All(l => ok(l) && !l.Closed && (l.Beg == p || l.End == p))) continue;
-            V2 d1 = Out(u[0], p), d2 = Out(u[1], p);
-            if (180 - Math.Abs(Math.Atan2(V2.Cross(d1, d2), V2.Dot(d1, d2))) * 180 / Math.PI >= ang) continue;
+            if (u.Count != 2 || !u.All(l => (type == 8 || l.Type == 1) && !l.Closed && (l.Beg == p || l.End == p))) continue;
             Line a = u[0], b = u[1];
+            V2 d1 = Out(a, p), d2 = Out(b, p);
+            if (180 - Math.Abs(Math.Atan2(V2.Cross(d1, d2), V2.Dot(d1, d2))) * 180 / Math.PI >= ang) continue;
             bool ra = a.Beg == p, rb = b.End == p;
-            var c = make(a, ra, b, rb);
-            c.Layer = a.Layer;
+            var c = new Line { Type = type, Layer = a.Layer, P = new[] { ra ? a.End : a.Beg, rb ? b.Beg : b.End } };
+            if (type == 8) c.Parts = Flat(a, ra).Concat(Flat(b, rb)).ToList();
             foreach (var lp in Loops())
             {
                 int i = lp.FindIndex(e => e.L == a || e.L == b);
@@ -185,16 +162,11 @@ public partial class MeshModel
         }
     }
 
-    static Pnt Far(Line l, bool rev, bool first) => rev == first ? l.End : l.Beg;
-
-    public void SimplifyLines(double ang) =>
-        Join(ang, l => l.Type == 1, (a, ra, b, rb) => new Line { Type = 1, P = new[] { Far(a, ra, true), Far(b, rb, false) } });
+    public void SimplifyLines(double ang) => Join(ang, 1);
+    public void CompositeCurves(double ang) => Join(ang, 8);
 
     // The parts of a line (a composite curve's own parts) in the order of travel.
     static IEnumerable<(Line L, bool Rev)> Flat(Line l, bool rev) => l.Type != 8 ? new[] { (l, rev) } : (rev ? Reverse(l.Parts) : l.Parts).SelectMany(q => Flat(q.L, q.Rev));
-
-    public void CompositeCurves(double ang) =>
-        Join(ang, l => true, (a, ra, b, rb) => new Line { Type = 8, P = new[] { Far(a, ra, true), Far(b, rb, false) }, Parts = Flat(a, ra).Concat(Flat(b, rb)).ToList() });
 
     public void DelCompCurves()
     {
