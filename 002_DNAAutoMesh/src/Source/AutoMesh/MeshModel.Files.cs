@@ -235,10 +235,9 @@ public partial class MeshModel
     public int GetNumptOnPolyline(int no) => Lns[no - 1].V.Count;
     public int GetNumptOnSpline(int no) => Lns[no - 1].V.Count;
 
-    // Each imported line becomes beams of at most size, ends shared (within Eps); a 3-node beam is "end end middle".
+    // Each line becomes beams of at most size, ends shared (within Eps); a 3-node beam is "end end middle".
     int Beams(string f, double size, bool three)
     {
-        int s = Lns.Count;
         if (ImportDxfFile(f) != 0) return -1;
         Whole = new Mesh();
         var w = Whole.N;
@@ -248,7 +247,7 @@ public partial class MeshModel
             if (i < 0) w.Add(p);
             return i < 0 ? w.Count - 1 : i;
         }
-        foreach (var l in Lns.Skip(s))
+        foreach (var l in Lns)
         {
             int n = Math.Max(1, (int)Math.Ceiling(Len(l) / size - 1e-9)), a = End(Pos(l, 0));
             for (int j = 1; j <= n; a = Whole.B[^1][1], j++)
