@@ -99,7 +99,7 @@ public class FilesTests
         int n = a.AutoMeshForBeam1(D + "a.dxf", 1), np = a.GetNumOfNodes();
         Assert.Equal((n, np + n, 0), (b.AutoMeshForBeam2(D + "a.dxf", 1), b.GetNumOfNodes(), b.SaveMshToFile(D + "b.msh")));
         var r = File.ReadAllLines(D + "b.msh");
-        Assert.Equal(($"{n}", 4), (r[np + 2], r[np + 3].Split(' ', StringSplitOptions.RemoveEmptyEntries).Length));
+        Assert.Equal(($"{n}", 4), (r[np + n + 2], r[np + n + 3].Split(' ', StringSplitOptions.RemoveEmptyEntries).Length));
     }
 
     [Fact]
