@@ -235,7 +235,7 @@ public partial class MeshModel
     public int GetNumptOnPolyline(int no) => Lns[no - 1].V.Count;
     public int GetNumptOnSpline(int no) => Lns[no - 1].V.Count;
 
-    // Each line becomes beams of at most size, ends shared (within Eps); a 3-node beam is "end end middle".
+    // The whole mesh becomes the beams of every line, each at most size long, ends shared (within Eps); a 3-node beam is "end end middle".
     int Beams(string f, double size, bool three)
     {
         if (ImportDxfFile(f) != 0) return -1;
