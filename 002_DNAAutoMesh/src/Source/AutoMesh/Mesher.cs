@@ -7,11 +7,12 @@ namespace automesh2dcs;
 // The one mesher of both wrappers.
 public static class Mesher
 {
-    // loops: boundary node loops, the outer counter-clockwise first, holes clockwise; their nodes are never moved, split or added to.
+    // loops: boundary node loops, the outer first (counter-clockwise), holes (clockwise; either way is taken); their nodes are never moved, split or added to.
     // pts: fixed inner nodes; chains: fixed inner node chains (constraint lines); h: the size wanted at a place.
     // place: 0 Delaunay refinement, 1 advancing front, 2 grid of nx x ny; quads: split into quads, else triangles; smooth: smoothing at the end.
     // progress(stage, numel): stage 2 inner nodes, 3 elements, 4 smoothing.
-    // The result's nodes are the loops' nodes in order, then pts, the chains' nodes, then the inner nodes.
+    // The result's nodes are the loops' nodes in order, then pts, the chains' nodes (one at an earlier node is that node), then the inner nodes.
+    // null where a boundary or chain cannot be triangulated (a node on another's side, crossing sides).
     public static Mesh Run(List<List<V2>> loops, List<V2> pts, List<List<V2>> chains, Func<V2, double> h, int place, bool quads, bool smooth = true,
         int nx = 0, int ny = 0, Action<int, int> progress = null)
     {
