@@ -9,65 +9,47 @@ public partial class MeshModel
 {
     public int GenerateStructuredMesh(int dno, double size, int iopt) => Structured(dno, size, iopt, false);
     public int GenerateAllStructuredMesh(double size, int iopt) => Enumerable.Range(1, Dms.Count).Count(d => GenerateStructuredMesh(d, size, iopt) != 0);
-
-    public int GenerateMeshForThinWall(int dno, double size)
-    {
-        if (Structured(dno, size, 0, true) == 0) return 0;
-        var ps = Dms[dno - 1].Loops.Select(LoopPoly).ToList();
-        double per = ps.Sum(p => p.Select((q, i) => V2.Dist(q, p[(i + 1) % p.Count])).Sum());
-        return Paved(dno, Math.Min(size, 2 * ps.Sum(Geo.Area) / per));
-    }
-
+    public int GenerateMeshForThinWall(int dno, double size) => Structured(dno, size, 0, true) == 0 ? 0 : Paved(dno, Math.Min(size, GetDomainApprThickness(dno)));
     public int GenerateMeshForConcrete(int dno, double size) => Structured(dno, size, 0, false) == 0 ? 0 : Paved(dno, size);
+    int Paved(int dno, double h) => MeshDomain(dno, 1, true, _ => h);
+
     public void MeshTopologyCleanUp() => MeshOps.CleanUp(Whole);
-    public void MeshTopologyCleanUp(int dno) => MeshOps.CleanUp(Dms[dno - 1].Msh);
-    public void SmoothMesh(int dno, int alg) => Mesher.Smooth(Dms[dno - 1].Msh, alg);
-    public bool CheckMeshValid(int dno) => MeshOps.Valid(Dms[dno - 1].Msh);
+    public void MeshTopologyCleanUp(int dno) => MeshOps.CleanUp(D(dno).Msh);
+    public void SmoothMesh(int dno, int alg) => Mesher.Smooth(D(dno).Msh, alg);
+    public bool CheckMeshValid(int dno) => MeshOps.Valid(D(dno).Msh);
     public bool CheckMeshValid() => MeshOps.Valid(Whole);
-    public double GetElementQuality(int iQtype, int elno) => Quality(Whole, iQtype, elno);
-    public double GetElementQuality(int dno, int iQtype, int elno) => Quality(Dms[dno - 1].Msh, iQtype, elno);
-    static double Quality(Mesh m, int type, int e) => MeshOps.Quality(m.E[e].Distinct().Select(n => m.N[n]).ToList(), type);
+    public double GetElementQuality(int iQtype, int elno) => MeshOps.Quality(MeshOps.Corners(Whole, Whole.E[elno]), iQtype);
+    public double GetElementQuality(int dno, int iQtype, int elno) => MeshOps.Quality(MeshOps.Corners(D(dno).Msh, D(dno).Msh.E[elno]), iQtype);
 
     // Swaps the shared edge of two triangles p q r and q p s where that raises the worse of their two qualities of type alg.
     public void LocalImprove(int dno, int alg)
     {
-        var m = Dms[dno - 1].Msh;
-        V2[] P(int[] t) => t.Select(n => m.N[n]).ToArray();
-        double S(params int[] t) => (alg == 1 ? 1 : -1) * MeshOps.Quality(P(t), alg);
+        var m = D(dno).Msh;
+        double S(params int[] t) => Geo.Area(MeshOps.Corners(m, t)) <= 0 ? -1e9 : (alg == 1 ? 1 : -1) * MeshOps.Quality(MeshOps.Corners(m, t), alg);
         for (bool again = true; again;)
         {
             again = false;
             var tri = new Dictionary<(int, int), int>();
-            var done = new HashSet<int>();
             for (int i = 0; i < m.E.Count; i++)
-                for (int k = 0; k < 3 && m.E[i][2] == m.E[i][3] && !done.Contains(i); k++)
+                for (int k = 0; k < 3 && m.E[i][2] == m.E[i][3]; k++)
                 {
                     int p = m.E[i][k], q = m.E[i][(k + 1) % 3], r = m.E[i][(k + 2) % 3];
                     if (!tri.TryGetValue((q, p), out int j)) { tri[(p, q)] = i; continue; }
                     int s = m.E[j].First(n => n != p && n != q);
-                    if (done.Contains(j) || Geo.Area(P(new[] { r, p, s })) <= 0 || Geo.Area(P(new[] { s, q, r })) <= 0 ||
-                        Math.Min(S(r, p, s), S(s, q, r)) <= Math.Min(S(p, q, r), S(q, p, s)) + 1e-9) continue;
+                    if (Math.Min(S(r, p, s), S(s, q, r)) <= Math.Min(S(p, q, r), S(q, p, s)) + 1e-9) continue;
                     m.E[i] = new[] { r, p, s, s };
                     m.E[j] = new[] { s, q, r, r };
-                    done.Add(i);
-                    done.Add(j);
+                    tri.Clear();
                     again = true;
                 }
         }
-    }
-
-    // Lines without nodes get them by size h, then the domain is paved (alg 0).
-    int Paved(int dno, double h)
-    {
-        foreach (var (l, _) in Dms[dno - 1].Loops.SelectMany(x => x)) if (l.Nodes.Count == 0) MeshLineBy(Lns.IndexOf(l) + 1, p => h);
-        return MeshDomain(dno, 1, true, p => h);
     }
 
     // Transfinite mesh of a one-loop domain whose corners give four ends; sides that have nodes keep them, the others get counts from size
     // (thin: one element across the shorter pair). 0 done, 1 not four ends, 2 opposite sides' nodes differ.
     int Structured(int dno, double size, int iopt, bool thin)
     {
-        var d = Dms[dno - 1];
+        var d = D(dno);
         if (d.VType == null) AutoCalVertexType(dno);
         var lp = d.Loops[0];
         var ends = Enumerable.Range(0, lp.Count).Where(i => d.VType[0][i] == 1).ToList();
@@ -94,7 +76,7 @@ public partial class MeshModel
                 prev = to;
             }
         }
-        var sp = sd.Select(s => s.SelectMany((e, i) => (e.Rev ? Enumerable.Reverse(e.L.Nodes) : e.L.Nodes).Skip(i > 0 ? 1 : 0).Select(r => Pos(e.L, r))).ToList()).ToList();
+        var sp = sd.Select(s => s.SelectMany((e, i) => LineNodes(e.L, e.Rev).Skip(i > 0 ? 1 : 0)).ToList()).ToList();
         List<V2> B = sp[0], R = sp[1], T = sp[2], L = sp[3];
         int nu = n[0], nv = n[1];
         var msh = new Mesh();
