@@ -64,37 +64,28 @@ public partial class MeshModel
             if (a > 0 && b > 0 && a != b || h > 0 && h < m) return 2;
             n[k] = h > 0 ? h : thin && SL(k) + SL(k + 2) < SL(1 - k) + SL(3 - k) ? m : Math.Max(m, (int)Math.Round((SL(k) + SL(k + 2)) / 2 / size));
         }
-        for (int k = 0; k < 4; k++)
-        {
-            if (Has(k) > 0) continue;
-            double cum = 0;
+        foreach (int k in Enumerable.Range(0, 4).Where(s => Has(s) == 0))
             for (int i = 0, prev = 0, c = sd[k].Count, nk = n[k % 2]; i < c; i++)
             {
-                cum += Len(sd[k][i].L);
-                int to = i == c - 1 ? nk : Math.Clamp((int)Math.Round(nk * cum / SL(k)), prev + 1, nk - c + 1 + i);
+                int to = Math.Clamp((int)Math.Round(nk * sd[k].Take(i + 1).Sum(e => Len(e.L)) / SL(k)), prev + 1, nk - c + 1 + i);
                 sd[k][i].L.Nodes = Enumerable.Range(0, to - prev + 1).Select(j => j / (double)(to - prev)).ToList();
                 prev = to;
             }
-        }
         var sp = sd.Select(s => s.SelectMany((e, i) => LineNodes(e.L, e.Rev).Skip(i > 0 ? 1 : 0)).ToList()).ToList();
         List<V2> B = sp[0], R = sp[1], T = sp[2], L = sp[3];
         int nu = n[0], nv = n[1];
-        var msh = new Mesh();
+        var msh = d.Msh = new Mesh();
         for (int j = 0; j <= nv; j++)
             for (int i = 0; i <= nu; i++)
             {
                 double u = i / (double)nu, v = j / (double)nv;
                 msh.N.Add(B[i] * (1 - v) + T[nu - i] * v + L[nv - j] * (1 - u) + R[j] * u
                     - (B[0] * ((1 - u) * (1 - v)) + B[nu] * (u * (1 - v)) + T[0] * (u * v) + T[nu] * ((1 - u) * v)));
-            }
-        for (int j = 0; j < nv; j++)
-            for (int i = 0; i < nu; i++)
-            {
+                if (i == nu || j == nv) continue;
                 int a = j * (nu + 1) + i, b = a + 1, c = b + nu + 1, e = a + nu + 1;
                 if (iopt == 0) msh.E.Add(new[] { a, b, c, e });
                 else { msh.E.Add(new[] { a, b, c, c }); msh.E.Add(new[] { a, c, e, e }); }
             }
-        d.Msh = msh;
         return 0;
     }
 }

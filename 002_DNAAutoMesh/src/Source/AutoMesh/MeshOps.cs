@@ -25,7 +25,7 @@ public static class MeshOps
     // Every element counter-clockwise with positive area, every edge in one or two elements.
     public static bool Valid(Mesh m)
     {
-        var edges = m.E.SelectMany(e => e.Select((a, k) => (a, b: e[(k + 1) % 4])).Where(t => t.a != t.b).Select(t => (Math.Min(t.a, t.b), Math.Max(t.a, t.b))));
+        var edges = m.E.SelectMany(e => e.Select((a, k) => (a, b: e[(k + 1) % 4])).Where(t => t.a != t.b).Select(t => t.a < t.b ? t : (t.b, t.a)));
         return m.E.All(e => Geo.Area(Corners(m, e)) > 0) && edges.GroupBy(t => t).All(g => g.Count() < 3);
     }
 
@@ -33,7 +33,7 @@ public static class MeshOps
     public static void CleanUp(Mesh m)
     {
         while (Step(m)) { }
-        var used = m.E.SelectMany(e => e).Concat(m.B.SelectMany(b => b)).Distinct().Order().ToList();
+        var used = m.E.SelectMany(e => e).Union(m.B.SelectMany(b => b)).Order().ToList();
         m.N = used.Select(n => m.N[n]).ToList();
         m.E = m.E.Select(e => e.Select(used.BinarySearch).ToArray()).ToList();
         m.B = m.B.Select(b => b.Select(used.BinarySearch).ToArray()).ToList();
@@ -47,10 +47,6 @@ public static class MeshOps
         foreach (var b in m.B) foreach (int n in b) fix[n] = true;
         return fix;
     }
-
-    static bool Quad(int[] e) => e.Distinct().Count() == 4;
-
-    static int[] From(int[] e, int v) => Enumerable.Range(0, 4).Select(k => e[(Array.IndexOf(e, v) + k) % 4]).ToArray();
 
     static void Remove(Mesh m, int i)
     {
@@ -66,9 +62,9 @@ public static class MeshOps
         for (int i = 0; i < m.E.Count; i++) foreach (int n in m.E[i].Distinct()) els[n].Add(i);
         for (int v = 0; v < m.N.Count; v++)
         {
-            if (fix[v] || els[v].Count != 2 || !els[v].All(i => Quad(m.E[i]))) continue;
-            int[] a = From(m.E[els[v][0]], v), b = From(m.E[els[v][1]], v);
-            m.E[els[v][0]] = new[] { a[1], a[2], a[3], b[2] };
+            if (fix[v] || els[v].Count != 2 || els[v].Any(i => m.E[i][2] == m.E[i][3])) continue;
+            int[] a = m.E[els[v][0]], b = m.E[els[v][1]];
+            a[Array.IndexOf(a, v)] = b[(Array.IndexOf(b, v) + 2) % 4];
             Remove(m, els[v][1]);
             return true;
         }
@@ -76,7 +72,7 @@ public static class MeshOps
             for (int k = 0; k < 2; k++)
             {
                 int a = m.E[i][k], c = m.E[i][k + 2];
-                if (!Quad(m.E[i]) || m.E[i].Any(n => fix[n]) || els[a].Count != 3 || els[c].Count != 3) continue;
+                if (m.E[i][2] == m.E[i][3] || m.E[i].Any(n => fix[n]) || els[a].Count != 3 || els[c].Count != 3) continue;
                 m.N[a] = (m.N[a] + m.N[c]) * 0.5;
                 Remove(m, i);
                 foreach (var e in m.E) for (int j = 0; j < 4; j++) if (e[j] == c) e[j] = a;
