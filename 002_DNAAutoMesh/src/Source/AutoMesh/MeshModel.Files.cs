@@ -4,30 +4,27 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace automesh2dcs;
 
 // File formats: DXF, shapefile, .geo, 9-node .msh, and beam meshing.
 public partial class MeshModel
 {
-    static readonly CultureInfo CI = CultureInfo.InvariantCulture;
     const double Deg = Math.PI / 180;
     double PlAng = 30, PlDis;
     bool PlKeep = true;
 
-    static int Try(Action a) { try { a(); return 0; } catch (Exception) { return 1; } }
+    static int Try(Action a) { try { a(); return 0; } catch { return 1; } }
 
-    static string S(object x) => x is double d ? d.ToString("R", CI) : x.ToString();
-    static string J(IEnumerable<object> a) => string.Join(" ", a.Select(S));
-    static IEnumerable<object> C<T>(IEnumerable<T> a) { var l = a?.Cast<object>().ToList() ?? new(); return l.Prepend(l.Count); }
-    static double D(string s) => double.Parse(s, CI);
+    static double D(string s) => double.Parse(s, CultureInfo.InvariantCulture);
     string LName(int n) => LayerNames.TryGetValue(n, out var s) ? s : n.ToString();
 
     int LayerNo(string name)
     {
-        foreach (var (k, v) in LayerNames) if (v == name) return k;
-        int n = LayerNames.Keys.Concat(Lns.Select(l => l.Layer)).DefaultIfEmpty(0).Max() + 1;
+        int n = LayerNames.FirstOrDefault(p => p.Value == name).Key;
+        if (n == 0) n = LayerNames.Keys.Concat(Lns.Select(l => l.Layer)).Append(0).Max() + 1;
         LayerNames[n] = name;
         return n;
     }
@@ -35,36 +32,37 @@ public partial class MeshModel
     int Pt(double x, double y) => AddAPoint(x, y, 0, 0);
     int AddPoly(int type, List<V2> v, int layer) => AddLine(new Line { Type = type, Layer = layer, V = v, P = new[] { PointAt(v[0].X, v[0].Y), PointAt(v[^1].X, v[^1].Y) } });
 
-    // Reads LINE, ARC, CIRCLE, ELLIPSE, LWPOLYLINE and SPLINE (control points, else fit points) of the ENTITIES section.
+    // LINE, ARC, CIRCLE, ELLIPSE, LWPOLYLINE and SPLINE (control points) of the ENTITIES section.
     public int ImportDxfFile(string dxffile) => Try(() =>
     {
         var t = File.ReadAllLines(dxffile).Select(s => s.Trim()).ToArray();
-        var ents = new List<(string N, List<(int c, string v)> G)>();
-        for (int i = Array.IndexOf(t, "ENTITIES") + 1; i + 1 < t.Length && t[i + 1] != "ENDSEC"; i += 2)
-            if (t[i] == "0") ents.Add((t[i + 1], new())); else if (ents.Count > 0) ents[^1].G.Add((int.Parse(t[i]), t[i + 1]));
-        foreach (var (n, g) in ents)
+        for (int i = Array.IndexOf(t, "ENTITIES") + 1; t[i + 1] != "ENDSEC";)
         {
+            string n = t[i + 1];
+            var g = new List<(int c, string v)>();
+            for (i += 2; t[i] != "0"; i += 2) g.Add((int.Parse(t[i]), t[i + 1]));
             double G(int c) => g.Where(e => e.c == c).Select(e => D(e.v)).FirstOrDefault();
-            List<V2> Vs(int c) => g.Where(e => e.c == c).Zip(g.Where(e => e.c == c + 10), (x, y) => new V2(D(x.v), D(y.v))).ToList();
+            List<V2> Vs() => g.Where(e => e.c == 10).Zip(g.Where(e => e.c == 20), (x, y) => new V2(D(x.v), D(y.v))).ToList();
             int ly = LayerNo(g.Where(e => e.c == 8).Select(e => e.v).FirstOrDefault() ?? "0");
-            double x = G(10), y = G(20), r = G(40), a1 = G(50), a2 = G(51), mx = G(11), my = G(21), e1 = G(41) / Deg, e2 = G(42) / Deg;
+            double x = G(10), y = G(20), r = G(40), a1 = G(50), a2 = G(51), mx = G(11), my = G(21), ma = new V2(mx, my).Len, e1 = G(41) / Deg, e2 = G(42) / Deg;
             int A(double a) => Pt(x + r * Math.Cos(a * Deg), y + r * Math.Sin(a * Deg));
             if (a2 <= a1) a2 += 360;
+            if (e2 <= e1) e2 += 360;
             if (n == "LINE") AddAStLine(Pt(x, y), Pt(mx, my), ly);
             else if (n == "CIRCLE") AddACircle(Pt(x, y), r, ly);
             else if (n == "ARC") AddAnArc(A(a1), A((a1 + a2) / 2), A(a2), ly);
-            else if (n == "ELLIPSE") AddAnEllipse(Pt(x, y), Math.Sqrt(mx * mx + my * my), Math.Sqrt(mx * mx + my * my) * r, Math.Atan2(my, mx) / Deg, e1, e2 <= e1 ? e2 + 360 : e2, ly);
-            else if (n == "LWPOLYLINE") AddPoly(5, Vs(10).Concat(Vs(10).Take((int)G(70) & 1)).ToList(), ly);
-            else if (n == "SPLINE") AddPoly(6, Vs(10).Count > 1 ? Vs(10) : Vs(11), ly);
+            else if (n == "ELLIPSE") AddAnEllipse(Pt(x, y), ma, ma * r, Math.Atan2(my, mx) / Deg, e1, e2, ly);
+            else if (n == "LWPOLYLINE") AddPoly(5, Vs().Concat(Vs().Take((int)G(70) & 1)).ToList(), ly);
+            else if (n == "SPLINE") AddPoly(6, Vs(), ly);
         }
     });
 
-    // Arcs and ellipses go out counter-clockwise, as DXF draws them; sptlines and composite curves as polylines of their chords.
+    // Arcs and ellipses go out counter-clockwise; sptlines and composite curves as LWPOLYLINEs of their chords.
     public int ExportDxfFile(string dxffile) => Try(() =>
     {
         var o = new List<object> { 0, "SECTION", 2, "ENTITIES" };
         void W(string n, Line l, IEnumerable<object> g) => o.AddRange(new object[] { 0, n, 8, LName(l.Layer) }.Concat(g));
-        IEnumerable<object> Xy(List<V2> v, params object[] z) => v.SelectMany(p => new object[] { 10, p.X, 20, p.Y }.Concat(z));
+        IEnumerable<object> Xy(List<V2> v) => v.SelectMany(p => new object[] { 10, p.X, 20, p.Y });
         foreach (var l in Lns)
         {
             V2 c = l.P[0].V;
@@ -86,9 +84,9 @@ public partial class MeshModel
             }
             else if (l.Type == 6)
             {
-                int n = l.V.Count, k = Math.Min(3, n - 1), m = n - k;
-                W("SPLINE", l, new object[] { 70, 8, 71, k, 72, n + k + 1, 73, n, 74, 0 }
-                    .Concat(Enumerable.Range(0, n + k + 1).SelectMany(i => new object[] { 40, Math.Clamp(i - k, 0, m) / (double)m })).Concat(Xy(l.V, 30, 0)));
+                int n = l.V.Count, k = Math.Min(3, n - 1);
+                W("SPLINE", l, new object[] { 70, 8, 71, k, 72, n + k + 1, 73, n }
+                    .Concat(Enumerable.Range(0, n + k + 1).SelectMany(i => new object[] { 40, Math.Clamp(i - k, 0, n - k) })).Concat(Xy(l.V)));
             }
             else
             {
@@ -96,10 +94,10 @@ public partial class MeshModel
                 W("LWPOLYLINE", l, new object[] { 90, v.Count, 70, 0 }.Concat(Xy(v)));
             }
         }
-        File.WriteAllLines(dxffile, o.Concat(new object[] { 0, "ENDSEC", 0, "EOF" }).Select(S));
+        File.WriteAllLines(dxffile, o.Concat(new object[] { 0, "ENDSEC", 0, "EOF" }).Select(x => FormattableString.Invariant($"{x}")));
     });
 
-    // Writes .shp, .shx and .dbf (one numeric ID field, the first id0), a shape a part (type 3 polyline, 5 polygon).
+    // .shp, .shx and .dbf (a numeric ID from id0); a shape a part, type 3 polyline or 5 polygon.
     static void WriteShp(string f, int type, List<List<V2>> sh, int id0)
     {
         string b = Path.ChangeExtension(f, null);
@@ -111,7 +109,7 @@ public partial class MeshModel
             I(w, 9994, 0, 0, 0, 0, 0, len);
             w.Write(1000);
             w.Write(type);
-            Box(w, sh.SelectMany(p => p).DefaultIfEmpty().ToList());
+            Box(w, sh.SelectMany(p => p).ToList());
             w.Write(new byte[32]);
         }
         d.Write(new byte[] { 3, 125, 1, 1 });
@@ -129,7 +127,7 @@ public partial class MeshModel
             Box(s, sh[i]);
             foreach (int v in new[] { 1, sh[i].Count, 0 }) s.Write(v);
             foreach (var v in sh[i]) { s.Write(v.X); s.Write(v.Y); }
-            d.Write(Encoding.ASCII.GetBytes((i + id0).ToString().PadLeft(11)));
+            d.Write((i + id0).ToString().PadLeft(11).ToCharArray());
         }
         d.Write((byte)26);
     }
@@ -139,124 +137,65 @@ public partial class MeshModel
     {
         using var r = new BinaryReader(File.OpenRead(shpfile));
         int ly = LayerNo(Path.GetFileNameWithoutExtension(shpfile));
-        for (long p = 100; p + 8 < r.BaseStream.Length;)
+        for (long p = 100; p < r.BaseStream.Length;)
         {
             r.BaseStream.Position = p + 4;
             p += 8 + 2L * BinaryPrimitives.ReverseEndianness(r.ReadInt32());
-            int t = r.ReadInt32() % 10;
+            int t = r.ReadInt32();
             if (t == 1) Pt(r.ReadDouble(), r.ReadDouble());
             if (t != 3 && t != 5) continue;
             r.ReadBytes(32);
             int np = r.ReadInt32(), n = r.ReadInt32();
             var parts = Enumerable.Range(0, np).Select(_ => r.ReadInt32()).Append(n).ToList();
             var v = Enumerable.Range(0, n).Select(_ => new V2(r.ReadDouble(), r.ReadDouble())).ToList();
-            for (int i = 0; i < np; i++) if (parts[i + 1] - parts[i] > 1) AddPoly(5, v.GetRange(parts[i], parts[i + 1] - parts[i]), ly);
+            for (int i = 0; i < np; i++) AddPoly(5, v.GetRange(parts[i], parts[i + 1] - parts[i]), ly);
         }
     });
 
     public int ExportShpFile(string shpfile) => Try(() => WriteShp(shpfile, 3, Lns.Select(l => l.Type == 5 ? l.V : Chords(l)).ToList(), 1));
 
-    // Element rings go out clockwise, as shapefile polygons want, with the element number (from 0) as ID.
+    // Element rings go out clockwise (shapefile polygons), the element number (from 0) as ID.
     int MshShp(Mesh m, string f) => Try(() => WriteShp(f, 5, m.E.Select(e => e.Distinct().Append(e[0]).Reverse().Select(i => m.N[i]).ToList()).ToList(), 0));
     public int SaveMshToShpFile(int dno, string shpfile) => MshShp(Dms[dno - 1].Msh, shpfile);
     public int SaveMshToShpFile(string shpfile) => MshShp(Whole, shpfile);
 
-    // Rows: "points n", then "x y size type"; "lines total inLns", then a line a row: type layer fixed, counted lists of its point numbers (from 0),
-    // D and V (x y), its base's row (-1 none), counted parts (row rev) and counted nodes (rows past inLns: sub-lines not in Lns);
-    // "layers n", then "no name"; "domains n", then "type nloops" with each loop's counted (row rev) list, and the name on the next row.
-    public int ExportGeoFile(string geofile) => Try(() =>
-    {
-        var all = new List<Line>(Lns);
-        for (int i = 0; i < all.Count; i++)
-            foreach (var s in (all[i].Parts?.Select(p => p.L) ?? Enumerable.Empty<Line>()).Append(all[i].Base))
-                if (s != null && !all.Contains(s)) all.Add(s);
-        IEnumerable<object> Ch(List<(Line L, bool Rev)> c) => C(c?.SelectMany(e => new[] { all.IndexOf(e.L), e.Rev ? 1 : 0 }));
-        File.WriteAllLines(geofile, Pts.Select(p => J(new object[] { p.X, p.Y, p.Size, p.Type })).Prepend($"points {Pts.Count}")
-            .Append($"lines {all.Count} {Lns.Count}")
-            .Concat(all.Select(l => J(new object[] { l.Type, l.Layer, l.Fixed ? 1 : 0 }.Concat(C(l.P?.Select(p => Pts.IndexOf(p)))).Concat(C(l.D))
-                .Concat(C(l.V?.SelectMany(v => new[] { v.X, v.Y }))).Append(all.IndexOf(l.Base)).Concat(Ch(l.Parts)).Concat(C(l.Nodes)))))
-            .Append($"layers {LayerNames.Count}").Concat(LayerNames.Select(p => $"{p.Key} {p.Value}"))
-            .Append($"domains {Dms.Count}").Concat(Dms.SelectMany(d => new[] { J(new object[] { d.Type, d.Loops.Count }.Concat(d.Loops.SelectMany(Ch))), d.Name })));
-    });
-
+    // JSON of Pts, Lns, Dms (with meshes) and LayerNames; lines that others use come along ($ref) when not in Lns.
+    static readonly JsonSerializerOptions GeoJson = new() { IncludeFields = true, IgnoreReadOnlyProperties = true, ReferenceHandler = ReferenceHandler.Preserve };
+    public int ExportGeoFile(string geofile) => Try(() => File.WriteAllText(geofile, JsonSerializer.Serialize((Pts, Lns, Dms, LayerNames), GeoJson)));
     public int ImportGeoFile(string geofile) => Try(() =>
-    {
-        var rows = File.ReadAllLines(geofile);
-        int k = 0;
-        Queue<string> q = null;
-        void Q() => q = new Queue<string>(rows[k++].Split(' ', StringSplitOptions.RemoveEmptyEntries));
-        double N() => D(q.Dequeue());
-        List<double> L() => Enumerable.Range(0, (int)N()).Select(_ => N()).ToList();
-        IEnumerable<int> H() { Q(); q.Dequeue(); return Enumerable.Range(0, (int)N()); }
-        var pts = H().Select(_ => { Q(); return new Pnt { X = N(), Y = N(), Size = N(), Type = (int)N() }; }).ToList();
-        var all = H().Select(_ => new Line()).ToList();
-        int inLns = (int)N();
-        List<(Line, bool)> Ch(List<double> a) => a.Count == 0 ? null : Enumerable.Range(0, a.Count / 2).Select(i => (all[(int)a[2 * i]], a[2 * i + 1] == 1)).ToList();
-        foreach (var l in all)
-        {
-            Q();
-            (l.Type, l.Layer, l.Fixed) = ((int)N(), (int)N(), N() == 1);
-            var p = L(); var d = L(); var v = L(); int b = (int)N();
-            l.P = p.Select(i => pts[(int)i]).ToArray();
-            l.D = d.Count > 0 ? d.ToArray() : null;
-            l.V = v.Count > 0 ? Enumerable.Range(0, v.Count / 2).Select(i => new V2(v[2 * i], v[2 * i + 1])).ToList() : null;
-            l.Base = b < 0 ? null : all[b];
-            l.Parts = Ch(L());
-            l.Nodes = L();
-        }
-        var names = H().Select(_ => rows[k++].Split(' ', 2)).ToDictionary(s => int.Parse(s[0]), s => s[1]);
-        var dms = H().Select(_ => { Q(); return new Domain { Type = (int)N(), Loops = Enumerable.Range(0, (int)N()).Select(_ => Ch(L())).ToList(), Name = rows[k++] }; }).ToList();
-        (Pts, Lns, LayerNames, Dms) = (pts, all.Take(inLns).ToList(), names, dms);
-    });
+        (Pts, Lns, Dms, LayerNames) = JsonSerializer.Deserialize<(List<Pnt>, List<Line>, List<Domain>, Dictionary<int, string>)>(File.ReadAllText(geofile), GeoJson));
 
-    // Triangles (n4 = n3) get n3 as the mid node of their side n3n4; the centre is the mean of the distinct corners.
-    int Save9(Mesh m, string f) => Try(() =>
+    // Mesh8's numbering, then the centres (mean of the distinct corners) as n9.
+    int Save9(Mesh m, string f)
     {
-        var n = new List<V2>(m.N);
-        var mid = new Dictionary<(int, int), int>();
-        int Mid(int a, int b)
-        {
-            var key = (Math.Min(a, b), Math.Max(a, b));
-            if (a != b && !mid.TryGetValue(key, out a)) { mid[key] = a = n.Count; n.Add((m.N[key.Item1] + m.N[key.Item2]) * 0.5); }
-            return a;
-        }
-        var rows = m.E.Select(e => e.Concat(Enumerable.Range(0, 4).Select(j => Mid(e[j], e[(j + 1) % 4]))).ToList()).ToList();
-        foreach (var (r, e) in rows.Zip(m.E))
-        {
-            r.Add(n.Count);
-            n.Add(e.Distinct().Aggregate(new V2(), (s, i) => s + m.N[i]) * (1.0 / e.Distinct().Count()));
-        }
-        File.WriteAllLines(f, n.Select((p, i) => J(new object[] { i + 1, p.X, p.Y })).Prepend(n.Count.ToString())
-            .Append(rows.Count.ToString()).Concat(rows.Select((r, i) => J(r.Cast<object>().Prepend(i + 1)))));
-    });
+        var (n, e) = Mesh8(m);
+        var c = m.E.Select(x => x.Distinct().Aggregate(new V2(), (s, i) => s + m.N[i]) * (1.0 / x.Distinct().Count()));
+        return SaveMsh(new Mesh { N = n.Concat(c).ToList(), E = e.Select((x, i) => x.Append(n.Count + i).ToArray()).ToList() }, f);
+    }
     public int Save9NodeMshToFile(int dno, string mshfile) => Save9(Dms[dno - 1].Msh, mshfile);
     public int Save9NodeMshToFile(string mshfile) => Save9(Whole, mshfile);
 
     public int GetNumptOnPolyline(int no) => Lns[no - 1].V.Count;
-    public int GetNumptOnSpline(int no) => Lns[no - 1].V.Count;
+    public int GetNumptOnSpline(int no) => GetNumptOnPolyline(no);
 
-    // The whole mesh becomes the beams of every line, each at most size long, ends shared (within Eps); a 3-node beam is "end end middle".
+    // The whole mesh: beams of at most size on every line, ends shared; a 3-node beam is "end end middle".
     int Beams(string f, double size, bool three)
     {
         if (ImportDxfFile(f) != 0) return -1;
         Whole = new Mesh();
         var w = Whole.N;
-        int End(V2 p)
-        {
-            int i = w.FindIndex(q => V2.Dist(p, q) < Eps);
-            if (i < 0) w.Add(p);
-            return i < 0 ? w.Count - 1 : i;
-        }
         foreach (var l in Lns)
         {
-            int n = Math.Max(1, (int)Math.Ceiling(Len(l) / size - 1e-9)), a = End(Pos(l, 0));
-            for (int j = 1; j <= n; a = Whole.B[^1][1], j++)
+            int k = three ? 2 : 1, n = k * (int)Math.Ceiling(Len(l) / size - 1e-9);
+            var p = new List<int>();
+            for (int j = 0; j <= n; j++)
             {
-                int b = j == n ? End(Pos(l, 1)) : w.Count;
-                if (j < n) w.Add(Pos(l, j / (double)n));
-                if (three) w.Add(Pos(l, (j - 0.5) / n));
-                Whole.B.Add(three ? new[] { a, b, w.Count - 1 } : new[] { a, b });
+                V2 v = Pos(l, j / (double)n);
+                int i = j % n == 0 ? w.FindIndex(q => V2.Dist(v, q) < Eps) : -1;
+                if (i < 0) w.Add(v);
+                p.Add(i < 0 ? w.Count - 1 : i);
             }
+            for (int j = 0; j < n; j += k) Whole.B.Add(three ? new[] { p[j], p[j + 2], p[j + 1] } : new[] { p[j], p[j + 1] });
         }
         return Whole.B.Count;
     }
@@ -265,25 +204,26 @@ public partial class MeshModel
 
     public void SetPolylineMeshPars(double ang, double dis, bool keepEnd) => (PlAng, PlDis, PlKeep) = (ang, dis, keepEnd);
 
-    // Vertices turning by more than PlAng become nodes unless nearer than PlDis (along the line) to the last one kept or, when PlKeep, to an end
-    // (the ends are always nodes); the spans between are split evenly at about size.
+    // Nodes: the ends, and vertices turning more than PlAng, PlDis along the line past the last node (the start counts when PlKeep)
+    // and, when PlKeep, before the end; spans split evenly at about size.
     public List<double> PolylineNodes(Line l, double size)
     {
         double tot = Len(l), s = 0;
-        var key = new List<double> { 0 };
-        for (int i = 1; i < l.V.Count - 1 && tot > 0; i++)
+        var key = new List<double> { PlKeep ? 0 : -PlDis };
+        for (int i = 1; i < l.V.Count - 1; i++)
         {
             V2 a = l.V[i] - l.V[i - 1], b = l.V[i + 1] - l.V[i];
             s += a.Len;
-            double last = key.Count > 1 || PlKeep ? key[^1] * tot : -1e300;
-            if (Math.Abs(Math.Atan2(V2.Cross(a, b), V2.Dot(a, b))) > PlAng * Deg && s - last >= PlDis && (!PlKeep || tot - s >= PlDis)) key.Add(s / tot);
+            if (Math.Abs(Math.Atan2(V2.Cross(a, b), V2.Dot(a, b))) > PlAng * Deg && s - key[^1] >= PlDis && (!PlKeep || tot - s >= PlDis)) key.Add(s);
         }
-        key.Add(1);
+        key[0] = 0;
+        key.Add(tot);
         var res = new List<double> { 0 };
         for (int i = 1; i < key.Count; i++)
         {
-            int n = Math.Max(1, (int)Math.Round((key[i] - key[i - 1]) * tot / size));
-            res.AddRange(Enumerable.Range(1, n).Select(j => key[i - 1] + (key[i] - key[i - 1]) * j / n));
+            double a = key[i - 1], d = key[i] - a;
+            int n = Math.Max(1, (int)Math.Round(d / size));
+            res.AddRange(Enumerable.Range(1, n).Select(j => (a + d * j / n) / tot));
         }
         res[^1] = 1;
         return res;

@@ -200,11 +200,11 @@ public partial class MeshModel
     public double GetElementArea(int eno) => Geo.Area(Corners(Whole, eno));
 
     // Corners keep their numbers; the mid-side nodes follow, a shared side's once; a triangle's zero side n3n4 has n3 as its mid-side node.
-    (List<V2> n, List<int[]> e) Mesh8()
+    (List<V2> n, List<int[]> e) Mesh8(Mesh m)
     {
-        var n = Whole.N.ToList();
+        var n = m.N.ToList();
         var mids = new Dictionary<(int, int), int>();
-        var e = Whole.E.Select(el => el.Concat(Enumerable.Range(0, 4).Select(k =>
+        var e = m.E.Select(el => el.Concat(Enumerable.Range(0, 4).Select(k =>
         {
             int a = el[k], b = el[(k + 1) % 4];
             if (a == b) return a;
@@ -214,10 +214,10 @@ public partial class MeshModel
         return (n, e);
     }
 
-    public int GetNumOfNodes8() => Mesh8().n.Count;
+    public int GetNumOfNodes8() => Mesh8(Whole).n.Count;
     public (double[] nodes, int[] elements) Get8NodeMesh()
     {
-        var (n, e) = Mesh8();
+        var (n, e) = Mesh8(Whole);
         return (n.SelectMany(p => new[] { p.X, p.Y }).ToArray(), e.SelectMany(x => x).ToArray());
     }
 
