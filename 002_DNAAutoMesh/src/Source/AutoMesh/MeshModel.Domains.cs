@@ -32,7 +32,7 @@ public partial class MeshModel
 
     Pnt At(V2 x) => PointAt(x.X, x.Y);
 
-    // Cuts the lines f picks where they cross into sptlines, in their place in Lns.
+    // Cuts the lines f picks where they cross, into sptlines in their place.
     List<Line> Cut(Func<Line, bool> f)
     {
         var ls = Lns.Where(f).ToList();
@@ -121,7 +121,7 @@ public partial class MeshModel
             var ls = p.Select((q, i) => AddAStLine(q, p[(i + 1) % p.Count], 1)).ToArray();
             return AddADomain(ls.Length, ls);
         }
-        catch (Exception) { return 0; }
+        catch { return 0; }
     }
 
     // Takes over src's lines ls, their points and the domains ds (the wrappers dispose src afterwards).
@@ -203,15 +203,16 @@ public partial class MeshModel
     // Signed area and centroid of loops (holes count negative).
     double Cen(IEnumerable<List<(Line L, bool Rev)>> loops, out double cx, out double cy)
     {
-        double a = 0, x = 0, y = 0;
+        double a = 0;
+        var m = new V2();
         foreach (var p in loops.Select(LoopPoly))
             for (int i = 0; i < p.Count; i++)
             {
                 V2 u = p[i], v = p[(i + 1) % p.Count];
-                double c = V2.Cross(u, v);
-                a += c / 2; x += (u.X + v.X) * c / 6; y += (u.Y + v.Y) * c / 6;
+                a += V2.Cross(u, v) / 2;
+                m += (u + v) * (V2.Cross(u, v) / 6);
             }
-        cx = a == 0 ? 0 : x / a; cy = a == 0 ? 0 : y / a;
+        (cx, cy) = a == 0 ? (0, 0) : (m.X / a, m.Y / a);
         return a;
     }
 
