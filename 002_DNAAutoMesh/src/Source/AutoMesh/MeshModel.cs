@@ -22,11 +22,7 @@ public partial class MeshModel
         return p;
     }
 
-    public Pnt PointAt(double x, double y)
-    {
-        foreach (var p in Pts) if (Math.Abs(p.X - x) < Eps && Math.Abs(p.Y - y) < Eps && V2.Dist(p.V, new V2(x, y)) < Eps) return p;
-        return NewPoint(x, y);
-    }
+    public Pnt PointAt(double x, double y) => Pts.FirstOrDefault(p => V2.Dist(p.V, new V2(x, y)) < Eps) ?? NewPoint(x, y);
 
     public int AddLine(Line l)
     {
