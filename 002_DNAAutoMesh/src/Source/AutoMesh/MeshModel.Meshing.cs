@@ -10,31 +10,27 @@ public partial class MeshModel
 {
     public double MeshSize, InnerSize;
 
-    public int ImportMshFile(string mshfile)
-    {
-        try
-        {
-            var w = File.ReadAllText(mshfile).Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(s => double.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-            int p = 0;
-            List<double[]> Rows(int cols) => Enumerable.Range(0, (int)w[p++]).Select(_ => w[p..(p += cols)][1..]).ToList();
-            var m = new Mesh { N = Rows(3).Select(r => new V2(r[0], r[1])).ToList(), E = Rows(5).Select(r => r.Select(x => (int)x).ToArray()).ToList() };
-            if (p < w.Length) m.B = Rows((w.Length - p - 1) / (int)w[p]).Select(r => r.Select(x => (int)x).ToArray()).ToList();
-            Whole = m;
-            return 0;
-        }
-        catch { return 1; }
-    }
+    Mesh M(int dno) => dno > 0 ? Dms[dno - 1].Msh : Whole; // 0: the whole mesh
 
-    static int SaveMsh(Mesh m, string f)
+    public int ImportMshFile(string mshfile) => Try(() =>
     {
+        var w = File.ReadAllText(mshfile).Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(D).ToArray();
+        int p = 0;
+        List<double[]> Rows(int cols) => Enumerable.Range(0, (int)w[p++]).Select(_ => w[p..(p += cols)][1..]).ToList();
+        List<int[]> Refs(int cols) => Rows(cols).Select(r => r.Select(x => (int)x).ToArray()).ToList();
+        var m = new Mesh { N = Rows(3).Select(r => new V2(r[0], r[1])).ToList(), E = Refs(5) };
+        if (p < w.Length) m.B = Refs((w.Length - p - 1) / (int)w[p]);
+        Whole = m;
+    });
+
+    public int SaveMshToFile(int dno, string mshfile)
+    {
+        var m = M(dno);
         static string Block<T>(List<T> l, Func<T, string> s) => l.Count + "\n" + string.Concat(l.Select((x, i) => $"{i + 1} {s(x)}\n"));
-        try { File.WriteAllText(f, Block(m.N, p => FormattableString.Invariant($"{p.X} {p.Y}")) + Block(m.E, e => string.Join(" ", e)) + (m.B.Count > 0 ? Block(m.B, b => string.Join(" ", b)) : "")); }
-        catch { return 1; }
-        return 0;
+        return Try(() => File.WriteAllText(mshfile, Block(m.N, p => J(new object[] { p.X, p.Y })) + Block(m.E, e => string.Join(" ", e)) + (m.B.Count > 0 ? Block(m.B, b => string.Join(" ", b)) : "")));
     }
 
-    public int SaveMshToFile(int dno, string mshfile) => SaveMsh(Dms[dno - 1].Msh, mshfile);
-    public int SaveMshToFile(string mshfile) => SaveMsh(Whole, mshfile);
+    public int SaveMshToFile(string mshfile) => SaveMshToFile(0, mshfile);
 
     public void RemoveAll()
     {
@@ -81,9 +77,8 @@ public partial class MeshModel
     {
         const int M = 200;
         var l = Lns[no - 1];
-        double len = Len(l);
         var c = new double[M + 1];
-        for (int i = 1; i <= M; i++) c[i] = c[i - 1] + len / M / h(Pos(l, (i - 0.5) / M));
+        for (int i = 1; i <= M; i++) c[i] = c[i - 1] + Len(l) / M / h(Pos(l, (i - 0.5) / M));
         int n = Math.Max(1, (int)Math.Round(c[M]));
         l.Nodes = Enumerable.Range(0, n + 1).Select(k =>
         {
@@ -128,19 +123,18 @@ public partial class MeshModel
         return p;
     }
 
+    // Unmeshed lines get nodes by h; points and lines inside that the domain does not use become fixed nodes and chains.
     public int MeshDomain(int dno, int place, bool quads, Func<V2, double> h, int nx = 0, int ny = 0, Action<int, int> progress = null)
     {
         var d = Dms[dno - 1];
         var own = d.Loops.SelectMany(x => x).Select(e => e.L).ToHashSet();
         foreach (var l in own) if (l.Nodes.Count == 0) MeshLineBy(Lns.IndexOf(l) + 1, h);
         var loops = d.Loops.Select(lp => lp.SelectMany(e => LineNodes(e.L, e.Rev).SkipLast(1)).ToList()).ToList();
-        bool In(V2 p) => Geo.Inside(loops[0], p) && !loops.Skip(1).Any(x => Geo.Inside(x, p));
+        bool In(V2 p) => loops.Count(x => Geo.Inside(x, p)) % 2 == 1;
         var pts = Pts.Where(p => !Lns.Any(l => l.P.Contains(p)) && In(p.V)).Select(p => p.V).ToList();
         var chains = Lns.Where(l => !own.Contains(l) && l.Nodes.Count > 1 && In(Pos(l, 0.5))).Select(l => LineNodes(l, false)).ToList();
-        var m = Mesher.Run(loops, pts, chains, h, place, quads, true, nx, ny, progress);
-        if (m == null || m.E.Count == 0) return 1;
-        d.Msh = m;
-        return 0;
+        d.Msh = Mesher.Run(loops, pts, chains, h, place, quads, true, nx, ny, progress) ?? new Mesh();
+        return d.Msh.E.Count > 0 ? 0 : 1;
     }
 
     // alg 0 paving (advancing front, quads), 1 Delaunay, 2 advancing front; lines without nodes get them at the mesh size, the inside the
@@ -156,91 +150,66 @@ public partial class MeshModel
 
     public int GenMeshAllDomains(int alg) => Enumerable.Range(1, Dms.Count).Count(d => GenMeshInDomain(d, alg) != 0);
 
-    public int GetNumOfNodes() => Whole.N.Count;
-    public int GetNumOfNodes(int dno) => Dms[dno - 1].Msh.N.Count;
-    public int GetNumOfElements() => Whole.E.Count;
-    public int GetNumOfElements(int dno) => Dms[dno - 1].Msh.E.Count;
+    public int GetNumOfNodes(int dno = 0) => M(dno).N.Count;
+    public int GetNumOfElements(int dno = 0) => M(dno).E.Count;
 
+    // A shared line's nodes are the same points in both meshes.
     public void MergeMeshes()
     {
         Whole = new Mesh();
-        var at = new Dictionary<(long, long), int>();
-        int Join(V2 p)
-        {
-            long x = (long)Math.Floor(p.X / Eps), y = (long)Math.Floor(p.Y / Eps);
-            for (long i = x - 1; i <= x + 1; i++)
-                for (long j = y - 1; j <= y + 1; j++)
-                    if (at.TryGetValue((i, j), out int k) && V2.Dist(Whole.N[k], p) < Eps) return k;
-            Whole.N.Add(p);
-            return at[(x, y)] = Whole.N.Count - 1;
-        }
+        var at = new Dictionary<(double, double), int>();
         for (int d = 0; d < Dms.Count; d++)
         {
             var m = Dms[d].Msh;
-            var map = m.N.Select(Join).ToArray();
+            var map = m.N.Select(p => Mesher.At(Whole.N, at, p)).ToArray();
             Whole.E.AddRange(m.E.Select(e => e.Select(n => map[n]).ToArray()));
             Whole.Dom.AddRange(m.E.Select(_ => d + 1));
         }
     }
 
-    static List<V2> Corners(Mesh m, int eno) => m.E[eno].Distinct().Select(n => m.N[n]).ToList();
+    List<V2> Corners(int dno, int eno) => M(dno).E[eno].Distinct().Select(n => M(dno).N[n]).ToList();
 
-    static void Centroid(Mesh m, int eno, out double cx, out double cy)
+    public void GetElementCentroid(int dno, int eno, out double cx, out double cy)
     {
-        var p = Corners(m, eno);
+        var p = Corners(dno, eno);
         V2 s = new();
         for (int i = 0; i < p.Count; i++) s += (p[i] + p[(i + 1) % p.Count]) * V2.Cross(p[i], p[(i + 1) % p.Count]);
         s *= 1 / (6 * Geo.Area(p));
         (cx, cy) = (s.X, s.Y);
     }
 
-    public void GetElementCentroid(int dno, int eno, out double cx, out double cy) => Centroid(Dms[dno - 1].Msh, eno, out cx, out cy);
-    public void GetElementCentroid(int eno, out double cx, out double cy) => Centroid(Whole, eno, out cx, out cy);
-    public double GetElementArea(int dno, int eno) => Geo.Area(Corners(Dms[dno - 1].Msh, eno));
-    public double GetElementArea(int eno) => Geo.Area(Corners(Whole, eno));
+    public void GetElementCentroid(int eno, out double cx, out double cy) => GetElementCentroid(0, eno, out cx, out cy);
+    public double GetElementArea(int dno, int eno) => Geo.Area(Corners(dno, eno));
+    public double GetElementArea(int eno) => GetElementArea(0, eno);
 
     // Corners keep their numbers; the mid-side nodes follow, a shared side's once; a triangle's zero side n3n4 has n3 as its mid-side node.
     (List<V2> n, List<int[]> e) Mesh8()
     {
         var n = Whole.N.ToList();
         var mids = new Dictionary<(int, int), int>();
-        var e = Whole.E.Select(el => el.Concat(Enumerable.Range(0, 4).Select(k =>
-        {
-            int a = el[k], b = el[(k + 1) % 4];
-            if (a == b) return a;
-            if (!mids.TryGetValue((Math.Min(a, b), Math.Max(a, b)), out int i)) { mids[(Math.Min(a, b), Math.Max(a, b))] = i = n.Count; n.Add((n[a] + n[b]) * 0.5); }
-            return i;
-        })).ToArray()).ToList();
+        var e = Whole.E.Select(el => el.Concat(el.Select((a, k) => a == el[(k + 1) % 4] ? a : Mesher.Mid(n, mids, a, el[(k + 1) % 4]))).ToArray()).ToList();
         return (n, e);
     }
 
+    static double[] Xy(List<V2> n) => n.SelectMany(p => new[] { p.X, p.Y }).ToArray();
     public int GetNumOfNodes8() => Mesh8().n.Count;
-    public (double[] nodes, int[] elements) Get8NodeMesh()
-    {
-        var (n, e) = Mesh8();
-        return (n.SelectMany(p => new[] { p.X, p.Y }).ToArray(), e.SelectMany(x => x).ToArray());
-    }
-
-    public double[] GetMeshNodes(int dno) => Dms[dno - 1].Msh.N.SelectMany(p => new[] { p.X, p.Y }).ToArray();
-    public double[] GetMeshNodes() => Whole.N.SelectMany(p => new[] { p.X, p.Y }).ToArray();
-    public int[] GetMeshElements(int dno) => Dms[dno - 1].Msh.E.SelectMany(e => e).ToArray();
-    public (int[] elements, int[] domains) GetMeshElements() => (Whole.E.SelectMany(e => e).ToArray(), Whole.E.Select((e, i) => i < Whole.Dom.Count ? Whole.Dom[i] : 0).ToArray());
+    public (double[] nodes, int[] elements) Get8NodeMesh() => (Xy(Mesh8().n), Mesh8().e.SelectMany(x => x).ToArray());
+    public double[] GetMeshNodes(int dno = 0) => Xy(M(dno).N);
+    public int[] GetMeshElements(int dno) => M(dno).E.SelectMany(e => e).ToArray();
+    public (int[] elements, int[] domains) GetMeshElements() => (GetMeshElements(0), Whole.E.Select((e, i) => i < Whole.Dom.Count ? Whole.Dom[i] : 0).ToArray());
 
     // The first loop is the outer boundary, the others holes; the inner size is the mean boundary spacing.
     public int GenMeshByBoundaryNodes(int nloops, int[] counts, double[] xy, int alg)
     {
-        var loops = Enumerable.Range(0, nloops).Select(i => Enumerable.Range(counts.Take(i).Sum(), counts[i]).Select(j => new V2(xy[2 * j], xy[2 * j + 1])).ToList()).ToList();
-        double h = loops.Sum(l => l.Select((p, j) => V2.Dist(p, l[(j + 1) % l.Count])).Sum()) / counts.Take(nloops).Sum();
+        var p = xy.Chunk(2).Select(c => new V2(c[0], c[1])).ToList();
+        var loops = counts.Select((n, i) => p.Skip(counts.Take(i).Sum()).Take(n).ToList()).ToList();
+        double h = loops.Sum(l => l.Select((q, j) => V2.Dist(q, l[(j + 1) % l.Count])).Sum()) / p.Count;
         var m = Mesher.Run(loops, new(), new(), _ => h, alg == 1 ? 0 : 1, alg == 0);
         if (m == null) return 1;
         Whole = m;
         return 0;
     }
 
-    public void SetMesh(int numnp, double[] xy, int numel, int[] elements)
-    {
-        Whole = new Mesh();
-        for (int i = 0; i < numnp; i++) Whole.N.Add(new V2(xy[2 * i], xy[2 * i + 1]));
-        for (int i = 0; i < numel; i++) Whole.E.Add(elements[(4 * i)..(4 * i + 4)]);
-    }
+    public void SetMesh(int numnp, double[] xy, int numel, int[] elements) =>
+        Whole = new Mesh { N = xy.Chunk(2).Take(numnp).Select(p => new V2(p[0], p[1])).ToList(), E = elements.Chunk(4).Take(numel).ToList() };
 }
