@@ -10,7 +10,7 @@ public partial class MeshModel
 {
     public double MeshSize, InnerSize;
 
-    Mesh M(int dno) => dno > 0 ? Dms[dno - 1].Msh : Whole; // 0: the whole mesh
+    Mesh M(int dno) => dno > 0 ? D(dno).Msh : Whole; // 0: the whole mesh
 
     public int ImportMshFile(string mshfile) => Try(() =>
     {
@@ -38,11 +38,11 @@ public partial class MeshModel
         Whole = new Mesh();
     }
 
-    public void RemoveMesh(int dno) => Dms[dno - 1].Msh = new Mesh();
+    public void RemoveMesh(int dno) => D(dno).Msh = new Mesh();
     public void RemoveMesh()
     {
         Whole = new Mesh();
-        foreach (var d in Dms) d.Msh = new Mesh();
+        Dms.ForEach(d => d.Msh = new Mesh());
     }
     public bool GetFixedOption(int no) => Lns[no - 1].Fixed;
     public void SetFixedOption(int no, bool bfixed) => Lns[no - 1].Fixed = bfixed;
@@ -72,13 +72,14 @@ public partial class MeshModel
         for (int i = 0; i < Lns.Count; i++) if (!Lns[i].Fixed) MeshALine(i + 1, size, bEven);
     }
 
-    // Nodes spaced by the size function h.
+    // Nodes spaced by h.
     public void MeshLineBy(int no, Func<V2, double> h)
     {
         const int M = 200;
         var l = Lns[no - 1];
+        double len = Len(l);
         var c = new double[M + 1];
-        for (int i = 1; i <= M; i++) c[i] = c[i - 1] + Len(l) / M / h(Pos(l, (i - 0.5) / M));
+        for (int i = 1; i <= M; i++) c[i] = c[i - 1] + len / M / h(Pos(l, (i - 0.5) / M));
         int n = Math.Max(1, (int)Math.Round(c[M]));
         l.Nodes = Enumerable.Range(0, n + 1).Select(k =>
         {
@@ -94,15 +95,15 @@ public partial class MeshModel
 
     static bool Odd(List<(Line L, bool Rev)> lp) => lp.Sum(e => Math.Max(0, e.L.Nodes.Count - 1)) % 2 == 1;
 
-    // An odd loop gets one more interval, evenly spaced, on its longest free line, one used by no other domain first; returns the loops left odd.
+    // Odd loops get an interval more on their longest free line, unshared first; returns the loops left odd.
     public int AutoEvenNodesAdjust(int dno)
     {
-        foreach (var lp in Dms[dno - 1].Loops.Where(Odd))
+        foreach (var lp in D(dno).Loops.Where(Odd))
         {
-            var l = lp.Select(e => e.L).Where(l => !l.Fixed).OrderBy(l => Dms.Count(d => d.Loops.Any(x => x.Any(e => e.L == l)))).ThenByDescending(Len).FirstOrDefault();
+            var l = lp.Select(e => e.L).Where(l => !l.Fixed).OrderBy(l => Dms.Count(d => LinesOf(d).Contains(l))).ThenByDescending(Len).FirstOrDefault();
             if (l != null) MeshALine(Lns.IndexOf(l) + 1, Math.Max(1, l.Nodes.Count - 1) + 1, 1);
         }
-        return Dms[dno - 1].Loops.Count(Odd);
+        return D(dno).Loops.Count(Odd);
     }
 
     public int AutoEvenNodesAdjust()
@@ -114,7 +115,7 @@ public partial class MeshModel
     public void SetInternalMeshsize(double size) => InnerSize = size;
     public void SetMeshSize(double size) => MeshSize = size;
 
-    // A line's nodes as points, its end points exact.
+    // A line's nodes, its ends exact.
     List<V2> LineNodes(Line l, bool rev)
     {
         var p = l.Nodes.Select(r => Pos(l, r)).ToList();
@@ -123,11 +124,11 @@ public partial class MeshModel
         return p;
     }
 
-    // Unmeshed lines get nodes by h; points and lines inside that the domain does not use become fixed nodes and chains.
+    // Points and lines inside that the domain doesn't use become fixed nodes and chains.
     public int MeshDomain(int dno, int place, bool quads, Func<V2, double> h, int nx = 0, int ny = 0, Action<int, int> progress = null)
     {
-        var d = Dms[dno - 1];
-        var own = d.Loops.SelectMany(x => x).Select(e => e.L).ToHashSet();
+        var d = D(dno);
+        var own = LinesOf(d);
         foreach (var l in own) if (l.Nodes.Count == 0) MeshLineBy(Lns.IndexOf(l) + 1, h);
         var loops = d.Loops.Select(lp => lp.SelectMany(e => LineNodes(e.L, e.Rev).SkipLast(1)).ToList()).ToList();
         bool In(V2 p) => loops.Count(x => Geo.Inside(x, p)) % 2 == 1;
@@ -137,11 +138,10 @@ public partial class MeshModel
         return d.Msh.E.Count > 0 ? 0 : 1;
     }
 
-    // alg 0 paving (advancing front, quads), 1 Delaunay, 2 advancing front; lines without nodes get them at the mesh size, the inside the
-    // internal size; unset sizes fall back to each other, then to the boundary spacing (a fortieth of the boundary for lines).
+    // alg 0 paving, 1 Delaunay, 2 front; unset sizes fall back to each other, then to the boundary (lines: a fortieth).
     public int GenMeshInDomain(int dno, int alg)
     {
-        var ls = Dms[dno - 1].Loops.SelectMany(x => x).Select(e => e.L).ToList();
+        var ls = LinesOf(D(dno));
         double per = ls.Sum(Len), hs = MeshSize > 0 ? MeshSize : InnerSize > 0 ? InnerSize : per / 40;
         foreach (var l in ls) if (l.Nodes.Count == 0) MeshLineBy(Lns.IndexOf(l) + 1, _ => hs);
         double hi = InnerSize > 0 ? InnerSize : MeshSize > 0 ? MeshSize : per / ls.Sum(l => l.Nodes.Count - 1);
@@ -153,7 +153,7 @@ public partial class MeshModel
     public int GetNumOfNodes(int dno = 0) => M(dno).N.Count;
     public int GetNumOfElements(int dno = 0) => M(dno).E.Count;
 
-    // A shared line's nodes are the same points in both meshes.
+    // Shared lines' nodes are equal in both meshes.
     public void MergeMeshes()
     {
         Whole = new Mesh();
@@ -182,7 +182,7 @@ public partial class MeshModel
     public double GetElementArea(int dno, int eno) => Geo.Area(Corners(dno, eno));
     public double GetElementArea(int eno) => GetElementArea(0, eno);
 
-    // Corners keep their numbers; the mid-side nodes follow, a shared side's once; a triangle's zero side n3n4 has n3 as its mid-side node.
+    // Corners keep their numbers, mid-side nodes follow; a triangle's n3n4 mid-node is n3.
     (List<V2> n, List<int[]> e) Mesh8()
     {
         var n = Whole.N.ToList();
@@ -198,16 +198,15 @@ public partial class MeshModel
     public int[] GetMeshElements(int dno) => M(dno).E.SelectMany(e => e).ToArray();
     public (int[] elements, int[] domains) GetMeshElements() => (GetMeshElements(0), Whole.E.Select((e, i) => i < Whole.Dom.Count ? Whole.Dom[i] : 0).ToArray());
 
-    // The first loop is the outer boundary, the others holes; the inner size is the mean boundary spacing.
+    // Inner size: the mean boundary spacing.
     public int GenMeshByBoundaryNodes(int nloops, int[] counts, double[] xy, int alg)
     {
         var p = xy.Chunk(2).Select(c => new V2(c[0], c[1])).ToList();
         var loops = counts.Select((n, i) => p.Skip(counts.Take(i).Sum()).Take(n).ToList()).ToList();
         double h = loops.Sum(l => l.Select((q, j) => V2.Dist(q, l[(j + 1) % l.Count])).Sum()) / p.Count;
         var m = Mesher.Run(loops, new(), new(), _ => h, alg == 1 ? 0 : 1, alg == 0);
-        if (m == null) return 1;
-        Whole = m;
-        return 0;
+        Whole = m ?? Whole;
+        return m == null ? 1 : 0;
     }
 
     public void SetMesh(int numnp, double[] xy, int numel, int[] elements) =>

@@ -7,16 +7,12 @@ namespace automesh2dcs;
 // The one mesher of both wrappers.
 public static class Mesher
 {
-    // loops: boundary node loops, the outer first (counter-clockwise), holes (clockwise; either way is taken); their nodes are never moved, split or added to.
-    // pts: fixed inner nodes; chains: fixed inner node chains (constraint lines); h: the size wanted at a place.
-    // place: 0 Delaunay refinement, 1 advancing front, 2 grid of nx x ny; quads: split into quads, else triangles; smooth: smoothing at the end.
-    // progress(stage, numel): stage 2 inner nodes, 3 elements, 4 smoothing.
-    // The result's nodes are the loops' nodes in order, then pts, the chains' nodes (one at an earlier node is that node), then the inner nodes.
-    // null where a boundary or chain cannot be triangulated (a node on another's side, crossing sides).
+    // loops: boundary node loops (kept), outer first, then holes; pts, chains: fixed inner nodes and chains; place: 0 Delaunay, 1 front, 2 nx x ny grid.
+    // Nodes: the loops', pts', chains' (shared ones once), then inner ones; null where a loop or chain cannot be recovered.
     public static Mesh Run(List<List<V2>> loops, List<V2> pts, List<List<V2>> chains, Func<V2, double> h, int place, bool quads, bool smooth = true,
         int nx = 0, int ny = 0, Action<int, int> progress = null)
     {
-        quads &= loops.All(l => l.Count >= 5); // a loop of under 5 nodes gives no quad split: triangles then
+        quads &= loops.All(l => l.Count >= 5); // under 5 nodes: no quad split
         var c = new Cdt();
         var mid = new Dictionary<(int, int), int>();
         var ids = new Dictionary<(double, double), int>();
@@ -44,7 +40,6 @@ public static class Mesher
         if (place == 1) c.Front(cl.Select((l, i) => (Geo.Area(polys[i]) > 0) == (i == 0) ? l : Enumerable.Reverse(l).ToList()).ToList(), hh);
         if (place == 2)
         {
-            if (nx < 1 || ny < 1) (nx, ny) = ((int)Math.Ceiling((x1 - x0) / hh(o)), (int)Math.Ceiling((y1 - y0) / hh(o)));
             if (quads) (nx, ny) = ((nx + 1) / 2, (ny + 1) / 2);
             double dx = (x1 - x0) / nx, dy = (y1 - y0) / ny;
             foreach (var q in Enumerable.Range(0, (nx + 1) * (ny + 1)).Select(i => new V2(x0 + i / (ny + 1) * dx, y0 + i % (ny + 1) * dy)))
@@ -58,7 +53,7 @@ public static class Mesher
             var e = v.Select((a, k) => Mid(c.P, mid, a, v[(k + 1) % 3])).ToArray();
             int g = c.P.Count;
             c.P.Add(c.Cen(v));
-            // Three quads through the mid-points and the centre; a side an odd loop leaves unsplit (-1) gives two quads and a triangle.
+            // three quads; an odd loop's unsplit side (-1) gives two quads and a triangle
             for (int k = 0; k < 3; k++) m.E.Add(new[] { v[k], e[k] < 0 ? v[(k + 1) % 3] : e[k], g, e[(k + 2) % 3] < 0 ? g : e[(k + 2) % 3] });
         }
         progress?.Invoke(2, m.E.Count);
@@ -72,33 +67,33 @@ public static class Mesher
 
     static (int, int) K(int a, int b) => a < b ? (a, b) : (b, a);
 
-    // The node of n at p, added where there is none (at: the nodes by place).
+    // p's node in n, added if new.
     public static int At(List<V2> n, Dictionary<(double, double), int> at, V2 p)
     {
         if (!at.TryGetValue((p.X, p.Y), out int i)) { at[(p.X, p.Y)] = i = n.Count; n.Add(p); }
         return i;
     }
 
-    // The node at the middle of a-b, added once (mid: the nodes made so far).
+    // The mid-node of a-b, added once.
     public static int Mid(List<V2> n, Dictionary<(int, int), int> mid, int a, int b)
     {
         if (!mid.TryGetValue(K(a, b), out int r)) { mid[K(a, b)] = r = n.Count; n.Add((n[a] + n[b]) * 0.5); }
         return r;
     }
 
-    // The start of every second node of a loop: the skipped nodes turn least, so corners are kept.
+    // Every second node starts here: the skipped nodes turn least.
     static int Start(List<V2> P, List<int> l)
     {
         int n = l.Count;
-        var turn = Enumerable.Range(0, n).Select(i =>
+        double Turn(int i)
         {
-            V2 a = P[l[i]] - P[l[(i + n - 1) % n]], b = P[l[(i + 1) % n]] - P[l[i]];
+            V2 a = P[l[i % n]] - P[l[(i + n - 1) % n]], b = P[l[(i + 1) % n]] - P[l[i % n]];
             return Math.Abs(Math.Atan2(V2.Cross(a, b), V2.Dot(a, b)));
-        }).ToList();
-        return Enumerable.Range(0, n).MinBy(s => Enumerable.Range(0, n / 2).Sum(i => turn[(s + 2 * i + 1) % n]) - 1e-9 * turn[s]);
+        }
+        return Enumerable.Range(0, n).MinBy(s => Enumerable.Range(0, n / 2).Sum(i => Turn(s + 2 * i + 1)) - 1e-9 * Turn(s));
     }
 
-    // Every second node of a loop (from s) or chain; mid holds the skipped node of each coarse side, -1 where an odd count leaves none.
+    // Every second node from s; mid: each coarse side's skipped node, -1 for none.
     static List<int> Every2(List<int> l, bool closed, Dictionary<(int, int), int> mid, int s)
     {
         int n = l.Count, m = closed ? n : n - 1;
@@ -119,7 +114,7 @@ public static class Mesher
         public bool Dead, In;
     }
 
-    // A constrained Delaunay triangulation grown by Bowyer-Watson insertion; the outside is kept (a convex hull for walking), In marks the domain.
+    // Constrained Delaunay by Bowyer-Watson inside a super triangle; In marks the domain.
     class Cdt
     {
         public List<V2> P = new();
@@ -168,24 +163,22 @@ public static class Mesher
             return t;
         }
 
-        // Inserts node i into t's cavity, not crossing constrained edges; false (nothing changed) where the cavity is not star-shaped
-        // or has a node nearer than r.
+        // Node i into t's cavity (not across constraints); false, nothing changed, where not star-shaped or a node is nearer than r.
         public bool Insert(int i, Tri t, double r = 0)
         {
             V2 p = P[i];
             var cav = new List<Tri> { t };
-            var inC = new HashSet<Tri> { t };
             var bd = new List<(int a, int b, Tri o)>();
             for (int q = 0; q < cav.Count; q++)
                 for (int k = 0; k < 3; k++)
                 {
                     Tri c = cav[q], u = c.N[k];
                     int a = c.V[k], b = c.V[(k + 1) % 3];
-                    if (inC.Contains(u)) continue;
-                    if (u != null && !Con.Contains(K(a, b)) && InCircle(u, p) > 0) { cav.Add(u); inC.Add(u); }
+                    if (cav.Contains(u)) continue;
+                    if (u != null && !Con.Contains(K(a, b)) && InCircle(u, p) > 0) cav.Add(u);
                     else bd.Add((a, b, u));
                 }
-            if (bd.Any(e => inC.Contains(e.o) || Orient(e.a, e.b, p) <= 0 || V2.Dist(P[e.a], p) < r)) return false;
+            if (bd.Any(e => cav.Contains(e.o) || Orient(e.a, e.b, p) <= 0 || V2.Dist(P[e.a], p) < r)) return false;
             foreach (var c in cav) c.Dead = true;
             var by = new Dictionary<int, Tri>();
             foreach (var (a, b, o) in bd) Link(by[a] = Add(a, b, i, t.In), 0, o);
@@ -193,7 +186,7 @@ public static class Mesher
             return true;
         }
 
-        // A new inner node at q (in t) unless outside or nearer than r to a node.
+        // A new inner node at q unless outside or nearer than r to a node.
         public bool Put(V2 q, Tri t = null, double r = 0)
         {
             t ??= Locate(q);
@@ -215,7 +208,7 @@ public static class Mesher
             }
         }
 
-        // Makes a-b an edge by flipping the edges that cross it (Sloan); false where a node lies on it.
+        // a-b made an edge by flipping the edges crossing it; false where a node lies on it.
         public bool Recover(int a, int b)
         {
             Con.Add(K(a, b));
@@ -229,7 +222,6 @@ public static class Mesher
                 var u = s.N[k];
                 int c = s.V[(k + 2) % 3], j = Array.IndexOf(u.V, y), d = u.V[(j + 2) % 3];
                 if (Orient(c, d, P[x]) * Orient(c, d, P[y]) >= 0) { q.Enqueue((x, y)); continue; }
-                // The flip: s = (c, x, d), u = (d, y, c).
                 Tri sa = s.N[(k + 2) % 3], sb = s.N[(k + 1) % 3], ua = u.N[(j + 1) % 3], ub = u.N[(j + 2) % 3];
                 s.V = new[] { c, x, d };
                 u.V = new[] { d, y, c };
@@ -241,36 +233,19 @@ public static class Mesher
             return Edge(a, b).Item1 != null;
         }
 
-        // Rows offset inward from the loops (the domain on their left) k h away, resampled at h, a node kept where none is nearer than 0.7 h.
+        // Rows offset k h inward (domain on the loops' left), a node kept where none is nearer than 0.7 h.
         public void Front(List<List<int>> loops, Func<V2, double> h)
         {
             static V2 U(V2 v) => v * (1 / Math.Max(v.Len, 1e-300));
             for (int k = 1, added = 1; added > 0; k++)
-            {
-                added = 0;
-                foreach (var l in loops)
+                added = loops.Sum(l => l.Select((v, i) =>
                 {
-                    int n = l.Count;
-                    var row = Enumerable.Range(0, n).Select(i =>
-                    {
-                        V2 p = P[l[i]], d = U(p - P[l[(i + n - 1) % n]]) + U(P[l[(i + 1) % n]] - p);
-                        return p + U(new V2(-d.Y, d.X)) * (k * h(p));
-                    }).ToList();
-                    for (int i = 0; i < n; i++)
-                    {
-                        V2 a = row[i], b = row[(i + 1) % n];
-                        int m = Math.Max(1, (int)Math.Round(V2.Dist(a, b) / h(a)));
-                        for (int s = 0; s < m; s++)
-                        {
-                            V2 q = a + (b - a) * (s / (double)m);
-                            if (Put(q, null, 0.7 * h(q))) added++;
-                        }
-                    }
-                }
-            }
+                    V2 p = P[v], d = U(p - P[l[(i + l.Count - 1) % l.Count]]) + U(P[l[(i + 1) % l.Count]] - p);
+                    return p + U(new V2(-d.Y, d.X)) * (k * h(p));
+                }).Count(q => Put(q, null, 0.7 * h(q))));
         }
 
-        // Delaunay refinement: a node at the centroid of each triangle larger than h (longest side over 1.5 h, centroid 0.2 h from its sides).
+        // A node at the centroid of each triangle larger than h.
         public void Refine(Func<V2, double> h)
         {
             bool Big(Tri t)
@@ -278,17 +253,13 @@ public static class Mesher
                 double l = Enumerable.Range(0, 3).Max(k => V2.Dist(P[t.V[k]], P[t.V[(k + 1) % 3]])), hc = h(Cen(t.V));
                 return !t.Dead && t.In && l > 1.5 * hc && Orient(t.V[0], t.V[1], P[t.V[2]]) / (3 * l) > 0.2 * hc;
             }
-            for (int added = 1; added > 0;)
-            {
-                T.RemoveAll(t => t.Dead);
-                added = T.Where(Big).ToList().Count(t => Big(t) && Put(Cen(t.V), t));
-            }
+            while (T.Where(Big).ToList().Count(t => Big(t) && Put(Cen(t.V), t)) > 0) { }
         }
     }
 
     static IEnumerable<(int, int)> Sides(Mesh m) => m.E.SelectMany(e => e.Select((a, k) => K(a, e[(k + 1) % 4]))).Where(s => s.Item1 != s.Item2);
 
-    // The nodes on an edge of one element (the mesh's boundary).
+    // The nodes on the mesh's boundary.
     public static bool[] BoundaryNodes(Mesh m)
     {
         var bd = new bool[m.N.Count];
@@ -296,8 +267,7 @@ public static class Mesher
         return bd;
     }
 
-    // alg 0: Laplacian smoothing of the interior nodes; 1: the same, undoing a move that lowers an element's smallest angle.
-    // A move that turns an element over is undone; fix: nodes kept besides the boundary.
+    // alg 0: Laplacian on inner nodes but fix; 1: also undoing a move that lowers the smallest angle. A move turning an element over is undone.
     public static void Smooth(Mesh m, int alg, int iters = 5, bool[] fix = null)
     {
         var bd = BoundaryNodes(m);
@@ -310,7 +280,7 @@ public static class Mesher
         for (int it = 0; it < iters; it++)
             for (int i = 0; i < m.N.Count; i++)
             {
-                if (bd[i] || fix != null && fix[i] || nb[i].Count == 0) continue;
+                if (bd[i] || fix?[i] == true || nb[i].Count == 0) continue;
                 V2 old = m.N[i];
                 double q = alg == 1 ? MinAng(i) : 0;
                 m.N[i] = nb[i].Aggregate(new V2(), (s, j) => s + m.N[j]) * (1.0 / nb[i].Count);
