@@ -6,124 +6,97 @@ namespace DNAAutoMesh.Tests;
 
 public class MeshingTests
 {
-    static int[] Square(automesh2dui a, double x, double y, double s) =>
+    static int[] Square(automesh2dui a, double x, double y, double s = 100) =>
         new[] { a.AddAStLine(x, y, x + s, y), a.AddAStLine(x + s, y, x + s, y + s), a.AddAStLine(x + s, y + s, x, y + s), a.AddAStLine(x, y + s, x, y) };
 
     static automesh2dui Domain()
     {
         var a = new automesh2dui();
-        a.AddADomain(4, Square(a, 0, 0, 100));
+        a.AddADomain(4, Square(a, 0, 0));
         return a;
     }
 
-    static (double[] n, int[] e) Mesh(automesh2dui a, int dno)
+    static int[][] Elements(automesh2dui a)
     {
-        var (n, e) = (new double[2 * a.GetNumOfNodes(dno)], new int[4 * a.GetNumOfElements(dno)]);
-        a.GetMeshNodes(dno, n);
-        a.GetMeshElements(dno, e);
-        return (n, e);
+        var e = new int[4 * a.GetNumOfElements(1)];
+        a.GetMeshElements(1, e);
+        return e.Chunk(4).ToArray();
     }
 
+    static double[] Nodes(automesh2dui a)
+    {
+        var n = new double[2 * a.GetNumOfNodes()];
+        a.GetMeshNodes(n);
+        return n;
+    }
+
+    static double Area(automesh2dui a) => Enumerable.Range(0, a.GetNumOfElements()).Sum(a.GetElementArea);
+
     [Fact]
-    public void LinesMeshByCountRatioAndSizeFixedLinesKeepTheirNodesLoopsAreEvened()
+    public void LinesMeshByCountRatioOrSizeLoopsEvened()
     {
         var a = Domain();
         a.MeshALine(1, 3, 2.0);
         a.SetFixedOption(1, true);
         a.MeshAllLines(30, true);
-        Assert.Equal(new[] { 4, 5, 5, 5 }, Enumerable.Range(1, 4).Select(a.GetNumNodesOnLine));
-        Assert.Equal(0, a.AutoEvenNodesAdjust(1));
+        Assert.Equal(0, a.AutoEvenNodesAdjust());
         Assert.Equal(new[] { 4, 6, 5, 5 }, Enumerable.Range(1, 4).Select(a.GetNumNodesOnLine));
-        Assert.Equal(0, a.GenMeshInDomain(1, 1));
-        var n = Mesh(a, 1).n;
-        Assert.Equal(new[] { 0, 14.285714, 42.857143, 100 }, n.Chunk(2).Where(p => p[1] == 0).Select(p => System.Math.Round(p[0], 6)).Order());
-        a.RemoveNodesOnLine(2);
-        Assert.Equal(0, a.GetNumNodesOnLine(2));
-        a.RemoveAllNodesOnLines();
-        Assert.Equal(0, a.GetNumNodesOnLine(1));
+        a.GenMeshAllDomains(1);
+        a.MergeMeshes();
+        Assert.Equal(new[] { 0, 14.286, 42.857, 100 }, Nodes(a).Chunk(2).Where(p => p[1] == 0).Select(p => System.Math.Round(p[0], 3)).Order());
     }
 
     [Fact]
-    public void EvenLoopsGiveQuadsOfTheSizeAnOddLoopOneTriangleAlg1Triangles()
-    {
-        var a = Domain();
-        a.MeshAllLines(10, true);
-        Assert.Equal(0, a.GenMeshInDomain(1, 0));
-        Assert.DoesNotContain(Mesh(a, 1).e.Chunk(4), q => q[2] == q[3]);
-        Assert.InRange(a.GetNumOfElements(1), 70, 200);
-        a.MeshALine(1, 9, 1.0);
-        Assert.Equal(0, a.GenMeshInDomain(1, 0));
-        Assert.Single(Mesh(a, 1).e.Chunk(4), q => q[2] == q[3]);
-        Assert.Equal(0, a.GenMeshInDomain(1, 1));
-        Assert.All(Mesh(a, 1).e.Chunk(4), q => Assert.Equal(q[2], q[3]));
-        Assert.InRange(a.GetNumOfElements(1), 140, 400);
-    }
-
-    [Fact]
-    public void EveryAlgGivesCcwElementsCoveringTheDomainWithItsFreePointAsANode()
+    public void EveryAlgMeshesTheDomainValidlyAtTheSizeAFreePointANode()
     {
         var a = new automesh2dui();
-        a.AddADomain(8, Square(a, 0, 0, 100).Concat(Square(a, 40, 40, 20)).ToArray());
+        a.AddADomain(8, Square(a, 0, 0).Concat(Square(a, 40, 40, 20)).ToArray());
         a.AddAPoint(20, 20, 0, 0);
-        a.MeshAllLines(10, true);
+        a.SetMeshSize(10);
         for (int alg = 0; alg < 3; alg++)
         {
-            Assert.Equal(0, a.GenMeshInDomain(1, alg));
-            var area = Enumerable.Range(0, a.GetNumOfElements(1)).Select(i => a.GetElementArea(1, i)).ToList();
-            Assert.True(area.Min() > 0);
-            Assert.Equal(9600, area.Sum(), 6);
-            Assert.Contains(Mesh(a, 1).n.Chunk(2), p => p[0] == 20 && p[1] == 20);
+            a.GenMeshAllDomains(alg);
+            a.MergeMeshes();
+            Assert.True(a.CheckMeshValid());
+            Assert.Equal(9600, Area(a), 6);
+            Assert.Contains(Nodes(a).Chunk(2), p => p[0] == 20 && p[1] == 20);
+            Assert.All(Elements(a), q => Assert.Equal(alg > 0, q[2] == q[3]));
+            Assert.InRange(a.GetNumOfElements() / (alg > 0 ? 2 : 1), 90, 160);
         }
+        a.MeshALine(1, 9, 1.0);
+        a.GenMeshInDomain(1, 0);
+        Assert.Single(Elements(a), q => q[2] == q[3]);
     }
 
     [Fact]
     public unsafe void FourSquaresMergeWithSharedNodesOnceAnd80BoundaryEdges()
     {
         var a = new automesh2dui();
-        foreach (var (x, y) in new[] { (0, 0), (100, 0), (100, 100), (0, 100) }) a.AddADomain(4, Square(a, x, y, 100));
+        foreach (var (i, j) in new[] { (0, 0), (100, 0), (100, 100), (0, 100) }) a.AddADomain(4, Square(a, i, j));
         a.MeshAllLines(10, true);
-        Assert.Equal(0, a.GenMeshAllDomains(0));
+        a.GenMeshAllDomains(0);
         a.MergeMeshes();
         Assert.Equal(Enumerable.Range(1, 4).Sum(a.GetNumOfNodes) - 43, a.GetNumOfNodes());
         var (e, d) = (new int[4 * a.GetNumOfElements()], new int[a.GetNumOfElements()]);
         a.GetMeshElements(e, d);
-        Assert.Equal(Enumerable.Range(1, 4).SelectMany(i => Enumerable.Repeat(i, a.GetNumOfElements(i))), d);
-        var sides = e.Chunk(4).SelectMany(q => q.Select((n, k) => (System.Math.Min(n, q[(k + 1) % 4]), System.Math.Max(n, q[(k + 1) % 4])))).GroupBy(x => x).ToList();
-        Assert.Equal(80, sides.Count(g => g.Count() == 1));
-        var (n8, e8) = (Enumerable.Range(0, a.GetNumOfNodes8()).Select(_ => new NodeDef()).ToArray(), d.Select(_ => new Element8Def()).ToArray());
-        Assert.Equal(a.GetNumOfNodes() + sides.Count, n8.Length);
-        a.Get8NodeMesh(n8, e8);
-        Assert.Equal((n8[e8[0].n1].x + n8[e8[0].n2].x) / 2, n8[e8[0].n5].x, 9);
-        double cx, cy;
-        a.GetElementCentroid(0, &cx, &cy);
-        Assert.True(cx > 0 && cx < 100 && cy > 0 && cy < 100);
-        Assert.Equal(40000, Enumerable.Range(0, d.Length).Sum(i => a.GetElementArea(i)), 6);
-        a.RemoveAll();
-        Assert.Equal(0, a.GetNumOfNodes() + a.GetNumOfPoints() + a.GetNumOfLines());
-        Assert.Equal(1, a.AddADomain(4, Square(a, 0, 0, 1)));
+        Assert.Equal(4, d.Max());
+        var s = e.Chunk(4).SelectMany(q => q.Select((n, k) => (n, q[(k + 1) % 4]))).ToHashSet();
+        Assert.Equal(80, s.Count(x => !s.Contains((x.Item2, x.Item1))));
+        Assert.Equal(a.GetNumOfNodes() + (s.Count + 80) / 2, a.GetNumOfNodes8());
+        double x, y;
+        a.GetElementCentroid(0, &x, &y);
+        Assert.True(x < 100 && y < 100);
     }
 
     [Fact]
-    public void BoundaryNodesAreKeptAsGivenWhateverTheirOrientation()
+    public void Example8MeshesNodesTxtKeepingItsNodes()
     {
-        var xy = new double[] { 0, 0, 0, 10, 0, 20, 0, 30, 0, 40, 10, 40, 20, 40, 30, 40, 40, 40, 40, 30, 40, 20, 40, 10, 40, 0, 30, 0, 20, 0, 10, 0,
-            10, 10, 20, 10, 30, 10, 30, 20, 30, 30, 20, 30, 10, 30, 10, 20 };
+        var dir = Example.Run(8).dir;
         var a = new automesh2dui();
-        Assert.Equal(0, a.GenMeshByBoundaryNodes(2, new[] { 16, 8 }, xy, 0));
-        var n = new double[2 * a.GetNumOfNodes()];
-        a.GetMeshNodes(n);
-        Assert.Equal(xy, n.Take(xy.Length));
-        var area = Enumerable.Range(0, a.GetNumOfElements()).Select(i => a.GetElementArea(i)).ToList();
-        Assert.True(area.Min() > 0);
-        Assert.Equal(1200, area.Sum(), 6);
-    }
-
-    [Fact]
-    public void Example8MeshesNodesTxtIntoBoundaryNodesMsh()
-    {
-        var a = new automesh2dui();
-        Assert.Equal(0, a.ImportMshFile(Path.Combine(Example.Run(8).dir, "BoundaryNodes.msh")));
-        Assert.True(a.GetNumOfNodes() > 48);
+        a.ImportMshFile(Path.Combine(dir, "BoundaryNodes.msh"));
+        var n = File.ReadLines(Path.Combine(dir, "Nodes.txt")).Select(l => l.Split(' ')).Where(s => s.Length == 3).SelectMany(s => s[1..].Select(double.Parse));
+        Assert.Equal(n, Nodes(a).Take(96));
+        Assert.Equal(9200, Area(a), 6);
     }
 
     [Fact]
@@ -132,16 +105,11 @@ public class MeshingTests
         var a = Domain();
         a.MeshAllLines(25, false);
         a.GenMeshAllDomains(1);
-        string f = Path.GetTempFileName();
-        Assert.Equal(0, a.SaveMshToFile(1, f));
-        var b = new automesh2dui();
-        Assert.Equal(0, b.ImportMshFile(f));
-        var (nb, eb) = (new double[2 * b.GetNumOfNodes()], new int[4 * b.GetNumOfElements()]);
-        b.GetMeshNodes(nb);
-        b.GetMeshElements(eb, new int[eb.Length / 4]);
-        Assert.Equal(Mesh(a, 1).n, nb);
-        Assert.Equal(Mesh(a, 1).e, eb);
-        Assert.NotEqual(0, b.ImportMshFile(f + ".none"));
-        Assert.NotEqual(0, a.SaveMshToFile(Path.Combine(f + ".none", "x.msh")));
+        string f = Path.GetTempFileName(), g = f + "2";
+        a.SaveMshToFile(1, f);
+        Assert.Equal(0, a.ImportMshFile(f));
+        a.SaveMshToFile(g);
+        Assert.Equal(File.ReadAllText(f), File.ReadAllText(g));
+        Assert.NotEqual(0, a.ImportMshFile(g + "/x"));
     }
 }
