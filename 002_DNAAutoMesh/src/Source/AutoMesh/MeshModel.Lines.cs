@@ -7,6 +7,10 @@ namespace automesh2dcs;
 // Points and lines: reading, removing, merging, simplifying, composite curves.
 public partial class MeshModel
 {
+    // A line with the lines it is made of (a sptline's base, a composite curve's parts); All(): every line reachable from Lns.
+    static IEnumerable<Line> All(Line l) => new[] { l }.Concat(l.Parts?.SelectMany(q => All(q.L)) ?? []).Concat(l.Base != null ? All(l.Base) : []);
+    HashSet<Line> All() => Lns.SelectMany(All).ToHashSet();
+
     public void SetTolerance(double eps) => Eps = eps;
     static (double, double) XY(V2 v) => (v.X, v.Y);
     public void GetPoint(int no, out double x, out double y) => (x, y) = XY(Pts[no - 1].V);
