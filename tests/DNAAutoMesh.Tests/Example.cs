@@ -11,8 +11,7 @@ public static class Example
     public static (string output, string dir) Run(int no)
     {
         string dir = Directory.CreateTempSubdirectory("amg").FullName;
-        string samples = Path.Combine(AppContext.BaseDirectory, "samples");
-        foreach (string f in Directory.Exists(samples) ? Directory.GetFiles(samples) : Array.Empty<string>()) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+        foreach (string f in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "samples"))) File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
         TextReader oldIn = Console.In;
         TextWriter oldOut = Console.Out;
         string oldDir = Environment.CurrentDirectory;

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using automesh2dcs;
@@ -111,5 +112,26 @@ public class MeshingTests
         a.SaveMshToFile(g);
         Assert.Equal(File.ReadAllText(f), File.ReadAllText(g));
         Assert.NotEqual(0, a.ImportMshFile(g + "/x"));
+    }
+
+    [Fact]
+    public void RandomPolygonsWithHolesMeshValidly()
+    {
+        var rnd = new Random(5);
+        for (int t = 0; t < 48; t++)
+        {
+            var a = new automesh2dui();
+            int n = rnd.Next(5, 12);
+            var r = Enumerable.Range(0, n).Select(i => 50 + rnd.NextDouble() * 50).ToArray();
+            double X(int i) => r[i % n] * Math.Cos(2 * Math.PI * i / n);
+            double Y(int i) => r[i % n] * Math.Sin(2 * Math.PI * i / n);
+            for (int i = 0; i < n; i++) a.AddAStLine(X(i), Y(i), X(i + 1), Y(i + 1));
+            if (t % 2 == 0) a.AddACircle(rnd.NextDouble() * 10, rnd.NextDouble() * 10, 15 + rnd.NextDouble() * 10);
+            a.AutoDefineDomains();
+            a.MeshAllLines(4 + rnd.NextDouble() * 8, t % 4 < 2);
+            a.SetMeshSize(6);
+            Assert.Equal(0, a.GenMeshInDomain(1, t % 3));
+            Assert.True(a.CheckMeshValid(1));
+        }
     }
 }

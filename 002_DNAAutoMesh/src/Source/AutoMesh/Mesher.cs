@@ -13,7 +13,7 @@ public static class Mesher
         int nx = 0, int ny = 0, Action<int, int> progress = null)
     {
         quads &= loops.All(l => l.Count >= 5); // under 5 nodes: no quad split
-        var c = new Cdt();
+        var c = new Cdt { Loops = loops };
         var mid = new Dictionary<(int, int), int>();
         var ids = new Dictionary<(double, double), int>();
         int Node(V2 p) => At(c.P, ids, p);
@@ -118,6 +118,7 @@ public static class Mesher
     class Cdt
     {
         public List<V2> P = new();
+        public List<List<V2>> Loops; // the given loops: no inner node outside them or nearer than r to their nodes
         public List<Tri> T = new();
         Dictionary<int, Tri> VT = new(); // a triangle at each node
         HashSet<(int, int)> Con = new();
@@ -147,17 +148,17 @@ public static class Mesher
             if (u != null) for (int j = 0; j < 3; j++) if (u.V[j] == t.V[(k + 1) % 3] && u.V[(j + 1) % 3] == t.V[k]) u.N[j] = t;
         }
 
-        // The triangle holding p, by a randomized walk.
+        // The triangle holding p, by a randomized walk that never steps back (it ends in any triangulation).
         public Tri Locate(V2 p)
         {
-            var t = last;
+            Tri t = last, back = null;
             for (int k = 0; k < 3;)
             {
                 int r = rnd.Next(3);
                 for (k = 0; k < 3; k++)
                 {
                     int e = (r + k) % 3;
-                    if (t.N[e] != null && Orient(t.V[e], t.V[(e + 1) % 3], p) < 0) { t = t.N[e]; break; }
+                    if (t.N[e] != null && t.N[e] != back && Orient(t.V[e], t.V[(e + 1) % 3], p) < 0) { back = t; t = t.N[e]; break; }
                 }
             }
             return t;
@@ -190,7 +191,7 @@ public static class Mesher
         public bool Put(V2 q, Tri t = null, double r = 0)
         {
             t ??= Locate(q);
-            if (!t.In) return false;
+            if (!t.In || Loops.Count(l => Geo.Inside(l, q)) % 2 == 0 || Loops.Any(l => l.Any(v => V2.Dist(v, q) < r))) return false;
             P.Add(q);
             if (Insert(P.Count - 1, t, r)) return true;
             P.RemoveAt(P.Count - 1);
@@ -253,7 +254,7 @@ public static class Mesher
                 double l = Enumerable.Range(0, 3).Max(k => V2.Dist(P[t.V[k]], P[t.V[(k + 1) % 3]])), hc = h(Cen(t.V));
                 return !t.Dead && t.In && l > 1.5 * hc && Orient(t.V[0], t.V[1], P[t.V[2]]) / (3 * l) > 0.2 * hc;
             }
-            while (T.Where(Big).ToList().Count(t => Big(t) && Put(Cen(t.V), t)) > 0) { }
+            while (T.Where(Big).ToList().Count(t => Big(t) && Put(Cen(t.V), t, 0.3 * h(Cen(t.V)))) > 0) { }
         }
     }
 
