@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DNAAutoMesh.Tests;

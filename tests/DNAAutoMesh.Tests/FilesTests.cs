@@ -1,5 +1,4 @@
 using System.Buffers.Binary;
-using System.IO;
 using automesh2dcs;
 
 namespace DNAAutoMesh.Tests;

@@ -1,6 +1,4 @@
 using automesh2dcs;
-using System.IO;
-using System.Linq;
 
 namespace DNAAutoMesh.Tests;
 

@@ -1,4 +1,3 @@
-using System;
 using automesh2dcs;
 
 namespace DNAAutoMesh.Tests;

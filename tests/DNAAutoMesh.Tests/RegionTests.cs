@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Runtime.InteropServices;
 using automesh2dcs;
 using automesh2dtest;
@@ -48,6 +44,15 @@ public class RegionTests
         stopAt = 2;
         Assert.NotEqual(0, a.Run());
         GC.KeepAlive(cb);
+    }
+
+    [Fact]
+    public void ConstraintLineInsideIsAChainOfBeams()
+    {
+        var a = Square();
+        a.SetConstraintLine2(2, new double[] { 10, 20, 40, 20 });
+        a.dst_GenUniformDen(10);
+        Assert.Equal((0, 23), (a.Run(), a.GetNumOfBeams()));
     }
 
     [Fact]

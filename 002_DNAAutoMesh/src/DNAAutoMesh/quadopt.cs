@@ -1,5 +1,3 @@
-using System;
-
 namespace automesh2dcs;
 
 // Cleans up a quad mesh given as arrays; a node has ndim numbers (x, y and, where ndim is 3, z, which is read past and not kept: the mesh is planar).

@@ -1,8 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-
 namespace automesh2dcs;
 
 // The density field: sizes at the Nx x Ny nodes of a grid (rows upward), read bilinearly.

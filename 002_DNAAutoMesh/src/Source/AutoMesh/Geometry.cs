@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-
 namespace automesh2dcs;
 
 // A 2D vector or point.

@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-
 namespace automesh2dcs;
 
 // Element quality, mesh validity, cleanup, smoothing and structured meshes.

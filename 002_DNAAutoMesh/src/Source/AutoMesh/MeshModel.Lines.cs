@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-
 namespace automesh2dcs;
 
 // Points and lines: reading, removing, merging, simplifying, composite curves.

@@ -1,8 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-
 namespace automesh2dcs;
 
 // Line and domain meshing, the whole mesh and .msh files.

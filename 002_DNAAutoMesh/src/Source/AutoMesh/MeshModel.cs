@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-
 namespace automesh2dcs;
 
 // The engine behind automesh2dui: points, lines, layers, domains and their meshes.

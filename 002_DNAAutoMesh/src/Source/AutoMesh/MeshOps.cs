@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-
 namespace automesh2dcs;
 
 // Element quality, validity and cleanup of a mesh; shared by automesh2dui, automesh2d and quadopt.

@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-
 namespace automesh2dcs;
 
 // The one mesher of both wrappers.

@@ -1,7 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-
 namespace automesh2dcs;
 
 // automesh2d's engine: a MeshModel built from the input region, meshed by the one Mesher.
@@ -145,7 +141,8 @@ public unsafe partial class RegionMesher : MeshModel
     Func<V2, double> Hb => P[8] == 1 ? Idw : P[8] == 2 ? _ => MeshSize : Bnd > 0 ? _ => Bnd : Dh;
     Func<V2, double> Hi => P[8] == 1 ? Idw : P[8] == 2 ? _ => InnerSize > 0 ? InnerSize : MeshSize : Dh;
 
-    IEnumerable<Line> Lines() => Dms.SelectMany(d => d.Loops.SelectMany(lp => lp)).Select(e => e.L).Distinct();
+    // The domains' lines and the constraint lines inside the region (those that cut no domain are chains in one).
+    IEnumerable<Line> Lines() => Dms.SelectMany(d => d.Loops.SelectMany(lp => lp)).Select(e => e.L).Concat(Lns.Where(l => l.Layer == 1 && In(loops.Select(LoopPoly).ToList(), Pos(l, 0.5)))).Distinct();
     int Near(V2 p) => Enumerable.Range(0, Whole.N.Count).MinBy(i => V2.Dist(Whole.N[i], p));
 
     int Mesh(int place, bool quads, int nx = 0, int ny = 0)
