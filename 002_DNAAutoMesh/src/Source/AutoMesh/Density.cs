@@ -84,13 +84,5 @@ public partial class RegionMesher
     });
 
     // 0, or 1 when the file can't be read.
-    static int ReadWords(string file, Action<string[]> read)
-    {
-        try
-        {
-            read(File.ReadAllText(file).Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
-            return 0;
-        }
-        catch (Exception) { return 1; }
-    }
+    static int ReadWords(string file, Action<string[]> read) => Try(() => read(File.ReadAllText(file).Split((char[])null, StringSplitOptions.RemoveEmptyEntries)));
 }

@@ -12,7 +12,7 @@ public partial class MeshModel
     double PlAng = 30, PlDis;
     bool PlKeep = true;
 
-    static int Try(Action a) { try { a(); return 0; } catch { return 1; } }
+    protected static int Try(Action a) { try { a(); return 0; } catch { return 1; } }
 
     static double D(string s) => double.Parse(s, CultureInfo.InvariantCulture);
     string LName(int n) => LayerNames.TryGetValue(n, out var s) ? s : n.ToString();
