@@ -9,13 +9,13 @@ public partial class MeshModel
     public int GenerateMeshForConcrete(int dno, double size) => Structured(dno, size, 0, false) == 0 ? 0 : Paved(dno, size);
     int Paved(int dno, double h) => MeshDomain(dno, 1, true, _ => h);
 
-    public void MeshTopologyCleanUp() => MeshOps.CleanUp(Whole);
-    public void MeshTopologyCleanUp(int dno) => MeshOps.CleanUp(D(dno).Msh);
+    public void MeshTopologyCleanUp() => MeshTopologyCleanUp(0);
+    public void MeshTopologyCleanUp(int dno) => MeshOps.CleanUp(M(dno));
     public void SmoothMesh(int dno, int alg) => Mesher.Smooth(D(dno).Msh, alg);
-    public bool CheckMeshValid(int dno) => MeshOps.Valid(D(dno).Msh);
-    public bool CheckMeshValid() => MeshOps.Valid(Whole);
-    public double GetElementQuality(int iQtype, int elno) => MeshOps.Quality(MeshOps.Corners(Whole, Whole.E[elno]), iQtype);
-    public double GetElementQuality(int dno, int iQtype, int elno) => MeshOps.Quality(MeshOps.Corners(D(dno).Msh, D(dno).Msh.E[elno]), iQtype);
+    public bool CheckMeshValid(int dno) => MeshOps.Valid(M(dno));
+    public bool CheckMeshValid() => CheckMeshValid(0);
+    public double GetElementQuality(int iQtype, int elno) => GetElementQuality(0, iQtype, elno);
+    public double GetElementQuality(int dno, int iQtype, int elno) => MeshOps.Quality(Corners(dno, elno), iQtype);
 
     // Swaps the shared edge of two triangles p q r and q p s where that raises the worse of their two qualities of type alg.
     public void LocalImprove(int dno, int alg)

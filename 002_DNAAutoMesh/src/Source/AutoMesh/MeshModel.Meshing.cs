@@ -163,7 +163,7 @@ public partial class MeshModel
         }
     }
 
-    List<V2> Corners(int dno, int eno) => M(dno).E[eno].Distinct().Select(n => M(dno).N[n]).ToList();
+    List<V2> Corners(int dno, int eno) => MeshOps.Corners(M(dno), M(dno).E[eno]);
 
     public void GetElementCentroid(int dno, int eno, out double cx, out double cy)
     {
