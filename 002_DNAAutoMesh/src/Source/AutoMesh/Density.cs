@@ -79,8 +79,7 @@ public partial class RegionMesher
     public int dst_ReadDenFile(string dstFile) => ReadWords(dstFile, w =>
     {
         var t = w.Select(double.Parse).ToArray();
-        (Nx, Ny, X0, Y0, X1, Y1) = ((int)t[0], (int)t[1], t[2], t[3], t[4], t[5]);
-        Field = t[6..(6 + Nx * Ny)];
+        (Field, Nx, Ny, X0, Y0, X1, Y1) = (t[6..(6 + (int)t[0] * (int)t[1])], (int)t[0], (int)t[1], t[2], t[3], t[4], t[5]);
     });
 
     // 0, or 1 when the file can't be read.

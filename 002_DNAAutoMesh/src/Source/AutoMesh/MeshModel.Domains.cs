@@ -125,7 +125,7 @@ public partial class MeshModel
     {
         Lns.AddRange(ls.Where(src.Lns.Contains));
         Pts.AddRange(src.Pts.Where(PointsOf(ls).Contains));
-        foreach (var l in ls) if (src.LayerNames.TryGetValue(l.Layer, out var s)) LayerNames.TryAdd(l.Layer, s);
+        foreach (var l in ls) if (src.LayerNames.TryGetValue(l.Layer, out var s)) l.Layer = LayerNo(s);
         foreach (var d in ds) d.Msh = new Mesh();
         Dms.AddRange(ds);
     }
@@ -157,11 +157,13 @@ public partial class MeshModel
     public bool isSimplyPolygon(int dno) => D(dno).Loops.Count == 1 && D(dno).Loops[0].All(e => e.L.Type == 1);
     public int GetVertexNum(int dno) => D(dno).Loops.Sum(lp => lp.Count(e => !e.L.Closed));
 
+    V2 Tan(Line l, bool rev) => rev ? Pos(l, 1 - 1e-7) - Pos(l, 1) : Pos(l, 1e-7) - Pos(l, 0);
+
     // Interior angles (degrees) at the start corners of a loop's entries.
     List<double> Angles(List<(Line L, bool Rev)> lp) => lp.Select((e, i) =>
     {
         var (l, rev) = lp[(i + lp.Count - 1) % lp.Count];
-        V2 u = Out((l, !rev)), v = Out(e);
+        V2 u = Tan(l, !rev), v = Tan(e.L, e.Rev);
         return 180 - Math.Atan2(V2.Cross(v, u), -V2.Dot(v, u)) * 180 / Math.PI;
     }).ToList();
 
@@ -220,7 +222,7 @@ public partial class MeshModel
     public void GetDomainCentroid(int dno, out double cx, out double cy) => Cen(D(dno).Loops, out cx, out cy);
     public void GetCentroid(out double cx, out double cy) => Cen(Loops(), out cx, out cy);
 
-    int Near(int dno, double ang, double tol) => D(dno).Loops.Sum(lp => Angles(lp).Count(a => Math.Abs(a - ang) <= tol));
+    int Near(int dno, double ang, double tol) => D(dno).Loops.Sum(lp => Angles(lp).Where((a, i) => !lp[i].L.Closed).Count(a => Math.Abs(a - ang) <= tol));
     public int NumOfRightAngleInDomain(int dno, double tol) => Near(dno, 90, tol);
     public int NumOfFlatAngleInDomain(int dno, double tol) => Near(dno, 180, tol);
     public int NumOfLinesInDomain(int dno) => LinesOf(D(dno)).Count;

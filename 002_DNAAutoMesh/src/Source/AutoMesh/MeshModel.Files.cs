@@ -81,13 +81,13 @@ public partial class MeshModel
             else if (l.Type == 6)
             {
                 int n = l.V.Count, k = Math.Min(3, n - 1);
-                W("SPLINE", l, new object[] { 70, 8, 71, k, 72, n + k + 1, 73, n }
+                W("SPLINE", l, new object[] { 100, "AcDbEntity", 100, "AcDbSpline", 70, 8, 71, k, 72, n + k + 1, 73, n }
                     .Concat(Enumerable.Range(0, n + k + 1).SelectMany(i => new object[] { 40, Math.Clamp(i - k, 0, n - k) })).Concat(Xy(l.V)));
             }
             else
             {
                 var v = l.Type == 5 ? l.V : Chords(l);
-                W("LWPOLYLINE", l, new object[] { 90, v.Count, 70, 0 }.Concat(Xy(v)));
+                W("LWPOLYLINE", l, new object[] { 100, "AcDbEntity", 100, "AcDbPolyline", 90, v.Count, 70, 0 }.Concat(Xy(v)));
             }
         }
         File.WriteAllLines(dxffile, o.Concat(new object[] { 0, "ENDSEC", 0, "EOF" }).Select(x => FormattableString.Invariant($"{x}")));
@@ -182,11 +182,14 @@ public partial class MeshModel
         var w = Whole.N;
         foreach (var l in Lns)
         {
-            int k = three ? 2 : 1, n = k * (int)Math.Ceiling(Len(l) / size - 1e-9);
+            int k = three ? 2 : 1;
+            var r = l.Type == 5 ? PolylineNodes(l, double.MaxValue) : new() { 0, 1 }; // a polyline keeps its corners
+            var t = r.Skip(1).SelectMany((b, s) => { int m = k * (int)Math.Ceiling((b - r[s]) * Len(l) / size - 1e-9); return Enumerable.Range(1, m).Select(j => r[s] + (b - r[s]) * j / m); }).Prepend(0).ToList();
+            int n = t.Count - 1;
             var p = new List<int>();
             for (int j = 0; j <= n; j++)
             {
-                V2 v = Pos(l, j / (double)n);
+                V2 v = Pos(l, t[j]);
                 int i = j % n == 0 ? w.FindIndex(q => V2.Dist(v, q) < Eps) : -1;
                 if (i < 0) w.Add(v);
                 p.Add(i < 0 ? w.Count - 1 : i);

@@ -75,7 +75,7 @@ public partial class MeshModel
             for (int i = 0; i <= nu; i++)
             {
                 double u = i / (double)nu, v = j / (double)nv;
-                msh.N.Add(B[i] * (1 - v) + T[nu - i] * v + L[nv - j] * (1 - u) + R[j] * u
+                msh.N.Add(j == 0 ? B[i] : j == nv ? T[nu - i] : i == 0 ? L[nv - j] : i == nu ? R[j] : B[i] * (1 - v) + T[nu - i] * v + L[nv - j] * (1 - u) + R[j] * u
                     - (B[0] * ((1 - u) * (1 - v)) + B[nu] * (u * (1 - v)) + T[0] * (u * v) + T[nu] * ((1 - u) * v)));
                 if (i == nu || j == nv) continue;
                 int a = j * (nu + 1) + i, b = a + 1, c = b + nu + 1, e = a + nu + 1;

@@ -14,7 +14,7 @@ public partial class MeshModel
         List<double[]> Rows(int cols) => Enumerable.Range(0, (int)w[p++]).Select(_ => w[p..(p += cols)][1..]).ToList();
         List<int[]> Refs(int cols) => Rows(cols).Select(r => r.Select(x => (int)x).ToArray()).ToList();
         var m = new Mesh { N = Rows(3).Select(r => new V2(r[0], r[1])).ToList(), E = Refs(5) };
-        if (p < w.Length) m.B = Refs((w.Length - p - 1) / (int)w[p]);
+        if (p < w.Length && w[p] > 0) m.B = Refs((w.Length - p - 1) / (int)w[p]);
         Whole = m;
     });
 
@@ -73,6 +73,7 @@ public partial class MeshModel
     {
         const int M = 200;
         var l = Lns[no - 1];
+        if (l.Type == 5) { l.Nodes = PolylineNodes(l, h(Pos(l, 0.5))); return; } // its corners kept
         double len = Len(l);
         var c = new double[M + 1];
         for (int i = 1; i <= M; i++) c[i] = c[i - 1] + len / M / h(Pos(l, (i - 0.5) / M));

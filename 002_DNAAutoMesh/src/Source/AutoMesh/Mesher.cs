@@ -19,8 +19,8 @@ public static class Mesher
         int S = c.P.Count;
         if (quads)
         {
-            cl = cl.Select(l => Every2(l, true, mid, Start(c.P, l))).ToList();
-            cc = cc.Select(l => Every2(l, false, mid, 0)).ToList();
+            cl = cl.Select((l, k) => Every2(l, true, mid, Start(c.P, l), i => Turn(c.P, l, i) * (Geo.Area(loops[k]) > 0 == (k == 0) ? 1 : -1) < -Math.PI / 3)).ToList();
+            cc = cc.Select(l => Every2(l, false, mid, 0, _ => false)).ToList();
         }
         double x0 = c.P.Min(p => p.X), x1 = c.P.Max(p => p.X), y0 = c.P.Min(p => p.Y), y1 = c.P.Max(p => p.Y), D = Math.Max(x1 - x0, y1 - y0) * 30 + 1;
         V2 o = new((x0 + x1) / 2, (y0 + y1) / 2);
@@ -77,27 +77,31 @@ public static class Mesher
         return r;
     }
 
+    // The loop's turn at its node i, to the left positive.
+    static double Turn(List<V2> P, List<int> l, int i)
+    {
+        int n = l.Count;
+        V2 a = P[l[i % n]] - P[l[(i + n - 1) % n]], b = P[l[(i + 1) % n]] - P[l[i % n]];
+        return Math.Atan2(V2.Cross(a, b), V2.Dot(a, b));
+    }
+
     // Every second node starts here: the skipped nodes turn least.
     static int Start(List<V2> P, List<int> l)
     {
-        int n = l.Count;
-        double Turn(int i)
-        {
-            V2 a = P[l[i % n]] - P[l[(i + n - 1) % n]], b = P[l[(i + 1) % n]] - P[l[i % n]];
-            return Math.Abs(Math.Atan2(V2.Cross(a, b), V2.Dot(a, b)));
-        }
-        return Enumerable.Range(0, n).MinBy(s => Enumerable.Range(0, n / 2).Sum(i => Turn(s + 2 * i + 1)) - 1e-9 * Turn(s));
+        double T(int i) => Math.Abs(Turn(P, l, i));
+        return Enumerable.Range(0, l.Count).MinBy(s => Enumerable.Range(0, l.Count / 2).Sum(i => T(s + 2 * i + 1)) - 1e-9 * T(s));
     }
 
-    // Every second node from s; mid: each coarse side's skipped node, -1 for none.
-    static List<int> Every2(List<int> l, bool closed, Dictionary<(int, int), int> mid, int s)
+    // Every second node from s, a sharp one (turning more than 60 degrees away from the domain) never skipped; mid: each coarse side's skipped node, -1 for none.
+    static List<int> Every2(List<int> l, bool closed, Dictionary<(int, int), int> mid, int s, Func<int, bool> sharp)
     {
         int n = l.Count, m = closed ? n : n - 1;
         var c = new List<int>();
-        for (int i = 0; i < m; i += 2)
+        for (int i = 0, j; i < m; i = j)
         {
+            j = Math.Min(sharp(s + i + 1) ? i + 1 : i + 2, m);
             c.Add(l[(s + i) % n]);
-            mid[K(l[(s + i) % n], l[(s + Math.Min(i + 2, m)) % n])] = i + 1 < m ? l[(s + i + 1) % n] : -1;
+            mid[K(l[(s + i) % n], l[(s + j) % n])] = j > i + 1 ? l[(s + i + 1) % n] : -1;
         }
         if (!closed) c.Add(l[n - 1]);
         return c;
