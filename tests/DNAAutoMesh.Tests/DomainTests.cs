@@ -72,6 +72,7 @@ public class DomainTests
         a.RemoveInnerDomains();
         a.AddADomain(2, new[] { a.AddAStLine(-1, 0, 1, 0), a.AddAnArc(1, 0, 0, 1, -1, 0) });
         Assert.Equal(Math.PI / 2, a.GetDomainArea(2), 0.02);
+        Assert.Equal((2, 0), (a.NumOfRightAngleInDomain(2, 1), a.NumOfFlatAngleInDomain(1, 1))); // a circle has no corner
         a.RemoveADomain(1);
         Assert.Equal(1, a.DomainHasLine(1, a.GetNumOfLines()));
     }

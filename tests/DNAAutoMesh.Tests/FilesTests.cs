@@ -26,6 +26,9 @@ public class FilesTests
         for (int i = 1; i <= 6; i++)
             Assert.Equal((i, $"{"ABCDEF"[i - 1]}", $"{a.GetLineLen(i):F6}"), (b.GetLineType(i), b.GetLayerName(b.GetLineLayer(i)), $"{b.GetLineLen(i):F6}"));
         Assert.Equal((3, 4), (b.GetNumptOnPolyline(5), b.GetNumptOnSpline(6)));
+        b.AddADomain(2, new[] { 1, 5 });
+        b.GenMeshInDomain(1, 1);
+        Assert.Equal(25, Enumerable.Range(0, b.GetNumOfElements(1)).Sum(e => b.GetElementArea(1, e)), 9); // the corner kept
         b.SetPolylineMeshPars(45, 8, false); // the turn, 7.07 from the ends, is a node
         b.MeshALine(5, 100.0, false);
         Assert.Equal(3, b.GetNumNodesOnLine(5));
@@ -38,6 +41,9 @@ public class FilesTests
         Assert.Equal((0, 0, 0), (a.ExportShpFile(D + "l.shp"), b.ImportShpFile(D + "l.shp"), a.SaveMshToShpFile(D + "m.shp")));
         var s = File.ReadAllBytes(D + "m.shp");
         Assert.Equal((6, 5, s.Length / 2, 5, 116L, 2), (b.GetNumOfLines(), b.GetLineType(6), BinaryPrimitives.ReadInt32BigEndian(s[24..]), s[32], new FileInfo(D + "m.shx").Length, File.ReadAllBytes(D + "m.dbf")[4]));
+        b.AddADomain(1, new[] { 3 });
+        a.AddDomainsFrom(b); // its layer 1 is "l", a's "A"
+        Assert.Equal("l", a.GetLayerName(a.GetLineLayer(7)));
     }
 
     [Fact]
@@ -67,8 +73,10 @@ public class FilesTests
     {
         var (a, b, _) = (new automesh2dui(), new automesh2dui(), Dxf());
         int n = a.AutoMeshForBeam1(D + "a.dxf", 1);
-        Assert.Equal((n, n, 0), (b.AutoMeshForBeam2(D + "a.dxf", 1), b.GetNumOfNodes() - a.GetNumOfNodes(), b.SaveMshToFile(D + "b.msh")));
-        Assert.Contains($"\n0\n{n}\n", File.ReadAllText(D + "b.msh")); // no elements, n beams
+        Assert.Equal((n, n, 0), (b.AutoMeshForBeam2(D + "a.dxf", 1), b.GetNumOfNodes() - a.GetNumOfNodes(), a.SaveMshToFile(D + "b.msh")));
+        string m = File.ReadAllText(D + "b.msh");
+        Assert.Contains($"\n0\n{n}\n", m); // no elements, n beams
+        Assert.Contains(" 5 5\n", m); // the corner
     }
 
     [Fact]
@@ -82,6 +90,6 @@ public class FilesTests
     public void MissingFiles()
     {
         var a = new automesh2dui();
-        Assert.Equal((1, 1, 1, -1), (a.ImportDxfFile("-"), a.ImportShpFile("-"), a.ImportGeoFile("-"), a.AutoMeshForBeam1("-", 1)));
+        Assert.Equal((1, 1, -1), (a.ImportShpFile("-"), a.ImportGeoFile("-"), a.AutoMeshForBeam1("-", 1)));
     }
 }

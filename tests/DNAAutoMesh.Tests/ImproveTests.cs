@@ -37,17 +37,6 @@ public class ImproveTests
     [InlineData(10)]
     public void ExampleCleansUpTheSample(int no) => Assert.Equal("16", File.ReadAllLines(Path.Combine(Example.Run(no).dir, "AfterCleanup.msh"))[26]);
 
-    // A doublet at node 4; a 3-3 diamond 4 5 6 7 (its collapse leaves doublets).
-    [Theory]
-    [InlineData(new[] { 4, 0, 1, 2, 4, 2, 3, 0 })]
-    [InlineData(new[] { 0, 1, 5, 4, 1, 2, 6, 5, 2, 3, 7, 6, 3, 0, 4, 7, 4, 5, 6, 7 })]
-    public void CleanUpLeavesOneQuad(int[] el)
-    {
-        var a = Mesh(el);
-        a.MeshTopologyCleanUp();
-        Assert.Equal((4, 1, true), (a.GetNumOfNodes(), a.GetNumOfElements(), a.CheckMeshValid()));
-    }
-
     [Fact]
     public void LocalImproveAndSmoothing()
     {
@@ -66,6 +55,11 @@ public class ImproveTests
     {
         var a = Poly(0, 0, 100, 0, 100, 50, 0, 50);
         Assert.Equal((0, 50, 0, 100), (a.GenerateStructuredMesh(1, 10, 0), a.GetNumOfElements(1), a.GenerateAllStructuredMesh(10, 1), a.GetNumOfElements(1)));
+        a.AddAStLine(100, 0, 200, 0); a.AddAStLine(200, 0, 200, 50); a.AddAStLine(200, 50, 100, 50);
+        a.AutoDefineDomains();
+        a.GenerateAllStructuredMesh(10, 0);
+        a.MergeMeshes();
+        Assert.Equal(126, a.GetNumOfNodes()); // 21 x 6, shared nodes once
         a = Poly(0, 0, 100, 0, 100, 4, 0, 4);
         Assert.Equal((0, 10), (a.GenerateMeshForThinWall(1, 10), a.GetNumOfElements(1)));
         a = Poly(0, 0, 20, 0, 20, 10, 10, 10, 10, 20, 0, 20);

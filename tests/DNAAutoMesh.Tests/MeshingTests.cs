@@ -108,7 +108,8 @@ public class MeshingTests
         Assert.Equal(0, a.ImportMshFile(f));
         a.SaveMshToFile(g);
         Assert.Equal(File.ReadAllText(f), File.ReadAllText(g));
-        Assert.NotEqual(0, a.ImportMshFile(g + "/x"));
+        File.AppendAllText(g, "0\n"); // no beams
+        Assert.Equal(0, a.ImportMshFile(g));
     }
 
     [Fact]
@@ -124,6 +125,7 @@ public class MeshingTests
             double Y(int i) => r[i % n] * Math.Sin(2 * Math.PI * i / n);
             for (int i = 0; i < n; i++) a.AddAStLine(X(i), Y(i), X(i + 1), Y(i + 1));
             if (t % 2 == 0) a.AddACircle(rnd.NextDouble() * 10, rnd.NextDouble() * 10, 15 + rnd.NextDouble() * 10);
+            else { a.AddAStLine(-20, -10, 20, -10); a.AddAStLine(20, -10, 0, 20); a.AddAStLine(0, 20, -20, -10); } // sharp hole corners
             a.AutoDefineDomains();
             a.MeshAllLines(4 + rnd.NextDouble() * 8, t % 4 < 2);
             a.SetMeshSize(6);

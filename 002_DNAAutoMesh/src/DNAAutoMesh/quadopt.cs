@@ -5,10 +5,6 @@ public class quadopt
 {
     private readonly Mesh msh = new Mesh();
 
-    public quadopt()
-    {
-    }
-
     public void SetMesh(int numnp, double[] nodes, int numel, int[] elements, int ndim)
     {
         msh.N.Clear();

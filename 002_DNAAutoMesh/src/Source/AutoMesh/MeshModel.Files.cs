@@ -183,7 +183,7 @@ public partial class MeshModel
         foreach (var l in Lns)
         {
             int k = three ? 2 : 1;
-            var r = l.Type == 5 ? PolylineNodes(l, double.MaxValue) : new() { 0, 1 }; // a polyline keeps its corners
+            var r = l.Type == 5 ? PolylineNodes(l, double.MaxValue) : new() { 0, 1 };
             var t = r.Skip(1).SelectMany((b, s) => { int m = k * (int)Math.Ceiling((b - r[s]) * Len(l) / size - 1e-9); return Enumerable.Range(1, m).Select(j => r[s] + (b - r[s]) * j / m); }).Prepend(0).ToList();
             int n = t.Count - 1;
             var p = new List<int>();

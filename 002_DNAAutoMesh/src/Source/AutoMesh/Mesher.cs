@@ -19,7 +19,7 @@ public static class Mesher
         int S = c.P.Count;
         if (quads)
         {
-            cl = cl.Select((l, k) => Every2(l, true, mid, Start(c.P, l), i => Turn(c.P, l, i) * (Geo.Area(loops[k]) > 0 == (k == 0) ? 1 : -1) < -Math.PI / 3)).ToList();
+            cl = cl.Select(l => Every2(l, true, mid, Start(c.P, l), i => Turn(c.P, l, i) < -Math.PI / 3)).ToList();
             cc = cc.Select(l => Every2(l, false, mid, 0, _ => false)).ToList();
         }
         double x0 = c.P.Min(p => p.X), x1 = c.P.Max(p => p.X), y0 = c.P.Min(p => p.Y), y1 = c.P.Max(p => p.Y), D = Math.Max(x1 - x0, y1 - y0) * 30 + 1;
@@ -92,7 +92,7 @@ public static class Mesher
         return Enumerable.Range(0, l.Count).MinBy(s => Enumerable.Range(0, l.Count / 2).Sum(i => T(s + 2 * i + 1)) - 1e-9 * T(s));
     }
 
-    // Every second node from s, a sharp one (turning more than 60 degrees away from the domain) never skipped; mid: each coarse side's skipped node, -1 for none.
+    // Every second node from s, never skipping a sharp one (turning right by over 60 degrees); mid: each coarse side's skipped node, -1 for none.
     static List<int> Every2(List<int> l, bool closed, Dictionary<(int, int), int> mid, int s, Func<int, bool> sharp)
     {
         int n = l.Count, m = closed ? n : n - 1;
