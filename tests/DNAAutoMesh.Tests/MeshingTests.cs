@@ -95,6 +95,7 @@ public class MeshingTests
         var n = File.ReadLines(Path.Combine(dir, "Nodes.txt")).Select(l => l.Split(' ')).Where(s => s.Length == 3).SelectMany(s => s[1..].Select(double.Parse));
         Assert.Equal(n, Nodes(a).Take(96));
         Assert.Equal(9200, Area(a), 6);
+        Assert.True(a.GenMeshByBoundaryNodes(2, new[] { 40, 5 }, n.Take(80).Concat(new double[] { 20, 50, 20, 30, 20, 20, 40, 30, 40, 40 }).ToArray(), 0) == 0 && a.CheckMeshValid());
     }
 
     [Fact]

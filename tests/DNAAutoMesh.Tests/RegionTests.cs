@@ -69,11 +69,12 @@ public class RegionTests
         a.dst_GenDenByPts();
         Assert.True(a.Run() == 0 && Finer(a, new(0, 0), new(70, 70)));
         string f = Path.GetTempFileName();
-        File.WriteAllText(f, "ncols 4 nrows 2 xllcorner 0 yllcorner 0 cellsize 34 0 0 50 100 0 0 50 100");
+        Thread.CurrentThread.CurrentCulture = new("de");
+        File.WriteAllText(f, "ncols 4 nrows 2 xllcorner 0 yllcorner 0 cellsize 34.0 0 0 50 100 0 0 50 100");
         Assert.True(a.dst_GenDenByDEM(f, 20, 4, 8, 5) + a.Run() == 0 && Finer(a, new(70, 30), new(0, 30)));
         File.WriteAllText(f, "9 9 0 0 1 1 1");
         Assert.Equal((1, 0), (a.dst_ReadDenFile(f), a.Run())); // refused, the field kept
-        File.WriteAllText(f, "2 2 0 0 100 100 3 3 12 12");
+        File.WriteAllText(f, "2 2 0 0 100 100 3.0 3 12 12");
         Assert.True(a.dst_ReadDenFile(f) + a.Run() == 0 && Finer(a, new(30, 0), new(30, 70)));
     }
 

@@ -61,10 +61,10 @@ public partial class RegionMesher
     // ESRI ASCII grid; by slope: the flattest maxsize, the mean meansize, the steepest minsize, in nGrad levels.
     public int dst_GenDenByDEM(string demFile, double maxsize, double minsize, double meansize, int nGrad) => ReadWords(demFile, t =>
     {
-        var h = t.Chunk(2).TakeWhile(w => !double.TryParse(w[0], out _)).ToDictionary(w => w[0].ToLower(), w => double.Parse(w[1]));
+        var h = t.Chunk(2).TakeWhile(w => !double.TryParse(w[0], out _)).ToDictionary(w => w[0].ToLower(), w => D(w[1]));
         int k = 2 * h.Count, nc = (int)h["ncols"], nr = (int)h["nrows"];
         double cs = h["cellsize"];
-        double Z(int i, int j) => double.Parse(t[k + (nr - 1 - Math.Clamp(j, 0, nr - 1)) * nc + Math.Clamp(i, 0, nc - 1)]);
+        double Z(int i, int j) => D(t[k + (nr - 1 - Math.Clamp(j, 0, nr - 1)) * nc + Math.Clamp(i, 0, nc - 1)]);
         double Corner(string a) => h.GetValueOrDefault(a + "center", h.GetValueOrDefault(a + "corner") + cs / 2);
         var sl = Enumerable.Range(0, nc * nr).Select(c => (i: c % nc, j: c / nc))
             .Select(c => Math.Sqrt(Math.Pow((Z(c.i + 1, c.j) - Z(c.i - 1, c.j)) / 2 / cs, 2) + Math.Pow((Z(c.i, c.j + 1) - Z(c.i, c.j - 1)) / 2 / cs, 2))).ToList();
@@ -78,7 +78,7 @@ public partial class RegionMesher
     // "nx ny xmin ymin xmax ymax", then nx * ny sizes, rows upward.
     public int dst_ReadDenFile(string dstFile) => ReadWords(dstFile, w =>
     {
-        var t = w.Select(double.Parse).ToArray();
+        var t = w.Select(D).ToArray();
         (Field, Nx, Ny, X0, Y0, X1, Y1) = (t[6..(6 + (int)t[0] * (int)t[1])], (int)t[0], (int)t[1], t[2], t[3], t[4], t[5]);
     });
 

@@ -1,5 +1,3 @@
-using System.Globalization;
-
 namespace automesh2dcs;
 
 // Domains: finding, adding, copying, moving, removing and measuring them.
@@ -112,7 +110,7 @@ public partial class MeshModel
     {
         try
         {
-            var w = File.ReadAllText(pntfile).Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToList();
+            var w = File.ReadAllText(pntfile).Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(D).ToList();
             var p = Enumerable.Range(0, (int)w[0]).Select(i => AddAPoint(w[3 * i + 2], w[3 * i + 3], 0, 0)).Distinct().ToList();
             var ls = p.Select((q, i) => AddAStLine(q, p[(i + 1) % p.Count], 1)).ToArray();
             return AddADomain(ls.Length, ls);

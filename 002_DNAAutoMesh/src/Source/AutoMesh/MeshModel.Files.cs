@@ -14,7 +14,7 @@ public partial class MeshModel
 
     protected static int Try(Action a) { try { a(); return 0; } catch { return 1; } }
 
-    static double D(string s) => double.Parse(s, CultureInfo.InvariantCulture);
+    protected static double D(string s) => double.Parse(s, CultureInfo.InvariantCulture);
     string LName(int n) => LayerNames.TryGetValue(n, out var s) ? s : n.ToString();
 
     int LayerNo(string name)

@@ -131,7 +131,7 @@ public partial class MeshModel
         bool In(V2 p) => loops.Count(x => Geo.Inside(x, p)) % 2 == 1;
         var pts = Pts.Where(p => !Lns.Any(l => l.P.Contains(p)) && In(p.V)).Select(p => p.V).ToList();
         var chains = Lns.Where(l => !own.Contains(l) && l.Nodes.Count > 1 && In(Pos(l, 0.5))).Select(l => LineNodes(l, false)).ToList();
-        d.Msh = Mesher.Run(loops, pts, chains, h, place, quads, true, nx, ny, progress) ?? new Mesh();
+        d.Msh = Mesher.Run(loops, pts, chains, h, place, quads, nx, ny, progress) ?? new Mesh();
         return d.Msh.E.Count > 0 ? 0 : 1;
     }
 

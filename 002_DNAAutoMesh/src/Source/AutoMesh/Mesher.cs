@@ -5,7 +5,7 @@ public static class Mesher
 {
     // loops: boundary node loops (kept), outer first, then holes; pts, chains: fixed inner nodes and chains; place: 0 Delaunay, 1 front, 2 nx x ny grid.
     // Nodes: the loops', pts', chains' (shared ones once), then inner ones; null where a loop or chain cannot be recovered.
-    public static Mesh Run(List<List<V2>> loops, List<V2> pts, List<List<V2>> chains, Func<V2, double> h, int place, bool quads, bool smooth = true,
+    public static Mesh Run(List<List<V2>> loops, List<V2> pts, List<List<V2>> chains, Func<V2, double> h, int place, bool quads,
         int nx = 0, int ny = 0, Action<int, int> progress = null)
     {
         quads &= loops.All(l => l.Count >= 5); // under 5 nodes: no quad split
@@ -19,7 +19,7 @@ public static class Mesher
         int S = c.P.Count;
         if (quads)
         {
-            cl = cl.Select(l => Every2(l, true, mid, Start(c.P, l), i => Turn(c.P, l, i) < -Math.PI / 3)).ToList();
+            cl = cl.Select((l, k) => Every2(l, true, mid, Start(c.P, l), i => Turn(c.P, l, i) * (Geo.Area(loops[k]) > 0 == k < 1 ? 1 : -1) < -Math.PI / 3)).ToList();
             cc = cc.Select(l => Every2(l, false, mid, 0, _ => false)).ToList();
         }
         double x0 = c.P.Min(p => p.X), x1 = c.P.Max(p => p.X), y0 = c.P.Min(p => p.Y), y1 = c.P.Max(p => p.Y), D = Math.Max(x1 - x0, y1 - y0) * 30 + 1;
@@ -56,7 +56,7 @@ public static class Mesher
         foreach (var el in m.E) for (int k = 0; k < 4; k++) if (el[k] >= S) el[k] -= 3;
         m.N = c.P.Where((p, i) => i < S || i > S + 2).ToList();
         progress?.Invoke(3, m.E.Count);
-        if (smooth) Smooth(m, 0, 5, Enumerable.Range(0, m.N.Count).Select(i => i < S).ToArray());
+        Smooth(m, 0, 5, Enumerable.Range(0, m.N.Count).Select(i => i < S).ToArray());
         progress?.Invoke(4, m.E.Count);
         return m;
     }
@@ -92,7 +92,7 @@ public static class Mesher
         return Enumerable.Range(0, l.Count).MinBy(s => Enumerable.Range(0, l.Count / 2).Sum(i => T(s + 2 * i + 1)) - 1e-9 * T(s));
     }
 
-    // Every second node from s, never skipping a sharp one (turning right by over 60 degrees); mid: each coarse side's skipped node, -1 for none.
+    // Every second node from s, never skipping a sharp one (turning outward by over 60 degrees); mid: each coarse side's skipped node, -1 for none.
     static List<int> Every2(List<int> l, bool closed, Dictionary<(int, int), int> mid, int s, Func<int, bool> sharp)
     {
         int n = l.Count, m = closed ? n : n - 1;
