@@ -19,9 +19,9 @@ public class RegionTests
     // Over twice the nodes in the 30 x 30 box at fine as at coarse.
     static bool Finer(automesh2d a, V2 fine, V2 coarse)
     {
-        var xy = new double[2 * a.GetNumOfNodes()];
+        var xy = new NodeDef[a.GetNumOfNodes()];
         a.GetMeshNodes(xy);
-        int In(V2 c) => xy.Chunk(2).Count(p => p[0] > c.X && p[0] < c.X + 30 && p[1] > c.Y && p[1] < c.Y + 30);
+        int In(V2 c) => xy.Count(p => p.x > c.X && p.x < c.X + 30 && p.y > c.Y && p.y < c.Y + 30);
         return In(fine) > 2 * In(coarse);
     }
 

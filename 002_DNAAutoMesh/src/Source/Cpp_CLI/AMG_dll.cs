@@ -473,7 +473,7 @@ namespace automesh2dcs
             GetMeshNodes(xy);
             for (int i = 0; i < nodes.Length; i++)
             {
-                nodes[i].x = xy[i * 2];
+                (nodes[i] ??= new()).x = xy[i * 2];
                 nodes[i].y = xy[i * 2 + 1];
             }
         }
