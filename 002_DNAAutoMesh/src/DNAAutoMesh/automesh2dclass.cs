@@ -9,7 +9,7 @@ public class automesh2dui : IDisposable
 
     public unsafe automesh2dui()
     {
-        CAutomesh2DUI* ptr = (CAutomesh2DUI*)Module1.@new((ulong)8);
+        CAutomesh2DUI* ptr = (CAutomesh2DUI*)Module1.@new(8);
         bool flag = false;
         CAutomesh2DUI* new2dui;
         try
@@ -29,7 +29,7 @@ public class automesh2dui : IDisposable
         {
             if (!flag)
             {
-                Module1.delete((void*)ptr, (ulong)8);
+                Module1.delete(ptr, 8);
             }
         }
         amg2d = new2dui;
@@ -42,7 +42,7 @@ public class automesh2dui : IDisposable
         if (ptr != null)
         {
             Module1.bfj(ptr);
-            Module1.delete((void*)ptr, (ulong)8);
+            Module1.delete(ptr, 8);
             amg2d = null;
         }
         GC.KeepAlive(this);
@@ -61,117 +61,91 @@ public class automesh2dui : IDisposable
 
     public unsafe int ImportDxfFile(string dxffile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(dxffile);
-        sbyte* dxffile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkt(amg2d, dxffile2);
+        int result = Module1.bkt(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(dxffile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int ExportDxfFile(string dxffile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(dxffile);
-        sbyte* dxffile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bks(amg2d, dxffile2);
+        int result = Module1.bks(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(dxffile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int ImportShpFile(string shpfile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(shpfile);
-        sbyte* shpfile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkr(amg2d, shpfile2);
+        int result = Module1.bkr(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(shpfile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int ExportShpFile(string shpfile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(shpfile);
-        sbyte* shpfile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkq(amg2d, shpfile2);
+        int result = Module1.bkq(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(shpfile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int ImportGeoFile(string geofile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(geofile);
-        sbyte* geofile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkp(amg2d, geofile2);
+        int result = Module1.bkp(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(geofile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int ExportGeoFile(string geofile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(geofile);
-        sbyte* geofile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bko(amg2d, geofile2);
+        int result = Module1.bko(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(geofile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int ImportMshFile(string mshfile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(mshfile);
-        sbyte* mshfile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkn(amg2d, mshfile2);
+        int result = Module1.bkn(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(mshfile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int SaveMshToFile(int dno, string mshfile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(mshfile);
-        sbyte* mshfile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkm(amg2d, dno, mshfile2);
+        int result = Module1.bkm(amg2d, dno, (sbyte*)Marshal.StringToHGlobalAnsi(mshfile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int SaveMshToFile(string mshfile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(mshfile);
-        sbyte* mshfile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkm(amg2d, mshfile2);
+        int result = Module1.bkm(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(mshfile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int SaveMshToShpFile(int dno, string shpfile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(shpfile);
-        sbyte* shpfile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkl(amg2d, dno, shpfile2);
+        int result = Module1.bkl(amg2d, dno, (sbyte*)Marshal.StringToHGlobalAnsi(shpfile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int SaveMshToShpFile(string shpfile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(shpfile);
-        sbyte* shpfile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkl(amg2d, shpfile2);
+        int result = Module1.bkl(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(shpfile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int Save9NodeMshToFile(int dno, string mshfile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(mshfile);
-        sbyte* mshfile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkk(amg2d, dno, mshfile2);
+        int result = Module1.bkk(amg2d, dno, (sbyte*)Marshal.StringToHGlobalAnsi(mshfile));
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int Save9NodeMshToFile(string mshfile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(mshfile);
-        sbyte* mshfile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bkk(amg2d, mshfile2);
+        int result = Module1.bkk(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(mshfile));
         GC.KeepAlive(this);
         return result;
     }
@@ -538,9 +512,7 @@ public class automesh2dui : IDisposable
 
     public unsafe int AddADomain(string pntfile)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(pntfile);
-        sbyte* pntfile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.big(amg2d, pntfile2);
+        int result = Module1.big(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(pntfile));
         GC.KeepAlive(this);
         return result;
     }
@@ -550,8 +522,7 @@ public class automesh2dui : IDisposable
         bool flag = false;
         try
         {
-            CAutomesh2DUI* ptr2 = amg.amg2d;
-            Module1.bie(amg2d, ptr2);
+            Module1.bie(amg2d, amg.amg2d);
             flag = true;
         }
         finally
@@ -577,10 +548,7 @@ public class automesh2dui : IDisposable
         bool flag = false;
         try
         {
-            nint hglobal = Marshal.StringToHGlobalAnsi(layer);
-            sbyte* layer2 = (sbyte*)hglobal.ToPointer();
-            CAutomesh2DUI* ptr2 = amg.amg2d;
-            Module1.bid(amg2d, layer2, ptr2);
+            Module1.bid(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(layer), amg.amg2d);
             flag = true;
         }
         finally
@@ -606,8 +574,7 @@ public class automesh2dui : IDisposable
         bool flag = false;
         try
         {
-            CAutomesh2DUI* ptr2 = amg.amg2d;
-            Module1.bid(amg2d, ilayer, ptr2);
+            Module1.bid(amg2d, ilayer, amg.amg2d);
             flag = true;
         }
         finally
@@ -669,9 +636,7 @@ public class automesh2dui : IDisposable
 
     public unsafe void SetDomainName(int dno, string name)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(name);
-        sbyte* name2 = (sbyte*)hglobal.ToPointer();
-        Module1.bhv(amg2d, dno, name2);
+        Module1.bhv(amg2d, dno, (sbyte*)Marshal.StringToHGlobalAnsi(name));
         GC.KeepAlive(this);
     }
 
@@ -1066,18 +1031,14 @@ public class automesh2dui : IDisposable
 
     public unsafe int AutoMeshForBeam1(string dxffile, double meshsize)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(dxffile);
-        sbyte* dxffile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bfl(amg2d, dxffile2, meshsize);
+        int result = Module1.bfl(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(dxffile), meshsize);
         GC.KeepAlive(this);
         return result;
     }
 
     public unsafe int AutoMeshForBeam2(string dxffile, double meshsize)
     {
-        nint hglobal = Marshal.StringToHGlobalAnsi(dxffile);
-        sbyte* dxffile2 = (sbyte*)hglobal.ToPointer();
-        int result = Module1.bfk(amg2d, dxffile2, meshsize);
+        int result = Module1.bfk(amg2d, (sbyte*)Marshal.StringToHGlobalAnsi(dxffile), meshsize);
         GC.KeepAlive(this);
         return result;
     }

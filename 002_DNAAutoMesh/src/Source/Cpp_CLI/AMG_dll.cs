@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace automesh2dcs
 {
@@ -91,11 +92,11 @@ namespace automesh2dcs
             {
                 if (!constructed)
                 {
-                    NativeMethods.OperatorDelete((void*)ptr, 80uL);
+                    NativeMethods.OperatorDelete(ptr, 80uL);
                 }
             }
             amg2d = pNew;
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         private unsafe void DestroyNative()
@@ -104,82 +105,82 @@ namespace automesh2dcs
             if (ptr != null)
             {
                 NativeMethods.DestructAutoMesh2D(ptr);
-                NativeMethods.OperatorDelete((void*)ptr, 80uL);
+                NativeMethods.OperatorDelete(ptr, 80uL);
                 amg2d = null;
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetCallback(nint callback)
         {
             NativeMethods.SetCallback(amg2d, callback.ToPointer());
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetPrgCallback(nint callback)
         {
             NativeMethods.SetPrgCallback(amg2d, callback.ToPointer());
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetFitTol(double dtol, double atol)
         {
             NativeMethods.SetFitTol(amg2d, dtol, atol * 3.1415926535 / 180.0);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetTolerance(double eps)
         {
             NativeMethods.SetTolerance(amg2d, eps);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe int GetGeometryPntNum()
         {
             int geometryPntNum = NativeMethods.GetGeometryPntNum(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return geometryPntNum;
         }
 
         public unsafe int GetGeometryLnNum()
         {
             int geometryLnNum = NativeMethods.GetGeometryLnNum(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return geometryLnNum;
         }
 
         public unsafe int GetGeometryLnSize(int lno)
         {
             int geometryLnSize = NativeMethods.GetGeometryLnSize(amg2d, lno);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return geometryLnSize;
         }
 
         public unsafe int GetGeometryDnNum()
         {
             int geometryDnNum = NativeMethods.GetGeometryDnNum(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return geometryDnNum;
         }
 
         public unsafe int GetGeometryDnSize(int dno)
         {
             int geometryDnSize = NativeMethods.GetGeometryDnSize(amg2d, dno);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return geometryDnSize;
         }
 
         public unsafe int GetGeometryErrorNum()
         {
             int geometryErrorNum = NativeMethods.GetGeometryErrorNum(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return geometryErrorNum;
         }
 
         public unsafe int GetBoundaryNodeNum()
         {
             int boundaryNodeNum = NativeMethods.GetBoundaryNodeNum(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return boundaryNodeNum;
         }
 
@@ -205,26 +206,26 @@ namespace automesh2dcs
             }
             double elementQuality = NativeMethods.GetElementQuality(amg2d, Qtype, nnode, ptr);
             NativeMethods.CallOperatorDelete(ptr);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return elementQuality;
         }
 
         public unsafe void SetMeshSize(double meshSize)
         {
             NativeMethods.SetMeshSize(amg2d, meshSize);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetInodgen(int imode, double meshsize)
         {
             NativeMethods.SetInodgen(amg2d, imode, meshsize);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetInternalMeshsize(double meshsize)
         {
             NativeMethods.SetInternalMeshsize(amg2d, meshsize);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetParameters(int[] par)
@@ -235,7 +236,7 @@ namespace automesh2dcs
                 do
                 {
                     NativeMethods.SetParameter(amg2d, num, par[num]);
-                    GC.KeepAlive((object)this);
+                    GC.KeepAlive(this);
                     num++;
                 }
                 while (num < par.Length);
@@ -245,152 +246,152 @@ namespace automesh2dcs
         public unsafe void SetParameter(int no, int val)
         {
             NativeMethods.SetParameter(amg2d, no, val);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void dst_SetGridNumber(int nGridX, int nGridY)
         {
             NativeMethods.dst_SetGridNumber(amg2d, nGridX, nGridY);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void dst_SetParameters(int numel, double ratio, double bnd_mshSize)
         {
             NativeMethods.dst_SetParameters(amg2d, numel, ratio, bnd_mshSize);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void dst_GenDenByPts()
         {
             NativeMethods.dst_GenDenByPts(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void dst_GenDenByWnd(double outwinsize)
         {
             NativeMethods.dst_GenDenByWnd(amg2d, outwinsize);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void dst_GenDenByNum(int numel)
         {
             NativeMethods.dst_GenDenByNum(amg2d, numel);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void dst_GenUniformDen(double mshSize)
         {
             NativeMethods.dst_GenUniformDen(amg2d, mshSize);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe int dst_GenDenByDEM(string demFile, double maxsize, double minsize, double meansize, int nGrad)
         {
-            sbyte* ptr = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(demFile).ToPointer();
+            sbyte* ptr = (sbyte*)Marshal.StringToHGlobalAnsi(demFile);
             int result = NativeMethods.dst_GenDenByDEM(amg2d, ptr, maxsize, minsize, meansize, nGrad);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal((nint)ptr);
-            GC.KeepAlive((object)this);
+            Marshal.FreeHGlobal((nint)ptr);
+            GC.KeepAlive(this);
             return result;
         }
 
         public unsafe int dst_ReadDenFile(string dstFile)
         {
-            sbyte* ptr = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(dstFile).ToPointer();
+            sbyte* ptr = (sbyte*)Marshal.StringToHGlobalAnsi(dstFile);
             int result = NativeMethods.dst_ReadDenFile(amg2d, ptr);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal((nint)ptr);
-            GC.KeepAlive((object)this);
+            Marshal.FreeHGlobal((nint)ptr);
+            GC.KeepAlive(this);
             return result;
         }
 
         public unsafe int Run()
         {
             int result = NativeMethods.Run(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
         public unsafe int Paving()
         {
             int result = NativeMethods.Paving(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
         public unsafe int Delaunay()
         {
             int result = NativeMethods.Delaunay(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
         public unsafe int AFM2D()
         {
             int result = NativeMethods.AFM2D(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
         public unsafe int Grid(int nx, int ny)
         {
             int result = NativeMethods.Grid(amg2d, nx, ny);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
         public unsafe int DeDomain()
         {
             int result = NativeMethods.DeDomain(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
         public unsafe int GetNumOfNodes()
         {
             int numOfNodes = NativeMethods.GetNumOfNodes(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return numOfNodes;
         }
 
         public unsafe int GetNumOfElements()
         {
             int numOfElements = NativeMethods.GetNumOfElements(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return numOfElements;
         }
 
         public unsafe int GetNumOfBeams()
         {
             int numOfBeams = NativeMethods.GetNumOfBeams(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return numOfBeams;
         }
 
         public unsafe int OutputMeshToTxt(string mshFileName)
         {
-            sbyte* ptr = (sbyte*)System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(mshFileName).ToPointer();
+            sbyte* ptr = (sbyte*)Marshal.StringToHGlobalAnsi(mshFileName);
             int result = NativeMethods.OutputMeshToTxt(amg2d, ptr);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal((nint)ptr);
-            GC.KeepAlive((object)this);
+            Marshal.FreeHGlobal((nint)ptr);
+            GC.KeepAlive(this);
             return result;
         }
 
         public unsafe int IsMeshingRunning()
         {
             int result = NativeMethods.IsMeshingRunning(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
             return result;
         }
 
         public unsafe void TerminateMeshing()
         {
             NativeMethods.TerminateMeshing(amg2d);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void GetMeshingProgress(int* total_domains, int* cur_domain, int* istage, int* nlp, int* numel, int* percent)
         {
             NativeMethods.GetMeshingProgress(amg2d, total_domains, cur_domain, istage, nlp, numel, percent);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetOuterBoundary1(int n, PtDef[] pts)
@@ -399,7 +400,7 @@ namespace automesh2dcs
             {
                 NativeMethods.SetOuterBoundary1(amg2d, n, ptr);
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetInnerBoundary1(int n, PtDef[] pts)
@@ -408,7 +409,7 @@ namespace automesh2dcs
             {
                 NativeMethods.SetInnerBoundary1(amg2d, n, ptr);
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetConstraintLine1(int n, PtDef[] pts)
@@ -417,7 +418,7 @@ namespace automesh2dcs
             {
                 NativeMethods.SetConstraintLine1(amg2d, n, ptr);
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         // x, y, size and type of each point, as the engine takes them.
@@ -437,7 +438,7 @@ namespace automesh2dcs
         public unsafe void SetConstraintPoint(PtDef pt)
         {
             NativeMethods.SetConstraintPoint(amg2d, pt.x, pt.y, pt.size, pt.type);
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetOuterBoundary2(int n, double[] xy)
@@ -446,7 +447,7 @@ namespace automesh2dcs
             {
                 NativeMethods.SetOuterBoundary2(amg2d, n, ptr);
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void SetConstraintLine2(int n, double[] xy)
@@ -455,7 +456,7 @@ namespace automesh2dcs
             {
                 NativeMethods.SetConstraintLine2(amg2d, n, ptr);
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void GetMeshNodes(double[] xy)
@@ -464,7 +465,7 @@ namespace automesh2dcs
             {
                 NativeMethods.GetMeshNodes(amg2d, ptr);
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void GetMeshNodes(NodeDef[] nodes)
@@ -484,7 +485,7 @@ namespace automesh2dcs
             {
                 NativeMethods.GetMeshElements(amg2d, ptr);
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void GetMeshElements(ElementDef[] elements)
@@ -503,7 +504,7 @@ namespace automesh2dcs
             {
                 NativeMethods.GetMeshBeams(amg2d, ptr);
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void GetMeshBeams(BeamDef[] beams)
@@ -522,7 +523,7 @@ namespace automesh2dcs
             {
                 NativeMethods.dst_AddADensityWindow(amg2d, size, n, ptr);
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         public unsafe void dst_SetDensityPoints(int n, double[] v)
@@ -531,7 +532,7 @@ namespace automesh2dcs
             {
                 NativeMethods.dst_SetDensityPoints(amg2d, n, ptr);
             }
-            GC.KeepAlive((object)this);
+            GC.KeepAlive(this);
         }
 
         protected virtual void Dispose(bool disposing)
@@ -545,8 +546,8 @@ namespace automesh2dcs
         public void Dispose()
         {
             Dispose(true);
-            GC.SuppressFinalize((object)this);
-            GC.KeepAlive((object)this);
+            GC.SuppressFinalize(this);
+            GC.KeepAlive(this);
         }
     }
 }
