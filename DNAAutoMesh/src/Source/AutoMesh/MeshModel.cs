@@ -9,7 +9,7 @@ public partial class MeshModel
     public List<Domain> Dms = new();
     public Dictionary<int, string> LayerNames = new();
     public Mesh Whole = new();
-    public double Eps = 1e-6, Dtol = 0.05, Atol = 10 * Math.PI / 180;
+    public double Eps = 1e-6, Dtol = 0.05, Atol = 10 * Deg;
 
     public Pnt NewPoint(double x, double y, double size = 0, int type = 0)
     {
